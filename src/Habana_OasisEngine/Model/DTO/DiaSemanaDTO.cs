@@ -1,0 +1,9 @@
+namespace SolraRix.Model.DTO
+{
+    public class DiaSemanaDTO:DTO 
+    {
+        public string nombre = string.Empty;
+
+        public DiaSemanaDTO():base() {}
+    }
+}

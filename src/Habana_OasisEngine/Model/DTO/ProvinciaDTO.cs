@@ -1,0 +1,7 @@
+namespace SolraRix.Model.DTO
+{
+    public class ProvinciaDTO : LocalizableDTO
+    {
+        public ProvinciaDTO() : base() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SolraRix.Model.DTO
+{
+    public class TipoConstruccionDTO : DTO
+    {
+        public string nombre = string.Empty;
+
+        public TipoConstruccionDTO() : base() { }
+    }
+}

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Windows;
+using System.Windows.Threading;
+
+using SolraRix;
+using SolraRix.Model;
+using SolraRix.Model.DTO;
+using SolraRix.Model.Managers;
+using ElriTo.Connection;
+
+
+internal sealed class ActionSyncManager : Manager
+{
+    #region Privates
+
+    #region Variables
+
+    internal long NextId = 0;
+
+    #endregion
+
+    #endregion
+
+    #region Constructor
+
+    public ActionSyncManager()
+        : base()
+    {
+    }
+
+    #endregion
+
+
+	/// <summary>
+	/// Metodo que crea una lista de acciones
+	/// </summary>
+    internal void ApplyActions(AccionDTO[] accionesDeDia)
+    {
+        // Borrar Acciones Viejas
+        ResetQueries();
+
+        try
+        {
+            long permutaCreadas = 0;
+
+            // Initialize Concatenaters
+            var ventasConcatenater = new SolraRix.Concatenater();
+            var rentasConcatenater = new SolraRix.Concatenater();
+            var permutaConcatenater = new SolraRix.Concatenater();
+
+            ventasConcatenater.Add("INSERT IGNORE INTO Ventas (id,id_casa,precio,descripcion,vendida,id_contacto,nuevo) VALUES");
+            rentasConcatenater.Add("INSERT IGNORE INTO Rentas (id,id_casa,precio,servicios_incluidos,periodo,descripcion,id_contacto,nuevo) VALUES");
+            permutaConcatenater.Add("INSERT IGNORE INTO Permutas (id,id_casa,condicion,permutada,descripcion,id_contacto,nuevo) VALUES");
+
+            //Que insert va a tener mas de uno
+            bool ventaConMasDeUno = false;
+            bool rentaConMasDeUno = false;
+            bool permutaConMasDeUno = false;
+
+            //Lista de casas para cada habana
+            var casasMap = new Dictionary<long, List<long>>();
+
+            //Este foreach es para crear un mapping entre Habanas y Casas
+            foreach (DataRow habanaCasa in Master_Manager.DataBase.LoadData("SELECT id,id_casa FROM afhabanas").Rows)
+            {
+                //El habanaid
+                var habanaId = (long)habanaCasa.ItemArray[0];
+
+                //El id_casa
+                var id_casas = (string)habanaCasa.ItemArray[1];
+
+                // Si la casa es vacia que siga
+                if (id_casas == string.Empty)
+                {
+                    continue;
+                }
+
+                // String De id_casa de la tabla
+                string[] casas = id_casas.Substring(1, id_casas.Length - 2).Split(',');
+
+                foreach (string casa in casas)
+                {
+                    // Parsear la casa
+                    long casaId = long.Parse(casa);
+
+                    //Si la casa existe entonces anadirle el habana id a la casa existente
+                    if (casasMap.ContainsKey(casaId))
+                    {
+                        
+                        var list = casasMap[casaId];
+                        list.Add(habanaId);
+                        
+                    }
+
+                    //Sino crea una nueva
+                    else
+                    {
+                        casasMap.Add(casaId, new List<long>(new[] { habanaId }));
+                    }
+
+                }
+            }
+
+
+            // Las casas que seran updated por esta funcion
+            var casasSwap = new CasaDTO();
+
+            // Las casas que pueden ser updated por esta funcion
+            CasaDTO[] casasBuscadas = Master_Manager.CasaManager.GetData(casasSwap.id);
+
+            var casasMap3 = new Dictionary<long, CasaDTO>();
+
+            foreach (var casa2 in casasBuscadas)
+            {
+                casasMap3.Add(casa2.id, casa2);
+            }
+
+            //La casa que sera updated
+            CasaDTO casa3 = null;
+
+            //Rentas, Ventas y permutas se hacen el mismo modo
+            foreach (AccionDTO accion in accionesDeDia)
+            {
+                //Si no contiene la casa que sigua al proximo
+                if (!casasMap.ContainsKey(accion.id))
+                {
+                    continue;
+                }
+
+                switch (accion.id_tipo_accion)
+                {
+                    //Venta
+                    case 1:
+
+                        //Initialize Venta
+                        var venta = new VentaDTO();
+
+                        //El id de la casa
+                        long id_casa = casasMap[accion.id][0];
+
+                        venta.id = accion.id;
+                        venta.id_casa = id_casa;
+                        venta.precio = accion.precio;
+                        venta.descripcion = accion.descripcion;
+                        venta.vendida = accion.accion_cumplida;
+                        venta.id_contacto = accion.id_contacto;
+
+                        if (ventaConMasDeUno)
+                        {
+                            ventasConcatenater.Add(",");
+                        }
+
+                        ventasConcatenater.Add(
+                            "(" + venta.id + "," +
+                            venta.id_casa + "," +
+                            venta.precio + ",'" +
+                            EscapeSql(venta.descripcion) + "'," +
+                            (venta.vendida ? "true" : "false") + "," +
+                            venta.id_contacto + "," +
+							(venta.nuevo ? "true":"false") + ")"
+                            );
+
+                        casa3 = casasMap3[id_casa];
+                        casa3.vende = true;
+                        casa3.fecha_vencimiento = accion.fecha_vencimiento;
+                        casa3.id_contacto = venta.id_contacto;
+
+                        ventaConMasDeUno = true;
+                        break;
+
+                    //Permuta
+                    case 2:
+                        //Mirar si hay multiple casas en las cuales se hace la misma permuta
+                        List<long> casasParaPermuta = casasMap[accion.id];
+
+                        //Initialize Permuta
+                        var permuta = new PermutaDTO();
+
+                        for (var i = 0; i < casasParaPermuta.Count; i++)
+                        {
+                            //La casa para permuta
+                            id_casa = casasParaPermuta[i];
+
+                            permuta.id = ++permutaCreadas;
+                            permuta.id_casa = id_casa;
+                            permuta.condicion = accion.condicion;
+                            permuta.permutada = accion.accion_cumplida;
+                            permuta.descripcion = accion.descripcion;
+                            permuta.id_contacto = accion.id_contacto;
+
+                            if (permutaConMasDeUno)
+                            {
+                                permutaConcatenater.Add(",");
+                            }
+
+                            permutaConcatenater.Add(
+                                "(" + permuta.id + "," +
+                                permuta.id_casa + ",'" +
+                                EscapeSql(permuta.condicion) + "','" +
+                                EscapeSql(permuta.descripcion) + "'," +
+                                permuta.id_contacto + "," +
+								(permuta.nuevo ? "true":"false") + ")"
+                                );
+
+                            casa3 = casasMap3[id_casa];
+                            casa3.permuta = true;
+                            casa3.fecha_vencimiento = accion.fecha_vencimiento;
+                            casa3.id_contacto = permuta.id_contacto;
+
+                            permutaConMasDeUno = true;
+                        }
+                        break;
+
+                    //Renta
+                    case 3:
+
+                        //Initialize Renta
+                        var renta = new RentaDTO();
+
+                        //El id de la casa
+                        id_casa = casasMap[accion.id][0];
+
+                        renta.id = accion.id;
+                        renta.id_casa = id_casa;
+                        renta.precio = accion.precio;
+                        renta.periodo = accion.periodo;
+                        renta.descripcion = accion.descripcion;
+                        renta.id_contacto = accion.id_contacto;
+
+                        // Si hay servicios
+                        string servicios = string.Empty;
+                        if (renta.id_servicios != null && renta.id_servicios.Length != 0)
+                        {
+                            servicios = ",";
+                            for (int setRentaCounterID = 0; setRentaCounterID < renta.id_servicios.Length; setRentaCounterID++)
+                            {
+                                servicios += renta.id_servicios[setRentaCounterID] + ",";
+                            }
+                        }
+
+                        if (rentaConMasDeUno)
+                        {
+                            rentasConcatenater.Add(",");
+                        }
+                        rentasConcatenater.Add("(" + renta.id + "," + renta.id_casa + "," + renta.precio + ",'" + EscapeSql(renta.descripcion) + "','" + servicios + "'," + renta.periodo + "," + renta.id_contacto + "," + (renta.nuevo ? "true":"false") +  ")");
+
+                        casa3 = casasMap3[id_casa];
+                        casa3.renta = true;
+                        casa3.fecha_vencimiento = accion.fecha_vencimiento;
+                        casa3.id_contacto = renta.id_contacto;
+
+                        rentaConMasDeUno = true;
+                        break;
+                }
+            }
+
+
+
+
+            //updatear casas
+            if (ventaConMasDeUno || rentaConMasDeUno || permutaConMasDeUno)
+            {
+                Master_Manager.CasaManager.ResetearCasas();
+                Master_Manager.CasaManager.Update(casasBuscadas);
+            }
+
+            //Create Ventas
+            if (ventaConMasDeUno)
+            {
+                Master_Manager.DataBase.set_Query(ventasConcatenater.Concatenate());
+            }
+
+            //Create Permuta
+            if (permutaConMasDeUno)
+            {
+                Master_Manager.DataBase.set_Query(permutaConcatenater.Concatenate());
+            }
+
+            //Create Rantas
+            if (rentaConMasDeUno)
+            {
+                Master_Manager.DataBase.set_Query(rentasConcatenater.Concatenate());
+            }
+        }
+
+        catch (Exception) { }
+    }
+
+	/// <summary>
+	/// Metodo que borra las acciones vencidas
+	/// </summary>
+    internal void ResetQueries()
+    {
+        Master_Manager.DataBase.set_Query("DELETE FROM Ventas WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM Permutas WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM Rentas WHERE NOT nuevo");
+    }
+
+    /// <summary>
+    /// Metodo que escapa las comillas simples de un texto que va dentro del SQL
+    /// </summary>
+    private static string EscapeSql(string value)
+    {
+        return value == null ? null : value.Replace("'", "''");
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Text;
+
+namespace SolraRix.Model.Managers
+{
+    public class FotosPortadaSpecialManager : Manager
+    {
+        private DataBase ma = null;
+
+        public byte[] Image = null;
+
+        public FotosPortadaSpecialManager()
+        {
+            ma = new DataBase(Master_Manager.DataBase);
+        }
+
+        public void GetData(Int64 idcasa)
+        {
+            /* busca a ver si la casa tiene imagen de portada propia */
+            var rows = ma.LoadData("SELECT a.foto FROM imagen a, casa b WHERE a.id_casa = b.id AND a.id_casa = " + idcasa + " AND portada = 1;").Rows;
+            if (rows.Count > 0)
+            {
+                Image = (Byte[])rows[0].ItemArray[0];
+                return;
+            }
+            /*  si no tiene imagen, busca a ver si tiene otra casa parecida en la misma localidad */
+
+            rows = ma.LoadData(StringResources.GetString(-114122045) + idcasa + ";").Rows;
+
+            if (rows.Count > 0)
+            {
+                Int64 idloc = (Int64)rows[0].ItemArray[0];
+                ma.set_Query(StringResources.GetString(-114122508) + idloc + ";");
+
+                rows = ma.LoadData(StringResources.GetString(-114122705) + idloc + ";").Rows;
+                if (rows.Count > 0)
+                {
+                    Image = (Byte[])rows[0].ItemArray[0];
+                }
+                return;
+            }
+
+            /*  si no tiene imagen de ninguna casa de la localidad, sera null */
+
+            ma.set_Query("UPDATE casa SET portada=0 WHERE id =" + idcasa + ";");
+            Image = null;
+            return;
+        }
+    }
+}

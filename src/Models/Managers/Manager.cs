@@ -1,0 +1,7 @@
+namespace SolraRix.Model.Managers
+{
+    public abstract class Manager
+    {
+        internal Manager() { }
+    }
+}

@@ -1,0 +1,152 @@
+using System.Collections;
+
+internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
+{
+   private static int retentionDays = 7;
+
+   public RetentionManager()
+   {
+   }
+
+   public static int GetRetentionDays()
+   {
+      int result = RetentionManager.retentionDays;
+      return result;
+   }
+
+   public static void SetRetentionDays(int value)
+   {
+      bool flag = value < 0;
+      bool flag2 = flag;
+      if (flag2)
+      {
+         throw new System.Exception("El valor debe ser superior a 0");
+      }
+      RetentionManager.retentionDays = value;
+   }
+
+   public void LogScheduledReports()
+   {
+      System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre>='" + SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today.Add(new System.TimeSpan(-7, 0, 0, 0))) + "' AND fecha_cierre <='" + SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today) + "' AND estado_actual < 8 AND Estado_Send=3 AND idcheck IS NULL AND idcheckxml IS NULL").Rows;
+      System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
+      try
+      {
+         while (enumerator.MoveNext())
+         {
+            System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
+            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[4] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108196));
+         }
+      }
+      finally
+      {
+         System.IDisposable disposable = enumerator as System.IDisposable;
+         bool flag = disposable != null;
+         if (flag)
+         {
+            disposable.Dispose();
+         }
+      }
+      SolraRix.Model.DataBase dataBase = SolraRix.Model.Managers.Master_Manager.DataBase;
+      string[] array = new string[5];
+      array[0] = "SELECT File_Index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre>='";
+      array[1] = SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today);
+      array[2] = "' AND fecha_cierre <='";
+      System.DateTime today = System.DateTime.Today;
+      array[3] = SolraRix.Utils.ConvertDateTimeToDateBD(today.Add(new System.TimeSpan(7, 0, 0, 0)));
+      array[4] = "' AND estado_actual < 8 AND Estado_Send=3 AND idcheck IS NULL AND idcheckxml IS NULL";
+      dataRowCollection = dataBase.LoadData(string.Concat(array)).Rows;
+      enumerator = dataRowCollection.GetEnumerator();
+      try
+      {
+         while (enumerator.MoveNext())
+         {
+            System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
+            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[4] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108313));
+         }
+      }
+      finally
+      {
+         System.IDisposable disposable = enumerator as System.IDisposable;
+         bool flag = disposable != null;
+         if (flag)
+         {
+            disposable.Dispose();
+         }
+      }
+   }
+
+   public void ApplyRetentionWindow()
+   {
+      try
+      {
+         RetentionManager.retentionDays = int.Parse(SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.get_("dias_visibleset"));
+      }
+      catch
+      {
+         RetentionManager.retentionDays = 7;
+         SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.set_("dias_visibleset", RetentionManager.retentionDays);
+      }
+      System.DateTime startDate = System.DateTime.Today.AddDays((double)(-(double)RetentionManager.retentionDays));
+      string text = string.Empty;
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = GetDate() WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ") AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select top 1 iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc), 1)=1");
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = GetDate() WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");");
+      System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index FROM inspections_commerce WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");").Rows;
+      bool flag = dataRowCollection.Count != 0;
+      if (flag)
+      {
+         text = StringResources.GetString(-114106681);
+         int num = 0;
+         System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
+         bool flag2;
+         try
+         {
+            while (enumerator.MoveNext())
+            {
+               System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
+               long num2 = long.Parse(dataRow.ItemArray[0].ToString());
+               bool flag3 = !(dataRow.ItemArray[1] is System.DBNull) && !(dataRow.ItemArray[1].ToString() == "N/D");
+               bool flag4 = !(dataRow.ItemArray[2] is System.DBNull) && !(dataRow.ItemArray[2].ToString() == "N/D");
+               bool flag5 = !(dataRow.ItemArray[3] is System.DBNull) && !(dataRow.ItemArray[3].ToString() == "N/D");
+               string text2 = string.Concat(new string[]
+               {
+                  text,
+                  "Cupsmartle(",
+                  num2.ToString(),
+                  ",",
+                  flag3 ? "T" : "N/D",
+                  ",",
+                  flag4 ? "T" : "N/D",
+                  ",",
+                  flag5 ? "T" : "N/D",
+                  ",",
+                  SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today),
+                  StringResources.GetString(-114106842)
+               });
+               try
+               {
+                  SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(text2);
+               }
+               catch
+               {
+                  continue;
+               }
+               num++;
+            }
+         }
+         finally
+         {
+            System.IDisposable disposable = enumerator as System.IDisposable;
+            flag2 = (disposable == null);
+            if (!flag2)
+            {
+               disposable.Dispose();
+            }
+         }
+      }
+   }
+
+   public void RunMaintenanceQuery()
+   {
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("INSERT INTO InspectionsTO1 Select * From inspections where file_index not in (select file_index from inspectionsto1);");
+   }
+}

@@ -1,0 +1,43 @@
+internal sealed class IdBatchUpdater
+{
+   public IdBatchUpdater()
+   {
+   }
+
+   internal static void BuildBatchedUpdateQueries(SolraRix.Model.DTO.DTO[] objects, string tableName)
+   {
+      bool flag = tableName == null || tableName == string.Empty;
+      bool flag2 = flag;
+      if (flag2)
+      {
+         throw new System.ArgumentException(StringResources.GetString(-114131627));
+      }
+      bool flag3 = objects.Length == 0;
+      bool flag4 = flag3;
+      if (!flag4)
+      {
+         SolraRix.Concatenater concatenater = new SolraRix.Concatenater();
+         string text = "UPDATE inspections_commerce SET synced = 1 WHERE " + tableName + " in (";
+         int num = 1;
+         int num2 = 1;
+         int num3 = 500;
+         bool flag5;
+         do
+         {
+            concatenater.Add(text + objects[(num - 1) * num3].id);
+            int num4 = System.Math.Min(num3 * num, objects.Length);
+            while (num2 < num4)
+            {
+               concatenater.Add(", " + objects[num2].id);
+               num2++;
+            }
+            concatenater.Add(");");
+            SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(concatenater.Concatenate());
+            concatenater.Reset();
+            num++;
+            flag5 = ((num - 1) * num3 < objects.Length);
+         }
+         while (flag5);
+      }
+   }
+}
