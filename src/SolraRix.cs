@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using SolraRix.Model;
-using SolraRix.Model.Interface;
 using SolraRix.Controller;
 using System.IO;
 using System.Diagnostics;

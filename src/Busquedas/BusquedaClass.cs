@@ -1,7 +1,6 @@
 using System;
 using SolraRix.Model;
 using SolraRix.Model.DTO;
-using SolraRix.Model.Interface;
 using SolraRix.Model.Managers;
 
 namespace SolraRix.Controller

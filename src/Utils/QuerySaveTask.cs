@@ -90,6 +90,58 @@ internal sealed partial class ContactSaveTask : SyncTask
     }
 
     #endregion
+
+    #region Metodos
+
+    public override string Execute(DataBase sender)
+    {
+        try
+        {
+            ContactosManager.SaveContactoAvatar(mContacto, sender);
+        }
+
+        catch (Exception ex)
+        {
+            return ex.Message;
+        }
+
+        return string.Empty;
+    }
+
+    public override string Execute(DownloadQueue sender)
+    {
+        //Chequear si no se esta usando en este momento
+        if (sender.IsCancelled)
+        {
+            return StringResources.GetString(-114101333);
+        }
+
+        string url = DownloadQueue.ImageBaseUrl + StringResources.GetString(-114101322) + mContacto.avatarserver;
+
+        for (int rounds = 0; rounds < DownloadQueue.MaxRounds; rounds++)
+        {
+            try
+            {
+                // Hace un download synchronico del avatar del contacto
+                mContacto.avatar_raw = sender.Downloader.DownloadData(url);
+
+                // Add to Queue of Base de Datos
+                DownloadQueue.PendingTasks.Enqueue(this);
+
+                return "Avatar: " + mContacto.id + ", bajado exitosamente";
+            }
+
+            catch (Exception ex)
+            {
+                // Guardar el error en el log
+                Utils.Logs.Add_Log(StringResources.GetString(-114101298) + sender.CurrentName + StringResources.GetString(-114101289) + url + StringResources.GetString(-114101280) + ex.Message);
+            }
+        }
+
+        return "Error bajando el avatar del contacto: " + mContacto.id;
+    }
+
+    #endregion
 }
 
 /// <summary>

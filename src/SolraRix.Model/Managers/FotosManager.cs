@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SolraRix.Model.DTO;
 using System.Data;
-using SolraRix.Model.Interfaces;
 
 namespace SolraRix.Model.Managers
 {

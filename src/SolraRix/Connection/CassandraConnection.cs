@@ -1,5 +1,4 @@
 using System;
-using SolraRix.Connection.CassandraServices;
 using System.Windows.Threading;
 using System.Windows;
 using SolraRix.Model.DTO;

@@ -1,4 +1,3 @@
-using SolraRix.Model.Managers.Master_Manager;
 
 namespace SolraRix.Model.DTO
 {

@@ -1,6 +1,5 @@
 using SolraRix.Model.Managers;
 
-using SolraRix.Model.Managers.Master_Manager;
 
 using System.Windows.Media;
 

@@ -1,6 +1,5 @@
 using System;
 
-using SolraRix.Model.Managers.Master_Manager;
 using SolraRix.Model.DTO;
 
 

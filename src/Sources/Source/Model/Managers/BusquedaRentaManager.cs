@@ -6,7 +6,6 @@ using SolraRix;
 using SolraRix.Model;
 using SolraRix.Model.Managers;
 using SolraRix.Model.DTO;
-using SolraRix.Utilities;
 
 namespace SolraRix.Model.Managers
 {
