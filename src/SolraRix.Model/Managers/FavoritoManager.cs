@@ -123,25 +123,25 @@ namespace SolraRix.Model.Managers
 		{
 			var filter = new BusquedaVentaDTO();
 			filter.mostrar_vendidas = mostrar_vendidos;
-			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.GetData(filter, true, db);
+			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.SearchVentas(filter, true, db);
 			return r;
 		}
 		public BusquedaVentaResultDTO[] Get_Data_Venta(bool mostrar_vendidos)
 		{
 			var filter = new BusquedaVentaDTO();
 			filter.mostrar_vendidas = mostrar_vendidos;
-			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.GetData(filter, true);
+			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.SearchVentas(filter, true);
 			return r;
 		}
 
 		public BusquedaRentaResultDTO[] Get_Data_Renta(DataBase db)
 		{
-			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.GetData(new BusquedaRentaDTO(), true, db);
+			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true, db);
 			return r;
 		}
 		public BusquedaRentaResultDTO[] Get_Data_Renta()
 		{
-			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.GetData(new BusquedaRentaDTO(), true);
+			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true);
 			return r;
 		}
 
@@ -149,14 +149,14 @@ namespace SolraRix.Model.Managers
 		{
 			var filter = new BusquedaPermutaDTO();
 			filter.mostrar_permutadas = mostrar_permutadas;
-			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.GetData(filter, true, db);
+			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true, db);
 			return r;
 		}
 		public BusquedaPermutaResultDTO[] Get_Data_Permuta(bool mostrar_permutadas)
 		{
 			var filter = new BusquedaPermutaDTO();
 			filter.mostrar_permutadas = mostrar_permutadas;
-			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.GetData(filter, true);
+			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true);
 			return r;
 		}
 		#endregion

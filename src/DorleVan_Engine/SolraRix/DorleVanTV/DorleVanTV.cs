@@ -85,8 +85,8 @@ namespace SolraRix.DorleVanTV
             string directory_path = this.m_TVargs.Directory + Path.DirectorySeparatorChar + this.m_DorleVanDir_Name + Path.DirectorySeparatorChar;
 
 
-            BusquedaVentaResultDTO[] Venta_Elements = Model.Managers.Master_Manager.BusquedaVentaManager.Select(new BusquedaVentaDTO(), false);
-            BusquedaPermutaResultDTO[] Permuta_Elements = Model.Managers.Master_Manager.BusquedaPermutaManager.Select(new BusquedaPermutaDTO(), false);
+            BusquedaVentaResultDTO[] Venta_Elements = Model.Managers.Master_Manager.BusquedaVentaManager.SearchVentas(new BusquedaVentaDTO(), false);
+            BusquedaPermutaResultDTO[] Permuta_Elements = Model.Managers.Master_Manager.BusquedaPermutaManager.SearchPermutas(new BusquedaPermutaDTO(), false);
             this.NumElemToProcess = Venta_Elements.Length + Permuta_Elements.Length;
             worker.ReportProgress(0);
             string venta_files = directory_path + "venta" + Path.DirectorySeparatorChar;

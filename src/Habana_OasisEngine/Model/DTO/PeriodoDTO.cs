@@ -15,7 +15,7 @@ namespace SolraRix.Model.DTO
 
         public static PeriodoDTO[] GetAll()
         {
-            return PeriodoManager.GetData();
+            return Managers.Master_Manager.PeriodoManager.GetData();
         }
     }
 }

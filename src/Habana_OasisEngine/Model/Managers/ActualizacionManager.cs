@@ -12,7 +12,7 @@ namespace SolraRix.Model.Managers
 
         string GetField(string campo)
         {
-            System.Data.DataRowCollection dr = DataBase.LoadData("SELECT " + campo + " FROM Actualizacion WHERE id = 1").Rows;
+            System.Data.DataRowCollection dr = Master_Manager.DataBase.LoadData("SELECT " + campo + " FROM Actualizacion WHERE id = 1").Rows;
             if (dr.Count == 0)
                 return string.Empty;
             else
@@ -22,11 +22,11 @@ namespace SolraRix.Model.Managers
         void SetField(string campo, string valor)
         {
             if (valor != null) valor = valor.Replace("'", "''");
-            System.Data.DataRowCollection dr = DataBase.LoadData("SELECT " + campo + " FROM Actualizacion WHERE id = 1").Rows;
+            System.Data.DataRowCollection dr = Master_Manager.DataBase.LoadData("SELECT " + campo + " FROM Actualizacion WHERE id = 1").Rows;
             if (dr.Count == 0)
-                DataBase.set_Query("INSERT INTO Actualizacion (id," + campo + ") VALUES (1,'" + valor + "')");
+                Master_Manager.DataBase.set_Query("INSERT INTO Actualizacion (id," + campo + ") VALUES (1,'" + valor + "')");
             else
-                DataBase.set_Query("UPDATE Actualizacion SET " + campo + "='" + valor + "' WHERE id = 1");
+                Master_Manager.DataBase.set_Query("UPDATE Actualizacion SET " + campo + "='" + valor + "' WHERE id = 1");
         }
 
         void SetField(string campo, object valor)

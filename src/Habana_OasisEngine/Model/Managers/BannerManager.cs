@@ -17,7 +17,7 @@ namespace SolraRix.Model.Managers
         public ImageBrush[] GetData()
         {
             System.Data.DataRowCollection data
-                         = DataBase.LoadData("SELECT foto FROM Banner").Rows;
+                         = Master_Manager.DataBase.LoadData("SELECT foto FROM Banner").Rows;
 
             ImageBrush[] toReturn = new ImageBrush[data.Count];
 

@@ -121,7 +121,7 @@ namespace SolraRix.Model.Managers
             // **********************************************************
             // y le aplico el orden asociado a los criterios de ordenacion
             // **********************************************************
-            SelectCommand += Master_Manager.OrderByManager.nx();
+            SelectCommand += Master_Manager.OrderByManager.GetPermutaOrderClause();
 
             // primero obtengo todos los registros de la consulta
             string sLimit;

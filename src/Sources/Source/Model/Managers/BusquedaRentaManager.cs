@@ -139,7 +139,7 @@ namespace SolraRix.Model.Managers
             // **********************************************************
             // y le aplico el orden asociado a los criterios de ordenacion
             // **********************************************************
-            SelectCommand += Master_Manager.OrderByManager.nw();
+            SelectCommand += Master_Manager.OrderByManager.GetRentaOrderClause();
 
             // primero obtengo todos los registros de la consulta
             string sLimit;
