@@ -323,8 +323,8 @@ internal static class StringResources
         { -114119881, "" },
         #endregion
         #region SolraRix
-        { -114108881, "" },
-        { -114108879, "" },
+        { -114108881, "Visual_Habana_OasisWPF" },
+        { -114108879, "Visual_Habana_OasisWPF.vshost" },
         #endregion
         #region BusquedaVentaManager
         { -114111770, "" },
