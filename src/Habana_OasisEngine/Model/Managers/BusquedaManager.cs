@@ -136,8 +136,8 @@ namespace SolraRix.Model.Managers
             if (!param.mostrar_vencidas)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
-                cmd_str += "Casa.fecha_vencimiento>" + Utils.ConvertDateTimeToDateBD(DateTime.Today) +
-                            ")";
+                cmd_str += "Casa.fecha_vencimiento>'" + Utils.ConvertDateTimeToDateBD(DateTime.Today) +
+                            "'";
             }
 
             
@@ -147,7 +147,7 @@ namespace SolraRix.Model.Managers
             if (param.solo_visita_virtual)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
-                cmd_str += "Casa.visita_virtual=⁛1⁛";
+                cmd_str += "Casa.visita_virtual=1";
             }
             #endregion
 
@@ -283,7 +283,7 @@ namespace SolraRix.Model.Managers
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
-                cmd_str += "Casa.piso<=⁛" + param.piso_max.ToString();
+                cmd_str += "Casa.piso<=" + param.piso_max.ToString();
             }
 
             #endregion
