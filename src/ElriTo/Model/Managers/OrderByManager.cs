@@ -59,42 +59,43 @@ namespace SolraRix.Model.Managers
         public void Order_By_for_Venta(Order_By category)
         {
             pVenta = category;
-            venta_sb = "SELECT *,(select sum (veces) cantidad from VisitasVirtuales where VisitasVirtuales.id_casa=Casa.id) as Visitas FROM Casa ";
+            venta_sb = " ORDER BY ";
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
+                    venta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
                     break;
 
                 case Order_By.Geografia:
-                    venta_sb += "INNER JOIN Municipio ON Municipio.id=Casa.id_localizacion_muni INNER JOIN Provincia ON Provincia.id= Casa.id_provincia where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.provincia DESC,Municipio.nombre  ";
+                    venta_sb += "casa.id_provincia DESC, (SELECT nombre FROM municipio WHERE municipio.id=casa.id_municipio)";
                     break;
 
                 case Order_By.Reciente_mas:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    venta_sb += "casa.id DESC";
                     break;
 
                 case Order_By.Reciente_menos:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.id  ASC ";
+                    venta_sb += "casa.id ASC";
                     break;
 
                 case Order_By.Supeficie_mayor:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie DESC ";
+                    venta_sb += "casa.superficie DESC";
                     break;
 
                 case Order_By.Supeficie_menor:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie ASC ";
+                    venta_sb += "casa.superficie ASC";
                     break;
 
                 case Order_By.Precio_mayor:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.precio_venta DESC ";
+                    venta_sb += "ventas.precio DESC";
                     break;
 
                 case Order_By.Precio_menor:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.precio_venta ASC ";
+                    venta_sb += "ventas.precio ASC";
                     break;
                 
                 default:
-                    venta_sb += "where Casa.vended=0 and Casa.tipo=0 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    venta_sb += "casa.id DESC";
                     break;
             }
         }
@@ -107,43 +108,43 @@ namespace SolraRix.Model.Managers
         public void Order_By_for_Renta(Order_By category)
         {
             pRenta = category;
-            renta_sb = "SELECT *, (select sum (veces) cantidad from VisitasVirtuales where VisitasVirtuales.id_casa=Casa.id) as Visitas FROM Casa  ";
+            renta_sb = " ORDER BY ";
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
-                    renta_sb += "INNER JOIN Fotos ON Fotos.id_casa=Casa.id INNER JOIN VisitasVirtuales ON VisitasVirtuales.id_casa=Casa.id where Casa.tipo=1 and Casa.vended=0 and fecha_termino>now() and visible=1 ORDER BY VisitasVirtualess DESC ,Fotos.cantidad DESC";
+                    renta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
                     break;
 
                 case Order_By.Geografia:
-                    renta_sb += "INNER JOIN Municipio ON Municipio.id=Casa.id_localizacion_muni INNER JOIN Provincia ON Provincia.id= Casa.id_provincia where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.provincia DESC,Municipio.nombre  ";
+                    renta_sb += "casa.id_provincia DESC, (SELECT nombre FROM municipio WHERE municipio.id=casa.id_municipio)";
                     break;
 
                 case Order_By.Reciente_mas:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    renta_sb += "casa.id DESC";
                     break;
 
                 case Order_By.Reciente_menos:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.id  ASC ";
+                    renta_sb += "casa.id ASC";
                     break;
 
                 case Order_By.Supeficie_mayor:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie DESC ";
+                    renta_sb += "casa.superficie DESC";
                     break;
 
                 case Order_By.Supeficie_menor:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie ASC ";
+                    renta_sb += "casa.superficie ASC";
                     break;
 
                 case Order_By.Precio_mayor:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.precio_renta DESC ";
+                    renta_sb += "rentas.precio DESC";
                     break;
 
                 case Order_By.Precio_menor:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.precio_renta ASC ";
+                    renta_sb += "rentas.precio ASC";
                     break;
 
                default:
-                    renta_sb += "where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    renta_sb += "casa.id DESC";
                    break;
             }
         }
@@ -156,35 +157,35 @@ namespace SolraRix.Model.Managers
         public void Order_By_for_Permuta(Order_By category)
         {
             pPermuta = category;
-            permuta_sb = "SELECT *, (select sum (veces) cantidad from VisitasVirtuales where VisitasVirtuales.id_casa=Casa.id) as Visitas FROM Casa  ";
+            permuta_sb = " ORDER BY ";
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
-                    permuta_sb += "INNER JOIN Fotos ON Fotos.id_casa=Casa.id INNER JOIN VisitasVirtuales ON VisitasVirtuales.id_casa=Casa.id where Casa.tipo=2 and Casa.vended=0 and fecha_termino>now() and visible=1 ORDER BY VisitasVirtualess DESC ,Fotos.cantidad DESC";
+                    permuta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
                     break;
 
                 case Order_By.Geografia:
-                    permuta_sb += "INNER JOIN Municipio ON Municipio.id=Casa.id_localizacion_muni INNER JOIN Provincia ON Provincia.id= Casa.id_provincia where Casa.vended=0 and Casa.tipo=1 and fecha_termino>now() and visible=1 ORDER BY Casa.provincia DESC,Municipio.nombre  ";
+                    permuta_sb += "casa.id_provincia DESC, (SELECT nombre FROM municipio WHERE municipio.id=casa.id_municipio)";
                     break;
 
                 case Order_By.Reciente_mas:
-                    permuta_sb += "where Casa.vended=0 and Casa.tipo=2 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    permuta_sb += "casa.id DESC";
                     break;
 
                 case Order_By.Reciente_menos:
-                    permuta_sb += "where Casa.vended=0 and Casa.tipo=2 and fecha_termino>now() and visible=1 ORDER BY Casa.id  ASC ";
+                    permuta_sb += "casa.id ASC";
                     break;
 
                 case Order_By.Supeficie_mayor:
-                    permuta_sb += "where Casa.vended=0 and Casa.tipo=2 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie DESC ";
+                    permuta_sb += "casa.superficie DESC";
                     break;
 
                 case Order_By.Supeficie_menor:
-                    permuta_sb += "where Casa.vended=0 and Casa.tipo=2 and fecha_termino>now() and visible=1 ORDER BY Casa.superficie ASC ";
+                    permuta_sb += "casa.superficie ASC";
                     break;
 
                 default:
-                    permuta_sb += "where Casa.vended=0 and Casa.tipo=2 and fecha_termino>now() and visible=1 ORDER BY Casa.id DESC ";
+                    permuta_sb += "casa.id DESC";
                     break;
             }
         }
