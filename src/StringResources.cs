@@ -327,10 +327,10 @@ internal static class StringResources
         { -114108879, "Visual_Habana_OasisWPF.vshost" },
         #endregion
         #region BusquedaVentaManager
-        { -114111770, "" },
+        { -114111770, " INNER JOIN favorito ON favorito.id_casa=casa.id AND favorito.venta=1" },
         #endregion
         #region BusquedaRentaManager
-        { -114113137, "" },
+        { -114113137, " INNER JOIN favorito ON favorito.id_casa=casa.id AND favorito.renta=1" },
         #endregion
     };
 

@@ -63,7 +63,7 @@ namespace SolraRix.Model.Managers
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
-                    venta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
+                    venta_sb += "(SELECT COUNT(*) FROM OasisVisitasVirtuales WHERE OasisVisitasVirtuales.id_casa=casa.id) DESC, (SELECT COUNT(*) FROM foto WHERE foto.id_casa=casa.id) DESC";
                     break;
 
                 case Order_By.Geografia:
@@ -87,11 +87,11 @@ namespace SolraRix.Model.Managers
                     break;
 
                 case Order_By.Precio_mayor:
-                    venta_sb += "ventas.precio DESC";
+                    venta_sb += "venta.precio DESC";
                     break;
 
                 case Order_By.Precio_menor:
-                    venta_sb += "ventas.precio ASC";
+                    venta_sb += "venta.precio ASC";
                     break;
                 
                 default:
@@ -112,7 +112,7 @@ namespace SolraRix.Model.Managers
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
-                    renta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
+                    renta_sb += "(SELECT COUNT(*) FROM OasisVisitasVirtuales WHERE OasisVisitasVirtuales.id_casa=casa.id) DESC, (SELECT COUNT(*) FROM foto WHERE foto.id_casa=casa.id) DESC";
                     break;
 
                 case Order_By.Geografia:
@@ -136,11 +136,11 @@ namespace SolraRix.Model.Managers
                     break;
 
                 case Order_By.Precio_mayor:
-                    renta_sb += "rentas.precio DESC";
+                    renta_sb += "renta.precio DESC";
                     break;
 
                 case Order_By.Precio_menor:
-                    renta_sb += "rentas.precio ASC";
+                    renta_sb += "renta.precio ASC";
                     break;
 
                default:
@@ -161,7 +161,7 @@ namespace SolraRix.Model.Managers
             switch (category == Order_By.Default ? Order_By.Reciente_mas : category)
             {
                 case Order_By.FotosVisitasVirtuales:
-                    permuta_sb += "casa.visita_virtual DESC, casa.fotos DESC";
+                    permuta_sb += "(SELECT COUNT(*) FROM OasisVisitasVirtuales WHERE OasisVisitasVirtuales.id_casa=casa.id) DESC, (SELECT COUNT(*) FROM foto WHERE foto.id_casa=casa.id) DESC";
                     break;
 
                 case Order_By.Geografia:

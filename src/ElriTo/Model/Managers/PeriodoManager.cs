@@ -53,7 +53,7 @@ namespace SolraRix.Model.Managers
                 throw new ArgumentException("El número de días no puede ser menor que 1");        
 
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "SELECT id,nombre,valor from Periodo WHERE days=" +
+                "SELECT id,nombre,valor from Periodo WHERE valor=" +
                 days.ToString() +
                 " ORDER BY valor ASC"
                 ).Rows;

@@ -161,7 +161,7 @@ namespace SolraRix.Model.Managers
                     if (param.id_extras.Length > 1) cmd_str += "(";
                     for (int i = 0, max = param.id_extras.Length, min = max - 1; i < max; i++)
                     {
-                        cmd_str += "(Extras_Casa.id_extras=" + param.id_extras[i].ToString() + " AND Casa.id = Extras_Casa.id_casa)";
+                        cmd_str += "Casa.extras LIKE '%," + param.id_extras[i].ToString() + ",%'";
                         if (i < min) cmd_str += " OR ";
                     }
                     if (param.id_extras.Length > 1) cmd_str += ")";

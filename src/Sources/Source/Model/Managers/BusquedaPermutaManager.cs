@@ -67,15 +67,16 @@ namespace SolraRix.Model.Managers
 
             BusquedaPermutaDTO PermDefault = new BusquedaPermutaDTO();
 
-            string SelectCommand = "SELECT DISTINCT gestores.nombre, casa.id, casa.cadastre, casa.telefono, casa.direccion, casa.municipio, casa.zona, casa.numero, casa.piso, casa.apartamento, casa.entrecalles, casa.cerca, casa.detalles, casa.fecha_alta, casa.fecha_ult_act, casa.foto_rta, casa.foto_venta, casa.foto_permuta, permutas.id , permutas.condicion, permutas.descripcion, permutas.permutada FROM permutas INNER JOIN  casa ON permutas.id_casa=casa.id";      
+            string SelectCommand = "SELECT DISTINCT casa.*, permuta.* FROM permuta INNER JOIN  casa ON permuta.id_casa=casa.id";      
             
             if (!permuta.mostrar_gestores) 
             {
-                SelectCommand += " INNER JOIN gestores ON casa.id_gestor=gestores.id";
+                SelectCommand += " INNER JOIN contacto ON casa.id_contacto=contacto.id";
             }
+            SelectCommand += " LEFT OUTER JOIN condiciones ON permuta.condicion=condiciones._key";
             if (bGenerator)
             {
-                SelectCommand += " LEFT OUTER JOIN condiciones ON permutas.condicion=condiciones._key";
+                SelectCommand += " INNER JOIN favorito ON favorito.id_casa=casa.id AND favorito.permuta=1";
             }
             
             // Construccion del filtro de busqeuda para las casas.
@@ -104,7 +105,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " permutas.permutada=0 ";
+                sWhere += " permuta.permutada=0 ";
             }
 
             if (permuta.mostrar_nuevos)
@@ -112,7 +113,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " casa.nueva=0 ";
+                sWhere += " permuta.nuevo=0 ";
             }
 
             if (sWhere.Length > 0)
@@ -175,7 +176,7 @@ namespace SolraRix.Model.Managers
         /// <param name="permuta">datos de la permuta a almacenar</param>
         internal void BuildPermutaQueryText(PermutaDTO permuta)
         {
-            Master_Manager.DataBase.set_Query("INSERT INTO permutas (id_casa,condicion,descripcion,permutada,nuevo) VALUES(" + permuta.id_casa.ToString() + "," + EscapeSql(permuta.condicion) + ",'" + EscapeSql(permuta.descripcion) + "'," + ((permuta.permutada)?"1":"0") + "," + ((permuta.nuevo)?"1":"0") + ")");
+            Master_Manager.DataBase.set_Query("INSERT INTO permuta (id_casa,condicion,descripcion,permutada,nuevo) VALUES(" + permuta.id_casa.ToString() + ",'" + EscapeSql(permuta.condicion) + "','" + EscapeSql(permuta.descripcion) + "'," + ((permuta.permutada)?"1":"0") + "," + ((permuta.nuevo)?"1":"0") + ")");
         }
 
         /// <summary>
@@ -184,7 +185,7 @@ namespace SolraRix.Model.Managers
         /// <param name="permuta">datos de la permuta a actualizar</param>
         internal void BuildPermutaQueryValues(PermutaDTO permuta)
         {
-            Master_Manager.DataBase.set_Query("UPDATE permutas SET condicion="+EscapeSql(permuta.condicion)+",descripcion='"+EscapeSql(permuta.descripcion)+"',permutada="+((permuta.permutada)?"1":"0")+",nuevo="+((permuta.nuevo)?"1":"0")+" WHERE id_casa="+permuta.id_casa);    
+            Master_Manager.DataBase.set_Query("UPDATE permuta SET condicion='"+EscapeSql(permuta.condicion)+"',descripcion='"+EscapeSql(permuta.descripcion)+"',permutada="+((permuta.permutada)?"1":"0")+",nuevo="+((permuta.nuevo)?"1":"0")+" WHERE id_casa="+permuta.id_casa);    
         }
 
         private static string EscapeSql(string value)

@@ -68,11 +68,11 @@ namespace SolraRix.Model.Managers
 
             BusquedaRentaDTO RentDefault = new BusquedaRentaDTO();
 
-            string SelectCommand = "SELECT DISTINCT gestores.nombre, casa.id, casa.cadastre, casa.telefono, casa.direccion, casa.municipio, casa.zona, casa.numero, casa.piso, casa.apartamento, casa.entrecalles, casa.cerca, casa.detalles, casa.fecha_alta, casa.fecha_ult_act, casa.foto_rta, casa.foto_venta, casa.foto_permuta, rentas.id , rentas.precio , rentas.descripcion , rentas.id_servicios, rentas.periodo , rentas.fecha_reserva , rentas.dias_reserva  FROM rentas INNER JOIN  casa ON rentas.id_casa=casa.id";      
+            string SelectCommand = "SELECT DISTINCT casa.*, renta.* FROM renta INNER JOIN  casa ON renta.id_casa=casa.id";      
             
             if (!renta.mostrar_gestores) 
             {
-                SelectCommand += " INNER JOIN gestores ON casa.id_gestor=gestores.id";
+                SelectCommand += " INNER JOIN contacto ON casa.id_contacto=contacto.id";
             }
             if (bGenerator)
             {
@@ -94,7 +94,7 @@ namespace SolraRix.Model.Managers
 
                 for (int i = 0, indexLast = renta.id_servicios.Length - 1; i < renta.id_servicios.Length; i++)
                 {
-                    sWhere += " rentas.id_servicios LIKE '%," + renta.id_servicios[i].ToString() + ",%'";  // el caracter ',' se utiliza como separador de cadenas
+                    sWhere += " renta.id_servicios LIKE '%," + renta.id_servicios[i].ToString() + ",%'";  // el caracter ',' se utiliza como separador de cadenas
 
                     if (i < indexLast)
                     {
@@ -113,7 +113,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " rentas.precio >=" + renta.precio_min.ToString();
+                sWhere += " renta.precio >=" + renta.precio_min.ToString();
             }
 
 
@@ -122,7 +122,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " rentas.precio <=" + renta.precio_max.ToString();
+                sWhere += " renta.precio <=" + renta.precio_max.ToString();
             }
 
             if (renta.mostrar_nuevos)
@@ -130,7 +130,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " casa.nueva=0 ";
+                sWhere += " renta.nuevo=0 ";
             }
 
             if (sWhere.Length > 0)
@@ -177,7 +177,7 @@ namespace SolraRix.Model.Managers
                 string[] sextrascasa = (drRow.ItemArray[++iTmp] is string) ? ((string)drRow.ItemArray[iTmp]).Split(',') : null;
                 if ((sextrascasa == null) || (sextrascasa.Length < 3))
                 {
-                    casa.id_extras = null;
+                    rentaDTO.id_servicios = null;
                 }
                 else
                 {
@@ -220,28 +220,28 @@ namespace SolraRix.Model.Managers
 
             if (renta.id_servicios.Length > 0)
             {
-                servicios = "\",";
+                servicios = "',";
 
                 for (int i = 0; i < renta.id_servicios.Length; i++)
                 {
                     servicios += renta.id_servicios[i].ToString() + ",";
                 }
 
-                servicios += ("\"");
+                servicios += ("'");
             }
             else
             {
-                servicios = "\"\"";
+                servicios = "''";
             }
 
             Master_Manager.DataBase.set_Query(
-                "INSERT INTO rentas (id_casa,precio,descripcion,id_servicios,periodo,fecha_reserva,dias_reserva,nuevo) VALUES(" +
+                "INSERT INTO renta (id_casa,precio,descripcion,id_servicios,periodo,fecha_reserva,dias_reserva,nuevo) VALUES(" +
                     renta.id_casa.ToString() + "," +
                     renta.precio.ToString() + ",'" +
                     EscapeSql(renta.descripcion) + "'," +
                     servicios + "," +
-                    renta.periodo.ToString() + "," +
-                    Utils.ConvertDateTimeToDateBD(renta.fecha_reserva) + "," +
+                    renta.periodo.ToString() + ",'" +
+                    Utils.ConvertDateTimeToDateBD(renta.fecha_reserva) + "'," +
                     renta.dias_reserva.ToString() + "," +
                     ((renta.nuevo) ? "1" : "0") +
                 ")");
@@ -266,12 +266,12 @@ namespace SolraRix.Model.Managers
             }
 
             Master_Manager.DataBase.set_Query(
-                "UPDATE rentas SET precio=" +
+                "UPDATE renta SET precio=" +
                 renta.precio.ToString() + ",descripcion='" +
-                EscapeSql(renta.descripcion) + "',id_servicios=" +
-                servicios + ",periodo=" +
-                renta.periodo.ToString() + ",fecha_reserva=" +
-                renta.fecha_reserva + ",dias_reserva=" +
+                EscapeSql(renta.descripcion) + "',id_servicios='" +
+                servicios + "',periodo=" +
+                renta.periodo.ToString() + ",fecha_reserva='" +
+                Utils.ConvertDateTimeToDateBD(renta.fecha_reserva) + "',dias_reserva=" +
                 renta.dias_reserva.ToString() + ",nuevo=" +
                 ((renta.nuevo) ? "1" : "0") +
                 " WHERE id_casa=" +

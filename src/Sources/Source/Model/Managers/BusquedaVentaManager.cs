@@ -68,11 +68,11 @@ namespace SolraRix.Model.Managers
 
             BusquedaVentaDTO VentDefault = new BusquedaVentaDTO();
 
-            string SelectCommand = "SELECT DISTINCT gestores.nombre, casa.id, casa.cadastre, casa.telefono, casa.direccion, casa.municipio, casa.zona, casa.numero, casa.piso, casa.apartamento, casa.entrecalles, casa.cerca, casa.detalles, casa.fecha_alta, casa.fecha_ult_act, casa.foto_rta, casa.foto_venta, casa.foto_permuta, ventas.id , ventas.precio , ventas.descripcion , ventas.vendida  FROM ventas INNER JOIN  casa ON ventas.id_casa=casa.id";      
+            string SelectCommand = "SELECT DISTINCT casa.*, venta.* FROM venta INNER JOIN  casa ON venta.id_casa=casa.id";      
             
             if (!venta.mostrar_gestores) 
             {
-                SelectCommand += " INNER JOIN gestores ON casa.id_gestor=gestores.id";
+                SelectCommand += " INNER JOIN contacto ON casa.id_contacto=contacto.id";
             }
             if (bGenerator)
             {
@@ -87,7 +87,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " ventas.precio >=" + venta.precio_min.ToString();
+                sWhere += " venta.precio >=" + venta.precio_min.ToString();
             }
 
 
@@ -96,7 +96,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " ventas.precio <=" + venta.precio_max.ToString();
+                sWhere += " venta.precio <=" + venta.precio_max.ToString();
             }
 
             if (!venta.mostrar_vendidas)
@@ -104,7 +104,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " ventas.vendida=0 ";
+                sWhere += " venta.vendida=0 ";
             }
 
             if (venta.mostrar_nuevos)
@@ -112,7 +112,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " casa.nueva=0 ";
+                sWhere += " venta.nuevo=0 ";
             }
 
             if (sWhere.Length > 0)
@@ -175,7 +175,7 @@ namespace SolraRix.Model.Managers
         /// <param name="venta">datos de la venta a almacenar</param>
         internal void BuildVentaQueryText(VentaDTO venta)
         {
-            Master_Manager.DataBase.set_Query("INSERT INTO ventas (id_casa,precio,descripcion,vendida,nuevo) VALUES(" + venta.id_casa.ToString() + "," + venta.precio.ToString() + ",'" + EscapeSql(venta.descripcion) + "'," + ((venta.vendida)?"1":"0") + "," + ((venta.nuevo)?"1":"0") + ")");
+            Master_Manager.DataBase.set_Query("INSERT INTO venta (id_casa,precio,descripcion,vendida,nuevo) VALUES(" + venta.id_casa.ToString() + "," + venta.precio.ToString() + ",'" + EscapeSql(venta.descripcion) + "'," + ((venta.vendida)?"1":"0") + "," + ((venta.nuevo)?"1":"0") + ")");
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace SolraRix.Model.Managers
         /// <param name="venta">datos de la venta a actualizar</param>
         internal void BuildVentaQueryValues(VentaDTO venta)
         {
-            Master_Manager.DataBase.set_Query("UPDATE ventas SET precio="+venta.precio+",descripcion='"+EscapeSql(venta.descripcion)+"',vendida="+((venta.vendida)?"1":"0")+",nuevo="+((venta.nuevo)?"1":"0")+" WHERE id_casa="+venta.id_casa);    
+            Master_Manager.DataBase.set_Query("UPDATE venta SET precio="+venta.precio+",descripcion='"+EscapeSql(venta.descripcion)+"',vendida="+((venta.vendida)?"1":"0")+",nuevo="+((venta.nuevo)?"1":"0")+" WHERE id_casa="+venta.id_casa);    
         }
 
         private static string EscapeSql(string value)
