@@ -105,7 +105,7 @@ namespace SolraRix.Model.Managers
         /// <returns>El estado de la Base de Datos</returns>
         public bool GetInicialStateBD()
         {
-            return this.GetField("estado_bd") == " 1";
+            return this.GetField("estado_bd") != "1";
         }
 
         /// <summary>
