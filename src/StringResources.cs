@@ -323,14 +323,14 @@ internal static class StringResources
         { -114119881, "" },
         #endregion
         #region SolraRix
-        { -114108881, "" },
-        { -114108879, "" },
+        { -114108881, "Visual_Habana_OasisWPF" },
+        { -114108879, "Visual_Habana_OasisWPF.vshost" },
         #endregion
         #region BusquedaVentaManager
-        { -114111770, "" },
+        { -114111770, " INNER JOIN favorito ON favorito.id_casa=casa.id AND favorito.venta=1" },
         #endregion
         #region BusquedaRentaManager
-        { -114113137, "" },
+        { -114113137, " INNER JOIN favorito ON favorito.id_casa=casa.id AND favorito.renta=1" },
         #endregion
     };
 

@@ -136,8 +136,8 @@ namespace SolraRix.Model.Managers
             if (!param.mostrar_vencidas)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
-                cmd_str += "Casa.fecha_vencimiento>" + Utils.ConvertDateTimeToDateBD(DateTime.Today) +
-                            ")";
+                cmd_str += "Casa.fecha_vencimiento>'" + Utils.ConvertDateTimeToDateBD(DateTime.Today) +
+                            "'";
             }
 
             
@@ -147,7 +147,7 @@ namespace SolraRix.Model.Managers
             if (param.solo_visita_virtual)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
-                cmd_str += "Casa.visita_virtual=⁛1⁛";
+                cmd_str += "Casa.visita_virtual=1";
             }
             #endregion
 
@@ -161,7 +161,7 @@ namespace SolraRix.Model.Managers
                     if (param.id_extras.Length > 1) cmd_str += "(";
                     for (int i = 0, max = param.id_extras.Length, min = max - 1; i < max; i++)
                     {
-                        cmd_str += "(Extras_Casa.id_extras=" + param.id_extras[i].ToString() + " AND Casa.id = Extras_Casa.id_casa)";
+                        cmd_str += "Casa.extras LIKE '%," + param.id_extras[i].ToString() + ",%'";
                         if (i < min) cmd_str += " OR ";
                     }
                     if (param.id_extras.Length > 1) cmd_str += ")";
@@ -283,7 +283,7 @@ namespace SolraRix.Model.Managers
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
-                cmd_str += "Casa.piso<=⁛" + param.piso_max.ToString();
+                cmd_str += "Casa.piso<=" + param.piso_max.ToString();
             }
 
             #endregion
