@@ -17,7 +17,7 @@ internal sealed class ActionSyncManager : Manager
 
     #region Variables
 
-    internal long NextId = 0;
+    internal long LastId = 0;
 
     #endregion
 
@@ -36,10 +36,10 @@ internal sealed class ActionSyncManager : Manager
 	/// <summary>
 	/// Metodo que crea una lista de acciones
 	/// </summary>
-    internal void ApplyActions(AccionDTO[] accionesDeDia)
+    internal void loadData(AccionDTO[] accionesDeDia)
     {
         // Borrar Acciones Viejas
-        ResetQueries();
+        DeleteData();
 
         try
         {
@@ -291,7 +291,7 @@ internal sealed class ActionSyncManager : Manager
 	/// <summary>
 	/// Metodo que borra las acciones vencidas
 	/// </summary>
-    internal void ResetQueries()
+    internal void DeleteData()
     {
         Master_Manager.DataBase.set_Query("DELETE FROM Ventas WHERE NOT nuevo");
         Master_Manager.DataBase.set_Query("DELETE FROM Permutas WHERE NOT nuevo");

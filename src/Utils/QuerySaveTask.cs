@@ -326,7 +326,7 @@ internal sealed class PhotoSaveTask : SyncTask
     {
         try
         {
-            FotosManager.SaveFotoToDatabase(mFoto, sender);
+            Master_Manager.FotosManager.SetData(mFoto);
         }
 
         catch (Exception ex)

@@ -48,7 +48,7 @@ namespace SolraRix.Model.Managers
             return returnedData;
         }
 
-        internal void ReplaceEstadosCasa(EstadoCasaDTO[] casas)
+        internal void loadData(EstadoCasaDTO[] casas)
         {
             if (casas.Length == 0)
             {
@@ -68,7 +68,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query(query);
         }
 
-        internal long[] GetEstadoCasaIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM estadocasa_temp ORDER BY id;").Rows;
             long[] returnedValue = new long[filas.Count];

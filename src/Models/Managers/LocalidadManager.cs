@@ -214,7 +214,7 @@ namespace SolraRix.Model.Managers
             return res;
         }
 
-        internal void SaveLocalidades(LocalidadDTO[] l)
+        internal void loadData(LocalidadDTO[] l)
         {
             if (l.Length == 0) return;
 
@@ -229,7 +229,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query(cad);
         }
 
-        internal Int64[] GetIds()
+        internal Int64[] loadIdFromDB()
         {
             var rows = Master_Manager.DataBase.LoadData("SELECT DISTINCT(lf) FROM localidad;").Rows;
 

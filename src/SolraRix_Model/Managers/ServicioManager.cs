@@ -60,7 +60,7 @@ namespace SolraRix.Model.Managers
             return result;
         }
 
-        internal void InsertServicios(DTO.ServicioDTO[] rows)
+        internal void loadData(DTO.ServicioDTO[] rows)
         {
             if (rows.Length == 0)
                 return;
@@ -73,7 +73,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query("CREATE TABLE IF NOT EXISTS servicio (	id INT8 NOT NULL UNIQUE ON CONFLICT REPLACE, 	nombre TEXT NOT NULL, 	PRIMARY KEY(id));");
             Master_Manager.DataBase.set_Query(q);
         }
-        internal long[] GetServicioIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection rows = Master_Manager.DataBase.LoadData("SELECT id FROM servicio;").Rows;
             long[] result = new long[rows.Count];
@@ -118,7 +118,7 @@ namespace SolraRix.Model.Managers
             };
         }
 
-        internal void InsertTipoCasas(DTO.TipoCasaDTO[] rows)
+        internal void loadData(DTO.TipoCasaDTO[] rows)
         {
             if (rows.Length == 0)
                 return;
@@ -131,7 +131,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query("CREATE TABLE IF NOT EXISTS tipocasa (	id INT8 NOT NULL UNIQUE ON CONFLICT REPLACE, 	nombre TEXT NOT NULL, 	PRIMARY KEY(id));");
             Master_Manager.DataBase.set_Query(q);
         }
-        internal long[] GetTipoCasaIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection rows = Master_Manager.DataBase.LoadData("SELECT id FROM tipocasa;").Rows;
             long[] result = new long[rows.Count];
@@ -176,7 +176,7 @@ namespace SolraRix.Model.Managers
             };
         }
 
-        internal void InsertTipoCocinas(DTO.TipoCocinaDTO[] rows)
+        internal void loadData(DTO.TipoCocinaDTO[] rows)
         {
             if (rows.Length == 0)
                 return;
@@ -189,7 +189,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query("CREATE TABLE IF NOT EXISTS tipococina (	id INT8 NOT NULL UNIQUE ON CONFLICT REPLACE, 	nombre TEXT NOT NULL, 	PRIMARY KEY(id));");
             Master_Manager.DataBase.set_Query(q);
         }
-        internal long[] GetTipoCocinaIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection rows = Master_Manager.DataBase.LoadData("SELECT id FROM tipococina;").Rows;
             long[] result = new long[rows.Count];
@@ -234,7 +234,7 @@ namespace SolraRix.Model.Managers
             };
         }
 
-        internal void InsertTipoConstrucciones(DTO.TipoConstruccionDTO[] rows)
+        internal void loadData(DTO.TipoConstruccionDTO[] rows)
         {
             if (rows.Length == 0)
                 return;
@@ -247,7 +247,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query("CREATE TABLE IF NOT EXISTS tipoconstruccion (	id INT8 NOT NULL UNIQUE ON CONFLICT REPLACE, 	nombre TEXT NOT NULL, 	PRIMARY KEY(id));");
             Master_Manager.DataBase.set_Query(q);
         }
-        internal long[] GetTipoConstruccionIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection rows = Master_Manager.DataBase.LoadData("SELECT id FROM tipoconstruccion;").Rows;
             long[] result = new long[rows.Count];

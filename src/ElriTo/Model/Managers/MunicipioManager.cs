@@ -312,7 +312,7 @@ namespace SolraRix.Model.Managers
         /// <summary>
         /// Provée el servicio para setear los datos de los municipios a mano
         /// </summary>
-        internal void SaveMunicipios(MunicipioDTO[] municipios)
+        internal void loadData(MunicipioDTO[] municipios)
         {
             string query;
             if (municipios.Length == 0)
@@ -344,7 +344,7 @@ namespace SolraRix.Model.Managers
         /// Essta función nirve para obtener el id de los municipios guardados en la base de datos.
         /// </summary>
         /// <returns>Array de long que contiene los ids de los municipios almacenados</returns>
-        internal long[] GetIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
                 "SELECT id FROM Municipio"

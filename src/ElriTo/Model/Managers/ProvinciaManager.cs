@@ -152,7 +152,7 @@ namespace SolraRix.Model.Managers
         /// <summary>
         /// Provée el servicio para setear los datos de las provincias a mano
         /// </summary>
-        internal void SaveProvincias(ProvinciaDTO[] provincias)
+        internal void loadData(ProvinciaDTO[] provincias)
         {
             string query;
             if (provincias.Length == 0)
@@ -184,7 +184,7 @@ namespace SolraRix.Model.Managers
         /// Essta función nirve para obtener el id de los provincias guardadas en la base de datos.
         /// </summary>
         /// <returns>Array de long que contiene los ids de los provincias almacenados</returns>
-        internal long[] GetIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
                 "SELECT id FROM Provincia"

@@ -48,7 +48,7 @@ namespace SolraRix.Model.Managers
             return contactos;
         }
 
-        internal ContactoDTO[] LoadAllContactos()
+        internal ContactoDTO[] loadDataFromDB()
         {
 
             DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT * FROM " + tabla_contacto + " ORDER BY id;").Rows;
@@ -201,13 +201,13 @@ namespace SolraRix.Model.Managers
                 contacto.id_avatarimage + ")");
         }
 
-        internal void ResetContactos()
+        internal void DeleteData()
         {
 
             Master_Manager.DataBase.set_Query("DELETE FROM " + tabla_contacto_temp + ";");
         }
 
-        internal void UpdateContactosBatch(ContactoDTO[] contacto)
+        internal void loadData(ContactoDTO[] contacto)
         {
 
             if (contacto.Length == 0)

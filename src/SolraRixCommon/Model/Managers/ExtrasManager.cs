@@ -87,7 +87,7 @@ namespace SolraRix.Model.Managers
             return extras;
         }
 
-        internal void ReplaceExtras(ExtrasDTO[] extras)
+        internal void loadData(ExtrasDTO[] extras)
         {
             if (extras.Length == 0)
             {
@@ -107,7 +107,7 @@ namespace SolraRix.Model.Managers
             Master_Manager.DataBase.set_Query(query);
         }
 
-        internal long[] GetExtrasIds()
+        internal long[] loadIdFromDB()
         {
             DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM extras_temp ORDER BY id;").Rows;
             long[] returnedValue = new long[filas.Count];
