@@ -59,6 +59,20 @@ internal sealed class ActionSyncManager : Manager
             bool rentaConMasDeUno = false;
             bool permutaConMasDeUno = false;
 
+            //Guardar las casas de cada habana (accion)
+            var habanasConcatenater = new SolraRix.Concatenater();
+            habanasConcatenater.Add("DELETE FROM afhabanas;");
+            foreach (AccionDTO accion in accionesDeDia)
+            {
+                if (accion.id_casas == null || accion.id_casas.Length == 0)
+                {
+                    continue;
+                }
+
+                habanasConcatenater.Add("INSERT INTO afhabanas (id,id_casa) VALUES (" + accion.id + ",'," + string.Join(",", accion.id_casas) + ",');");
+            }
+            Master_Manager.DataBase.set_Query(habanasConcatenater.Concatenate());
+
             //Lista de casas para cada habana
             var casasMap = new Dictionary<long, List<long>>();
 
@@ -85,19 +99,19 @@ internal sealed class ActionSyncManager : Manager
                     // Parsear la casa
                     long casaId = long.Parse(casa);
 
-                    //Si la casa existe entonces anadirle el habana id a la casa existente
-                    if (casasMap.ContainsKey(casaId))
+                    //Si la habana existe entonces anadirle la casa a la habana existente
+                    if (casasMap.ContainsKey(habanaId))
                     {
                         
-                        var list = casasMap[casaId];
-                        list.Add(habanaId);
+                        var list = casasMap[habanaId];
+                        list.Add(casaId);
                         
                     }
 
                     //Sino crea una nueva
                     else
                     {
-                        casasMap.Add(casaId, new List<long>(new[] { habanaId }));
+                        casasMap.Add(habanaId, new List<long>(new[] { casaId }));
                     }
 
                 }
@@ -198,7 +212,8 @@ internal sealed class ActionSyncManager : Manager
                             permutaConcatenater.Add(
                                 "(" + permuta.id + "," +
                                 permuta.id_casa + ",'" +
-                                EscapeSql(permuta.condicion) + "','" +
+                                EscapeSql(permuta.condicion) + "'," +
+                                (permuta.permutada ? "true" : "false") + ",'" +
                                 EscapeSql(permuta.descripcion) + "'," +
                                 permuta.id_contacto + "," +
 								(permuta.nuevo ? "true":"false") + ")"
@@ -228,6 +243,7 @@ internal sealed class ActionSyncManager : Manager
                         renta.periodo = accion.periodo;
                         renta.descripcion = accion.descripcion;
                         renta.id_contacto = accion.id_contacto;
+                        renta.id_servicios = accion.id_servicios;
 
                         // Si hay servicios
                         string servicios = string.Empty;

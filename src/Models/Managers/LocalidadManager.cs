@@ -231,7 +231,7 @@ namespace SolraRix.Model.Managers
 
         internal Int64[] loadIdFromDB()
         {
-            var rows = Master_Manager.DataBase.LoadData("SELECT DISTINCT(lf) FROM localidad;").Rows;
+            var rows = Master_Manager.DataBase.LoadData("SELECT id FROM localidad;").Rows;
 
             Int64[] res = new Int64[rows.Count];
 

@@ -229,8 +229,8 @@ namespace SolraRix.Model.Managers
                 "'" + EscapeSql(contacto[0].telefonos) + "'," +
                 "'" + EscapeSql(contacto[0].horario) + "'," +
                 "'" + EscapeSql(contacto[0].dias) + "'," +
-                Utils.ConvertDateTimeToDateBD(contacto[0].fecha_creado) + "," +
-                Utils.ConvertDateTimeToDateBD(contacto[0].fecha_modificado) + "," +
+                "'" + Utils.ConvertDateTimeToDateBD(contacto[0].fecha_creado) + "'," +
+                "'" + Utils.ConvertDateTimeToDateBD(contacto[0].fecha_modificado) + "'," +
                 "'" + EscapeSql(contacto[0].slogan) + "'," +
                 "'" + EscapeSql(contacto[0].servicios) + "'," +
                 contacto[0].presentador + "," +
@@ -248,8 +248,8 @@ namespace SolraRix.Model.Managers
                     "'" + EscapeSql(contacto[i].telefonos) + "'," +
                     "'" + EscapeSql(contacto[i].horario) + "'," +
                     "'" + EscapeSql(contacto[i].dias) + "'," +
-                    Utils.ConvertDateTimeToDateBD(contacto[i].fecha_creado) + "," +
-                    Utils.ConvertDateTimeToDateBD(contacto[i].fecha_modificado) + "," +
+                    "'" + Utils.ConvertDateTimeToDateBD(contacto[i].fecha_creado) + "'," +
+                    "'" + Utils.ConvertDateTimeToDateBD(contacto[i].fecha_modificado) + "'," +
                     "'" + EscapeSql(contacto[i].slogan) + "'," +
                     "'" + EscapeSql(contacto[i].servicios) + "'," +
                     contacto[i].presentador + "," +
