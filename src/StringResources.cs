@@ -26,9 +26,9 @@ internal static class StringResources
         { -114101086, "contactos" },
         { -114101071, "casas" },
         { -114101054, "acciones" },
-        { -114101182, "" },
-        { -114099263, "" },
-        { -114099362, "" },
+        { -114101182, "DELETE FROM foto WHERE id_casa NOT IN (SELECT id FROM casa); DELETE FROM OasisVisitasVirtuales WHERE id_casa NOT IN (SELECT id FROM casa);" },
+        { -114099263, "Marcando la base de datos como actualizada" },
+        { -114099362, "Base de datos marcada como actualizada" },
         { -114099710, "uri_publicidad" },
         { -114099754, "mostrar" },
         { -114100091, ": " },
@@ -316,11 +316,11 @@ internal static class StringResources
         { -114122705, "" },
         #endregion
         #region LocalidadManager
-        { -114121512, "" },
-        { -114121468, "" },
+        { -114121512, "' GROUP BY id_localidad) c ON c.id_localidad = localidad.id, municipio, provincia l WHERE localidad.lf = municipio.id AND municipio.id_localizacion = l.id AND (0 = 1" },
+        { -114121468, "SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre, c.cantidad_casas FROM localidad INNER JOIN (SELECT id_localidad, count(*) AS cantidad_casas FROM casa WHERE mostrar = 1 AND vende = 1 AND fecha_vencimiento > '" },
         { -114121659, "municipio == 0" },
-        { -114121613, "" },
-        { -114119881, "" },
+        { -114121613, "SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre, c.cantidad_casas FROM localidad INNER JOIN (SELECT id_localidad, count(*) AS cantidad_casas FROM casa WHERE mostrar = 1 AND renta = 1 AND fecha_vencimiento > '" },
+        { -114119881, "SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre, c.cantidad_casas FROM localidad INNER JOIN (SELECT id_localidad, count(*) AS cantidad_casas FROM casa WHERE mostrar = 1 AND permuta = 1 AND fecha_vencimiento > '" },
         #endregion
         #region SolraRix
         { -114108881, "" },

@@ -50,9 +50,9 @@ internal sealed class ActionSyncManager : Manager
             var rentasConcatenater = new SolraRix.Concatenater();
             var permutaConcatenater = new SolraRix.Concatenater();
 
-            ventasConcatenater.Add("INSERT IGNORE INTO Ventas (id,id_casa,precio,descripcion,vendida,id_contacto,nuevo) VALUES");
-            rentasConcatenater.Add("INSERT IGNORE INTO Rentas (id,id_casa,precio,servicios_incluidos,periodo,descripcion,id_contacto,nuevo) VALUES");
-            permutaConcatenater.Add("INSERT IGNORE INTO Permutas (id,id_casa,condicion,permutada,descripcion,id_contacto,nuevo) VALUES");
+            ventasConcatenater.Add("INSERT OR IGNORE INTO venta (id,id_casa,precio,descripcion,vendida,id_contacto,nuevo) VALUES");
+            rentasConcatenater.Add("INSERT OR IGNORE INTO renta (id,id_casa,precio,descripcion,id_servicios,periodo,id_contacto,nuevo) VALUES");
+            permutaConcatenater.Add("INSERT OR IGNORE INTO permuta (id,id_casa,condicion,permutada,descripcion,id_contacto,nuevo) VALUES");
 
             //Que insert va a tener mas de uno
             bool ventaConMasDeUno = false;
@@ -309,9 +309,9 @@ internal sealed class ActionSyncManager : Manager
 	/// </summary>
     internal void DeleteData()
     {
-        Master_Manager.DataBase.set_Query("DELETE FROM Ventas WHERE NOT nuevo");
-        Master_Manager.DataBase.set_Query("DELETE FROM Permutas WHERE NOT nuevo");
-        Master_Manager.DataBase.set_Query("DELETE FROM Rentas WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM venta WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM permuta WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM renta WHERE NOT nuevo");
     }
 
     /// <summary>

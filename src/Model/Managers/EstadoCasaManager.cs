@@ -55,7 +55,7 @@ namespace SolraRix.Model.Managers
                 return;
             }
 
-            string query = "INSERT INTO estadocasa_temp(id, nombre) VALUES(" + casas[0].id + ",'" + EscapeSql(casas[0].nombre) + "')";
+            string query = "INSERT INTO estadocasa(id, nombre) VALUES(" + casas[0].id + ",'" + EscapeSql(casas[0].nombre) + "')";
 
             for (int i = 1; i < casas.Length; i++)
             {
@@ -64,13 +64,13 @@ namespace SolraRix.Model.Managers
 
             query += ";";
 
-            Master_Manager.DataBase.set_Query("DELETE FROM estadocasa_temp;");
+            Master_Manager.DataBase.set_Query("DELETE FROM estadocasa;");
             Master_Manager.DataBase.set_Query(query);
         }
 
         internal long[] loadIdFromDB()
         {
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM estadocasa_temp ORDER BY id;").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM estadocasa ORDER BY id;").Rows;
             long[] returnedValue = new long[filas.Count];
 
             int i = 0;

@@ -10,7 +10,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO[] GetData()
         {
-            var rows = Master_Manager.DataBase.LoadData("SELECT a.id, a.nombre, a.lf, b.nombre, c.id, c.nombre FROM localidad a, localizable b, localizable c WHERE a.lf = b.id AND b.lf = c.id ORDER BY b.nombre").Rows;
+            var rows = Master_Manager.DataBase.LoadData("SELECT a.id, a.nombre, a.lf, b.nombre, c.id, c.nombre FROM localidad a, municipio b, provincia c WHERE a.lf = b.id AND b.id_localizacion = c.id ORDER BY b.nombre").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
@@ -49,7 +49,7 @@ namespace SolraRix.Model.Managers
                 else { throw new ArgumentException("municipio == 0"); }
             }
             
-            var rows = Master_Manager.DataBase.LoadData("SELECT localidad.id, localidad.nombre, localidad.lf, localizable.nombre, l.id, l.nombre FROM localidad, localizable, localizable l WHERE localidad.lf = localizable.id AND localizable.lf =l.id AND (0 = 1" + trick + ") ORDER BY localidad.nombre ;").Rows;
+            var rows = Master_Manager.DataBase.LoadData("SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre FROM localidad, municipio, provincia l WHERE localidad.lf = municipio.id AND municipio.id_localizacion =l.id AND (0 = 1" + trick + ") ORDER BY localidad.nombre ;").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
@@ -75,7 +75,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO GetData(Int64 id)
         {
-            var rows = Master_Manager.DataBase.LoadData("SELECT a.id, a.nombre, a.lf, b.nombre, c.id, c.nombre FROM localidad a, localizable b, localizable c WHERE a.lf = b.id AND b.lf = c.id AND a.id = " + id + ";").Rows;
+            var rows = Master_Manager.DataBase.LoadData("SELECT a.id, a.nombre, a.lf, b.nombre, c.id, c.nombre FROM localidad a, municipio b, provincia c WHERE a.lf = b.id AND b.id_localizacion = c.id AND a.id = " + id + ";").Rows;
 
             if (rows.Count == 0) return null;
 
@@ -218,10 +218,10 @@ namespace SolraRix.Model.Managers
         {
             if (l.Length == 0) return;
 
-            string cad = "INSERT OR IGNORE INTO localidad (id, nombre, lf) VALUES (" + l[0].id + ",\"" + (l[0].nombre ?? string.Empty).Replace("\"", "\"\"") + "\"," + l[0].LegacyLocalityKey + ")";
+            string cad = "INSERT OR IGNORE INTO localidad (id, nombre, lf) VALUES (" + l[0].id + ",'" + (l[0].nombre ?? string.Empty).Replace("'", "''") + "'," + l[0].LegacyLocalityKey + ")";
             for (int i = 1; i < l.Length; i++)
             {
-                cad += ", (" + l[i].id + ",\"" + (l[i].nombre ?? string.Empty).Replace("\"", "\"\"") + "\"," + l[i].LegacyLocalityKey + ")";
+                cad += ", (" + l[i].id + ",'" + (l[i].nombre ?? string.Empty).Replace("'", "''") + "'," + l[i].LegacyLocalityKey + ")";
             }
             cad += ";";
 

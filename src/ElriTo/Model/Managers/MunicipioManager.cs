@@ -21,7 +21,7 @@ namespace SolraRix.Model.Managers
         /// <returns>Retorna un array con todos los datos existentes del MunicipioDTO</returns>
         public MunicipioDTO[] GetData()
         {
-            DataRowCollection drs = Master_Manager.DataBase.LoadData("SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre from Municipio inner join Localizacion on Municipio.id_localizacion = Localizacion.id").Rows;
+            DataRowCollection drs = Master_Manager.DataBase.LoadData("SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Provincia.nombre from Municipio inner join Provincia on Municipio.id_localizacion = Provincia.id").Rows;
 
             MunicipioDTO[] municipios = new MunicipioDTO[drs.Count];
             int i = 0;
@@ -61,7 +61,7 @@ namespace SolraRix.Model.Managers
             {
                 if (id_provincias[i] != 0)
                 {
-                    cond_id_provincias += " Municipio.id_provincia=" +
+                    cond_id_provincias += " Municipio.id_localizacion=" +
                         id_provincias[i].ToString() +
                         ((i == id_provincias.Length - 1) ? string.Empty : " or");
                 }
@@ -70,10 +70,10 @@ namespace SolraRix.Model.Managers
             }
 
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre from Municipio " +
-                "inner join Localizacion on Municipio.id_localizacion = Localizacion.id WHERE " +
+                "SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Provincia.nombre from Municipio " +
+                "inner join Provincia on Municipio.id_localizacion = Provincia.id WHERE " +
                 cond_id_provincias +
-                " ORDER BY Localizacion.nombre"
+                " ORDER BY Provincia.nombre"
                 ).Rows;
 
             MunicipioDTO[] municipios = new MunicipioDTO[drs.Count];
@@ -104,11 +104,11 @@ namespace SolraRix.Model.Managers
         public MunicipioDTO GetData(long id)
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre from Municipio " +
-                "inner join Localizacion on Municipio.id_localizacion = Localizacion.id WHERE " +
-                "Municipio.id_provincia = " +
+                "SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Provincia.nombre from Municipio " +
+                "inner join Provincia on Municipio.id_localizacion = Provincia.id WHERE " +
+                "Municipio.id_localizacion = " +
                 id +
-                " ORDER BY Localizacion.nombre"
+                " ORDER BY Provincia.nombre"
                 ).Rows;
 
             if (drs.Count == 0)
@@ -150,7 +150,7 @@ namespace SolraRix.Model.Managers
             {
                 if (id_provincias[i] != 0)
                 {
-                    cond_id_provincias += " Municipio.id_provincia=" +
+                    cond_id_provincias += " Municipio.id_localizacion=" +
                         id_provincias[i].ToString() +
                         ((i == id_provincias.Length - 1) ? string.Empty : " or");
                 }
@@ -160,10 +160,10 @@ namespace SolraRix.Model.Managers
 
             
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre, count(*) as \"cantidad_casas\" "+
-                "from Municipio inner join Localizacion on Municipio.id_localizacion = Localizacion.id "+
-                "inner join Casa on Casa.id_localizacion_muni = Municipio.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
-                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "\" WHERE (" +
+                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Provincia.nombre, count(*) as \"cantidad_casas\" "+
+                "from Municipio inner join Provincia on Municipio.id_localizacion = Provincia.id "+
+                "inner join Casa on Casa.id_municipio = Municipio.id and Casa.mostrar = 1 and Casa.vende = 1 and Casa.fecha_vencimiento > '" +
+                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "' WHERE (" +
                 cond_id_provincias +
                 ") group by Municipio.id"
                 ).Rows;
@@ -211,7 +211,7 @@ namespace SolraRix.Model.Managers
             {
                 if (id_provincias[i] != 0)
                 {
-                    cond_id_provincias += " Municipio.id_provincia=" +
+                    cond_id_provincias += " Municipio.id_localizacion=" +
                         id_provincias[i].ToString() +
                         ((i == id_provincias.Length - 1) ? string.Empty : " or");
                 }
@@ -220,10 +220,10 @@ namespace SolraRix.Model.Managers
             }
 
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre, count(*) as \"cantidad_casas\" 				" +
-                "from Municipio inner join Localizacion on Municipio.id_localizacion = Localizacion.id " +
-                "inner join Casa on Casa.id_localizacion_muni = Municipio.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
-                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "\" WHERE (" +
+                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Provincia.nombre, count(*) as \"cantidad_casas\" 				" +
+                "from Municipio inner join Provincia on Municipio.id_localizacion = Provincia.id " +
+                "inner join Casa on Casa.id_municipio = Municipio.id and Casa.mostrar = 1 and Casa.renta = 1 and Casa.fecha_vencimiento > '" +
+                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "' WHERE (" +
                 cond_id_provincias +
                 ") group by Municipio.id"
                 ).Rows;
@@ -270,7 +270,7 @@ namespace SolraRix.Model.Managers
             {
                 if (id_provincias[i] != 0)
                 {
-                    cond_id_provincias += " Municipio.id_provincia=" +
+                    cond_id_provincias += " Municipio.id_localizacion=" +
                         id_provincias[i].ToString() +
                         ((i == id_provincias.Length - 1) ? string.Empty : " or");
                 }
@@ -279,10 +279,10 @@ namespace SolraRix.Model.Managers
             }
 
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Localizacion.nombre, count(*) as \"cantidad_casas\" 				" +
-                "from Municipio inner join Localizacion on Municipio.id_localizacion = Localizacion.id " +
-                "inner join Casa on Casa.id_localizacion_muni = Municipio.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
-                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "\" WHERE (" +
+                "select distinct(Municipio.id), Municipio.nombre, Municipio.id_localizacion, Provincia.nombre, count(*) as \"cantidad_casas\" 				" +
+                "from Municipio inner join Provincia on Municipio.id_localizacion = Provincia.id " +
+                "inner join Casa on Casa.id_municipio = Municipio.id and Casa.mostrar = 1 and Casa.permuta = 1 and Casa.fecha_vencimiento > '" +
+                Utils.ConvertDateTimeToDateBD(DateTime.Today) + "' WHERE (" +
                 cond_id_provincias +
                 ") group by Municipio.id"
                 ).Rows;
@@ -319,12 +319,12 @@ namespace SolraRix.Model.Managers
                 return;
             
             query = "INSERT INTO Municipio (id,nombre,id_localizacion) VALUES(" +
-                municipios[0].id + ",\"" + EscapeText(municipios[0].nombre) + "\",\"" + municipios[0].LegacyMunicipalityKey +
-                "\")";
+                municipios[0].id + ",'" + EscapeText(municipios[0].nombre) + "'," + municipios[0].LegacyMunicipalityKey +
+                ")";
             for (int i = 1; i < municipios.Length; i++)
             {
-                query += ",(" + municipios[i].id + ",\"" + EscapeText(municipios[i].nombre) + "\",\"" + municipios[i].LegacyMunicipalityKey +
-                "\")";
+                query += ",(" + municipios[i].id + ",'" + EscapeText(municipios[i].nombre) + "'," + municipios[i].LegacyMunicipalityKey +
+                ")";
             }
             query += ";";
             
@@ -333,11 +333,11 @@ namespace SolraRix.Model.Managers
         }
 
         /// <summary>
-        /// Escapa las comillas dobles de un texto para insertarlo en la consulta
+        /// Escapa las comillas simples de un texto para insertarlo en la consulta
         /// </summary>
         private static string EscapeText(string text)
         {
-            return text == null ? null : text.Replace("\"", "\"\"");
+            return text == null ? null : text.Replace("'", "''");
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace SolraRix.Model.Managers
         public ProvinciaDTO[] GetData()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "SELECT Provincia.id, Localizacion.nombre from Provincia INNER JOIN " +
-                "Localizacion on Provincia.id_localizacion = Localizacion.id ORDER BY Localizacion.nombre"
+                "SELECT Provincia.id, Provincia.nombre from Provincia ORDER BY Provincia.nombre"
                 ).Rows;
 
             ProvinciaDTO[] provincias = new ProvinciaDTO[drs.Count];
@@ -48,10 +47,9 @@ namespace SolraRix.Model.Managers
         public ProvinciaDTO GetData(long id)
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "SELECT Provincia.id, Localizacion.nombre from Provincia INNER JOIN " +
-                "Localizacion on Provincia.id_localizacion = Localizacion.id WHERE Provincia.id = " + 
+                "SELECT Provincia.id, Provincia.nombre from Provincia WHERE Provincia.id = " + 
                 id.ToString()+
-                " ORDER BY Localizacion.nombre"
+                " ORDER BY Provincia.nombre"
                 ).Rows;
 
             if (drs.Count == 0)
@@ -72,11 +70,11 @@ namespace SolraRix.Model.Managers
         public ProvinciaDTO[] GetData_Ventas()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Provincia.id), Localizacion.nombre, count(*) as \"cantidad_casas\" "+
-                "from ((Provincia inner join Localizacion on Provincia.id_localizacion = Localizacion.id) "+
-                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
+                "select distinct(Provincia.id), Provincia.nombre, count(*) as \"cantidad_casas\" "+
+                "from (Provincia "+
+                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.mostrar = 1 and Casa.vende = 1 and Casa.fecha_vencimiento > '" +
                 Utils.ConvertDateTimeToDateBD(DateTime.Today) +
-                "\") group by Provincia.id ORDER BY Localizacion.nombre"
+                "') group by Provincia.id ORDER BY Provincia.nombre"
                 ).Rows;
 
             ProvinciaDTO[] provincias = new ProvinciaDTO[drs.Count];
@@ -100,11 +98,11 @@ namespace SolraRix.Model.Managers
         public ProvinciaDTO[] GetData_Rentas()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Provincia.id), Localizacion.nombre, count(*) as \"cantidad_casas\" " +
-                "from ((Provincia inner join Localizacion on Provincia.id_localizacion = Localizacion.id) " +
-                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
+                "select distinct(Provincia.id), Provincia.nombre, count(*) as \"cantidad_casas\" " +
+                "from (Provincia " +
+                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.mostrar = 1 and Casa.renta = 1 and Casa.fecha_vencimiento > '" +
                 Utils.ConvertDateTimeToDateBD(DateTime.Today) +
-                "\") group by Provincia.id ORDER BY Localizacion.nombre"
+                "') group by Provincia.id ORDER BY Provincia.nombre"
                 ).Rows;
 
             ProvinciaDTO[] provincias = new ProvinciaDTO[drs.Count];
@@ -128,11 +126,11 @@ namespace SolraRix.Model.Managers
         public ProvinciaDTO[] GetData_Permuta()
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
-                "select distinct(Provincia.id), Localizacion.nombre, count(*) as \"cantidad_casas\" " +
-                "from ((Provincia inner join Localizacion on Provincia.id_localizacion = Localizacion.id) " +
-                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.visible = 1 and Casa.fecha_termino > \"" +
+                "select distinct(Provincia.id), Provincia.nombre, count(*) as \"cantidad_casas\" " +
+                "from (Provincia " +
+                "inner join Casa on Casa.id_provincia = Provincia.id and Casa.mostrar = 1 and Casa.permuta = 1 and Casa.fecha_vencimiento > '" +
                 Utils.ConvertDateTimeToDateBD(DateTime.Today) +
-                "\") group by Provincia.id ORDER BY Localizacion.nombre"
+                "') group by Provincia.id ORDER BY Provincia.nombre"
                 ).Rows;
 
             ProvinciaDTO[] provincias = new ProvinciaDTO[drs.Count];
@@ -159,12 +157,12 @@ namespace SolraRix.Model.Managers
                 return;
 
             query = "INSERT INTO Provincia (id,nombre) VALUES(" +
-                provincias[0].id + ",\"" + EscapeText(provincias[0].nombre) +
-                "\")";
+                provincias[0].id + ",'" + EscapeText(provincias[0].nombre) +
+                "')";
             for (int i = 1; i < provincias.Length; i++)
             {
-                query += ",(" + provincias[i].id + ",\"" + EscapeText(provincias[i].nombre) +
-                "\")";
+                query += ",(" + provincias[i].id + ",'" + EscapeText(provincias[i].nombre) +
+                "')";
             }
             query += ";";
 
@@ -173,11 +171,11 @@ namespace SolraRix.Model.Managers
         }
 
         /// <summary>
-        /// Escapa las comillas dobles de un texto para insertarlo en la consulta
+        /// Escapa las comillas simples de un texto para insertarlo en la consulta
         /// </summary>
         private static string EscapeText(string text)
         {
-            return text == null ? null : text.Replace("\"", "\"\"");
+            return text == null ? null : text.Replace("'", "''");
         }
 
         /// <summary>

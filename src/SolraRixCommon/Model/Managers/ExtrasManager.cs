@@ -94,7 +94,7 @@ namespace SolraRix.Model.Managers
                 return;
             }
 
-            string query = "INSERT INTO extras_temp(id, nombre) VALUES(" + extras[0].id + ",'" + EscapeSql(extras[0].nombre) + "')";
+            string query = "INSERT INTO extras(id, nombre) VALUES(" + extras[0].id + ",'" + EscapeSql(extras[0].nombre) + "')";
 
             for (int i = 1; i < extras.Length; i++)
             {
@@ -103,13 +103,13 @@ namespace SolraRix.Model.Managers
 
             query += ";";
 
-            Master_Manager.DataBase.set_Query("DELETE FROM extras_temp;");
+            Master_Manager.DataBase.set_Query("DELETE FROM extras;");
             Master_Manager.DataBase.set_Query(query);
         }
 
         internal long[] loadIdFromDB()
         {
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM extras_temp ORDER BY id;").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT id FROM extras ORDER BY id;").Rows;
             long[] returnedValue = new long[filas.Count];
 
             int i = 0;
