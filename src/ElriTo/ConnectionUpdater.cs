@@ -1106,7 +1106,7 @@ namespace SolraRix.Connection
         {
             Concatenater strUpdate = new Concatenater();
             Dictionary<long, string> avatares = new Dictionary<long, string>();
-            DataRowCollection results = Master_Manager.DataBase.LoadData("select id, avatar from contacto").Rows;
+            DataRowCollection results = Master_Manager.DataBase.LoadData("select id, avatarserver from contacto").Rows;
             foreach (DataRow d in results)
             {
                 long id = (long)d.ItemArray[0];

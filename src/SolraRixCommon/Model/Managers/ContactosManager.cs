@@ -7,7 +7,6 @@ namespace SolraRix.Model.Managers
     public class ContactosManager : Manager
     {
         private string tabla_contacto = "Contacto";
-        private string tabla_contacto_temp = "contacto_temp";
 
         public ContactosManager()
         {
@@ -17,7 +16,7 @@ namespace SolraRix.Model.Managers
         public ContactoDTO[] Get_Data()
         {
 
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT * FROM " + tabla_contacto + " ORDER BY id;").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT c.*, avatar.avatar FROM " + tabla_contacto + " c LEFT JOIN avatar ON avatar.id_contacto = c.id ORDER BY c.id;").Rows;
             ContactoDTO[] contactos = new ContactoDTO[filas.Count];
 
             for (int i = 0; i < contactos.Length; i++)
@@ -51,7 +50,7 @@ namespace SolraRix.Model.Managers
         internal ContactoDTO[] loadDataFromDB()
         {
 
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT * FROM " + tabla_contacto + " ORDER BY id;").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT c.*, avatar.avatar FROM " + tabla_contacto + " c LEFT JOIN avatar ON avatar.id_contacto = c.id ORDER BY c.id;").Rows;
             ContactoDTO[] contactos = new ContactoDTO[filas.Count];
 
             for (int i = 0; i < contactos.Length; i++)
@@ -85,7 +84,7 @@ namespace SolraRix.Model.Managers
         public ContactoDTO Get_Data(long id)
         {
 
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT * FROM " + tabla_contacto + " WHERE id=" + id.ToString() + ";").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT c.*, avatar.avatar FROM " + tabla_contacto + " c LEFT JOIN avatar ON avatar.id_contacto = c.id WHERE c.id=" + id.ToString() + ";").Rows;
             ContactoDTO contacto = null;
 
             if (filas.Count != 0)
@@ -120,7 +119,7 @@ namespace SolraRix.Model.Managers
         public ContactoDTO Get_Data(string nombre)
         {
 
-            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT * FROM " + tabla_contacto + " WHERE nombre='" + EscapeSql(nombre) + "';").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT c.*, avatar.avatar FROM " + tabla_contacto + " c LEFT JOIN avatar ON avatar.id_contacto = c.id WHERE c.nombre='" + EscapeSql(nombre) + "';").Rows;
             ContactoDTO contacto = null;
 
             if (filas.Count != 0)
@@ -181,7 +180,7 @@ namespace SolraRix.Model.Managers
             }
 
             Master_Manager.DataBase.set_Query(
-                "INSERT INTO " + tabla_contacto_temp +
+                "INSERT INTO " + tabla_contacto +
                 "(id, nombre, direccion, correos, web, telefonos, horario, dias, fecha_creado, fecha_modificado, slogan, servicios, presentador, avatarserver, id_avatarimage)" +
                 "VALUES" + "(" +
                 contacto.id + "," +
@@ -192,8 +191,8 @@ namespace SolraRix.Model.Managers
                 "'" + EscapeSql(contacto.telefonos) + "'," +
                 "'" + EscapeSql(contacto.horario) + "'," +
                 "'" + EscapeSql(contacto.dias) + "'," +
-                Utils.ConvertDateTimeToDateBD(contacto.fecha_creado) + "," +
-                Utils.ConvertDateTimeToDateBD(contacto.fecha_modificado) + "," +
+                "'" + Utils.ConvertDateTimeToDateBD(contacto.fecha_creado) + "'," +
+                "'" + Utils.ConvertDateTimeToDateBD(contacto.fecha_modificado) + "'," +
                 "'" + EscapeSql(contacto.slogan) + "'," +
                 "'" + EscapeSql(contacto.servicios) + "'," +
                 contacto.presentador + "," +
@@ -204,7 +203,7 @@ namespace SolraRix.Model.Managers
         internal void DeleteData()
         {
 
-            Master_Manager.DataBase.set_Query("DELETE FROM " + tabla_contacto_temp + ";");
+            Master_Manager.DataBase.set_Query("DELETE FROM " + tabla_contacto + ";");
         }
 
         internal void loadData(ContactoDTO[] contacto)
@@ -218,7 +217,7 @@ namespace SolraRix.Model.Managers
             ValidateContactosBatch(contacto);
 
             string query = string.Empty;
-            query = "INSERT INTO " + tabla_contacto_temp +
+            query = "INSERT INTO " + tabla_contacto +
                 "(id, nombre, direccion, correos, web, telefonos, horario, dias, fecha_creado, fecha_modificado, slogan, servicios, presentador, avatarserver, id_avatarimage )" +
                 "VALUES" + "(" +
                 contacto[0].id + "," +
@@ -268,7 +267,7 @@ namespace SolraRix.Model.Managers
 
         internal void ValidateContactosBatch(ContactoDTO[] contacto)
         {
-            IdBatchUpdater.BuildBatchedUpdateQueries(contacto, tabla_contacto_temp);
+            IdBatchUpdater.BuildBatchedUpdateQueries(contacto, tabla_contacto);
         }
 
         internal static void SaveContactoAvatar(ContactoDTO contacto, DataBase dataBase)
@@ -280,7 +279,7 @@ namespace SolraRix.Model.Managers
 
             try
             {
-                dataBase.insertBinary("INSERT OR REPLACE INTO ImageAvatar VALUES(" + contacto.id_avatarimage + "," + contacto.id + ",'" + EscapeSql(contacto.avatarserver) + "',?);", contacto.avatar_raw);
+                dataBase.insertBinary("INSERT OR REPLACE INTO avatar VALUES(" + contacto.id_avatarimage + "," + contacto.id + ",'" + EscapeSql(contacto.avatarserver) + "',@value);", contacto.avatar_raw);
             }
             catch (Exception) { }
         }
