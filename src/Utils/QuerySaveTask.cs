@@ -326,7 +326,7 @@ internal sealed class PhotoSaveTask : SyncTask
     {
         try
         {
-            Master_Manager.FotosManager.SetData(mFoto);
+            FotosManager.SaveFotoToDatabase(mFoto, sender);
         }
 
         catch (Exception ex)
