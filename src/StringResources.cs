@@ -295,7 +295,7 @@ internal static class StringResources
         { -114101333, "Descarga cancelada" },
         { -114101322, "/" },
         { -114101298, "Error en el " },
-        { -114101289, " descargando " },
+        { -114101289, " (descargando " },
         { -114101553, "The operation has timed out" },
         { -114101493, "(404)" },
         { -114101756, " no existe en el servidor" },
