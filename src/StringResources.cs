@@ -74,7 +74,7 @@ internal static class StringResources
         { -114105456, "Error procesando la acción ID: " },
         { -114105415, "Acción descartada por errores ID: " },
         { -114105382, "Error insertando las acciones en BD: " },
-        { -114102329, "nombre" },
+        { -114102329, "nombre_contacto" },
         { -114102519, "Error en el contacto " },
         { -114102487, " sin nombre" },
         { -114102457, " sin teléfonos, correos ni dirección" },
