@@ -17,7 +17,7 @@ internal sealed class ActionSyncManager : Manager
 
     #region Variables
 
-    internal long NextId = 0;
+    internal long LastId = 0;
 
     #endregion
 
@@ -36,10 +36,10 @@ internal sealed class ActionSyncManager : Manager
 	/// <summary>
 	/// Metodo que crea una lista de acciones
 	/// </summary>
-    internal void ApplyActions(AccionDTO[] accionesDeDia)
+    internal void loadData(AccionDTO[] accionesDeDia)
     {
         // Borrar Acciones Viejas
-        ResetQueries();
+        DeleteData();
 
         try
         {
@@ -50,14 +50,28 @@ internal sealed class ActionSyncManager : Manager
             var rentasConcatenater = new SolraRix.Concatenater();
             var permutaConcatenater = new SolraRix.Concatenater();
 
-            ventasConcatenater.Add("INSERT IGNORE INTO Ventas (id,id_casa,precio,descripcion,vendida,id_contacto,nuevo) VALUES");
-            rentasConcatenater.Add("INSERT IGNORE INTO Rentas (id,id_casa,precio,servicios_incluidos,periodo,descripcion,id_contacto,nuevo) VALUES");
-            permutaConcatenater.Add("INSERT IGNORE INTO Permutas (id,id_casa,condicion,permutada,descripcion,id_contacto,nuevo) VALUES");
+            ventasConcatenater.Add("INSERT OR IGNORE INTO venta (id,id_casa,precio,descripcion,vendida,id_contacto,nuevo) VALUES");
+            rentasConcatenater.Add("INSERT OR IGNORE INTO renta (id,id_casa,precio,descripcion,id_servicios,periodo,id_contacto,nuevo) VALUES");
+            permutaConcatenater.Add("INSERT OR IGNORE INTO permuta (id,id_casa,condicion,permutada,descripcion,id_contacto,nuevo) VALUES");
 
             //Que insert va a tener mas de uno
             bool ventaConMasDeUno = false;
             bool rentaConMasDeUno = false;
             bool permutaConMasDeUno = false;
+
+            //Guardar las casas de cada habana (accion)
+            var habanasConcatenater = new SolraRix.Concatenater();
+            habanasConcatenater.Add("DELETE FROM afhabanas;");
+            foreach (AccionDTO accion in accionesDeDia)
+            {
+                if (accion.id_casas == null || accion.id_casas.Length == 0)
+                {
+                    continue;
+                }
+
+                habanasConcatenater.Add("INSERT INTO afhabanas (id,id_casa) VALUES (" + accion.id + ",'," + string.Join(",", accion.id_casas) + ",');");
+            }
+            Master_Manager.DataBase.set_Query(habanasConcatenater.Concatenate());
 
             //Lista de casas para cada habana
             var casasMap = new Dictionary<long, List<long>>();
@@ -85,19 +99,19 @@ internal sealed class ActionSyncManager : Manager
                     // Parsear la casa
                     long casaId = long.Parse(casa);
 
-                    //Si la casa existe entonces anadirle el habana id a la casa existente
-                    if (casasMap.ContainsKey(casaId))
+                    //Si la habana existe entonces anadirle la casa a la habana existente
+                    if (casasMap.ContainsKey(habanaId))
                     {
                         
-                        var list = casasMap[casaId];
-                        list.Add(habanaId);
+                        var list = casasMap[habanaId];
+                        list.Add(casaId);
                         
                     }
 
                     //Sino crea una nueva
                     else
                     {
-                        casasMap.Add(casaId, new List<long>(new[] { habanaId }));
+                        casasMap.Add(habanaId, new List<long>(new[] { casaId }));
                     }
 
                 }
@@ -198,7 +212,8 @@ internal sealed class ActionSyncManager : Manager
                             permutaConcatenater.Add(
                                 "(" + permuta.id + "," +
                                 permuta.id_casa + ",'" +
-                                EscapeSql(permuta.condicion) + "','" +
+                                EscapeSql(permuta.condicion) + "'," +
+                                (permuta.permutada ? "true" : "false") + ",'" +
                                 EscapeSql(permuta.descripcion) + "'," +
                                 permuta.id_contacto + "," +
 								(permuta.nuevo ? "true":"false") + ")"
@@ -228,6 +243,7 @@ internal sealed class ActionSyncManager : Manager
                         renta.periodo = accion.periodo;
                         renta.descripcion = accion.descripcion;
                         renta.id_contacto = accion.id_contacto;
+                        renta.id_servicios = accion.id_servicios;
 
                         // Si hay servicios
                         string servicios = string.Empty;
@@ -262,8 +278,8 @@ internal sealed class ActionSyncManager : Manager
             //updatear casas
             if (ventaConMasDeUno || rentaConMasDeUno || permutaConMasDeUno)
             {
-                Master_Manager.CasaManager.ResetearCasas();
-                Master_Manager.CasaManager.Update(casasBuscadas);
+                Master_Manager.CasaManager.DeleteData();
+                Master_Manager.CasaManager.loadData(casasBuscadas);
             }
 
             //Create Ventas
@@ -291,11 +307,11 @@ internal sealed class ActionSyncManager : Manager
 	/// <summary>
 	/// Metodo que borra las acciones vencidas
 	/// </summary>
-    internal void ResetQueries()
+    internal void DeleteData()
     {
-        Master_Manager.DataBase.set_Query("DELETE FROM Ventas WHERE NOT nuevo");
-        Master_Manager.DataBase.set_Query("DELETE FROM Permutas WHERE NOT nuevo");
-        Master_Manager.DataBase.set_Query("DELETE FROM Rentas WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM venta WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM permuta WHERE NOT nuevo");
+        Master_Manager.DataBase.set_Query("DELETE FROM renta WHERE NOT nuevo");
     }
 
     /// <summary>
