@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using ElriTo.Connection;
 using SolraRix;
 
@@ -32,6 +33,27 @@ internal sealed class ServiceEndpoint
         AFSessionID = sessionId;
         Username = username;
         Password = password;
+    }
+
+    #endregion
+
+
+    #region Descarga
+
+    /// <summary>
+    /// Descarga un fichero del servicio: la direccion es DefaultUrl + uri, relativa a DefaultBaseAddress,
+    /// y la peticion lleva la clave DefaultApiKey
+    /// </summary>
+    /// <param name="uri">Direccion del fichero dentro del servicio</param>
+    /// <returns>Los datos descargados</returns>
+    internal static byte[] Download(string uri)
+    {
+        using (WebClient client = new WebClient())
+        {
+            client.BaseAddress = DefaultBaseAddress;
+            client.Headers.Add("apikey", DefaultApiKey);
+            return client.DownloadData(DefaultUrl + uri);
+        }
     }
 
     #endregion

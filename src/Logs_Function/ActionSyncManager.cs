@@ -262,8 +262,8 @@ internal sealed class ActionSyncManager : Manager
             //updatear casas
             if (ventaConMasDeUno || rentaConMasDeUno || permutaConMasDeUno)
             {
-                Master_Manager.CasaManager.ResetearCasas();
-                Master_Manager.CasaManager.Update(casasBuscadas);
+                Master_Manager.CasaManager.DeleteData();
+                Master_Manager.CasaManager.loadData(casasBuscadas);
             }
 
             //Create Ventas

@@ -112,10 +112,15 @@ namespace SolraRix.Model.Managers
 
 		public void SetData(FotoDTO f)
 		{
+			SaveFotoToDatabase(f, Master_Manager.DataBase);
+		}
+
+		internal static void SaveFotoToDatabase(FotoDTO f, DataBase db)
+		{
 			if (f.id_casa == 0) 
 				throw new ArgumentException("La Foto no puede ser guardada en la BD si no esta asociada a una casa");
 
-			Master_Manager.DataBase.insertBinary("INSERT INTO foto (id_casa , descripcion , portada , nombre , foto ) VALUES ( " + f.id_casa + " , '" + EscapeSql(f.descripcion) + "' , " + (f.portada ? "1" : "0") + " , '" + EscapeSql(f.nombre) + "' , @foto )", f.foto_raw);
+			db.insertBinary("INSERT INTO foto (id_casa , descripcion , portada , nombre , foto ) VALUES ( " + f.id_casa + " , '" + EscapeSql(f.descripcion) + "' , " + (f.portada ? "1" : "0") + " , '" + EscapeSql(f.nombre) + "' , @foto )", f.foto_raw);
 		}
 		#endregion
 

@@ -108,7 +108,7 @@ namespace SolraRix.Model.Managers {
             return str;
         }
 
-        internal void BuildSaveQuery(CasaDTO[] dto) {
+        internal void loadData(CasaDTO[] dto) {
             if (dto.Length == 0)
                 return;
             PrepareCasas(dto);
@@ -149,7 +149,7 @@ namespace SolraRix.Model.Managers {
             IdBatchUpdater.BuildBatchedUpdateQueries(a, StringResources.GetString(-114111446));
         }
 
-        internal void ResetQuery() {
+        internal void DeleteData() {
             Master_Manager.DataBase.set_Query(StringResources.GetString(-114111450));
         }
     }

@@ -103,6 +103,8 @@ namespace ElriTo.Connection
         }
         void _newConnection(object sender, EventArgs e) 
         {
+            if (AutomaticUpdate && !Updating && ((ConnectionMonitor)sender).LastSucceeded())
+                Update();
         }
 
         /// <summary>
@@ -130,7 +132,10 @@ namespace ElriTo.Connection
                 _updDownloader.RunWorkerCompleted += this._finishedDownload;
 
                 _updDownloader.Disposed += this._disposed;
-               
+
+                _setUpdating(true);
+
+                _updDownloader.RunWorkerAsync();
             }
             catch (Exception ex) 
             {
@@ -149,6 +154,23 @@ namespace ElriTo.Connection
         /// <param name="e"></param>
         private void _download(object sender, DoWorkEventArgs e)
         {
+            e.Result = new SolraRix.Connection.Updater().UpdateByInternet();
+        }
+
+        /// <summary>
+        /// Termina la actualizacion y deja constancia en el log
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        void _finishedDownload(object sender, RunWorkerCompletedEventArgs e)
+        {
+            _pushInfo(e.Error != null ? "Error en la actualizacion automatica: " + e.Error.Message : "Actualizacion automatica terminada: " + e.Result);
+            _setUpdating(false);
+        }
+
+        void _disposed(object sender, EventArgs e)
+        {
+            _setUpdating(false);
         }
     }
 }

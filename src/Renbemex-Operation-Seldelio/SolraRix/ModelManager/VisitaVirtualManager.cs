@@ -99,7 +99,7 @@ namespace SolraRix.Model.Managers
             }
         }
 
-        internal bool exitsVisitaVirtual(string s, long p)
+        internal bool ExistsWithNameForCasa(string s, long p)
         {
             return Master_Manager.DataBase.LoadData("select 1 from OasisVisitasVirtuales where id_casa = " + p + " and [nombre] = '" + Escape(s) + "';").Rows.Count != 0;
         }
