@@ -25,7 +25,7 @@ namespace SolraRix.Model.Managers
 		public FotoDTO[] GetData(CasaDTO casa, bool load_as_ImagesBrush, bool load_as_Raw, DataBase db)
         {
 			string query = 
-				"SELECT id " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
+				"SELECT id, id_casa, descripcion, portada, nombre " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
 				"FROM foto WHERE id_casa = " + casa.id.ToString() + " ORDER BY descripcion, nombre";
             DataRowCollection y = db.LoadData(query).Rows;
 			FotoDTO[] r = new FotoDTO[y.Count];
@@ -47,7 +47,7 @@ namespace SolraRix.Model.Managers
 
         public FotoDTO[] GetData(bool load_as_ImagesBrush, bool load_as_Raw)
         {
-            string query = "SELECT id " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
+            string query = "SELECT id, id_casa, descripcion, portada, nombre " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
                 "FROM foto ORDER BY descripcion, nombre";
             DataRowCollection y = Master_Manager.DataBase.LoadData(query).Rows;
             FotoDTO[] r = new FotoDTO[y.Count];
@@ -70,7 +70,7 @@ namespace SolraRix.Model.Managers
 		public FotoDTO GetData(long id_foto, bool load_as_ImagesBrush, bool load_as_Raw)
 		{
 			string query =
-				"SELECT id " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
+				"SELECT id, id_casa, descripcion, portada, nombre " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
 				"FROM foto WHERE id = " + id_foto.ToString() + " LIMIT 1";
             DataRowCollection y = Master_Manager.DataBase.LoadData(query).Rows;
 			if (y.Count == 0)
@@ -90,7 +90,7 @@ namespace SolraRix.Model.Managers
 		public FotoDTO GetData(long id_casa, bool portada, bool load_as_ImagesBrush, bool load_as_Raw)
 		{
 			string query =
-				"SELECT id " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
+				"SELECT id, id_casa, descripcion, portada, nombre " + (load_as_ImagesBrush || load_as_Raw ? " , foto " : string.Empty) +
 				"FROM foto WHERE id_casa = " + id_casa.ToString() + (portada ? " AND portada = 1" : string.Empty) + " LIMIT 1";
             DataRowCollection y = Master_Manager.DataBase.LoadData(query).Rows;
 			if (y.Count == 0)
@@ -120,7 +120,7 @@ namespace SolraRix.Model.Managers
 			if (f.id_casa == 0) 
 				throw new ArgumentException("La Foto no puede ser guardada en la BD si no esta asociada a una casa");
 
-			db.insertBinary("INSERT INTO foto (id_casa , descripcion , portada , nombre , foto ) VALUES ( " + f.id_casa + " , '" + EscapeSql(f.descripcion) + "' , " + (f.portada ? "1" : "0") + " , '" + EscapeSql(f.nombre) + "' , @foto )", f.foto_raw);
+			db.insertBinary("INSERT INTO foto (id_casa , descripcion , portada , nombre , foto ) VALUES ( " + f.id_casa + " , '" + EscapeSql(f.descripcion) + "' , " + (f.portada ? "1" : "0") + " , '" + EscapeSql(f.nombre) + "' , ? )", f.foto_raw);
 		}
 		#endregion
 
@@ -197,12 +197,12 @@ namespace SolraRix.Model.Managers
 			Concatenater c = new Concatenater();
 			bool modified = false;
 
-			c.Add("descripcion=");
+			c.Add("UPDATE foto SET ");
 			if(f1.descripcion != f2.descripcion)
 			{
 				if(modified)
 					c.Add(",");
-				c.Add("'" + EscapeSql(f1.descripcion) + "'");
+				c.Add("descripcion='" + EscapeSql(f1.descripcion) + "'");
 				modified = true;
 			}
 
@@ -215,7 +215,7 @@ namespace SolraRix.Model.Managers
 			}
 
 			if (modified)
-				c.Add("WHERE (id_casa = " + f1.id_casa + " AND nombre='" + EscapeSql(f1.nombre) + "')");
+				c.Add(" WHERE (id_casa = " + f1.id_casa + " AND nombre='" + EscapeSql(f1.nombre) + "');");
 
 			return modified ? c.Concatenate() : string.Empty;
 		}
