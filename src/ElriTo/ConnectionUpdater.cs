@@ -2970,9 +2970,9 @@ namespace SolraRix.Connection
             campos.Add(new KeyValuePair<string, JsonValue>("horario", new JsonPrimitive(propiedad.contacto.horario)));
             campos.Add(new KeyValuePair<string, JsonValue>("dias", new JsonPrimitive(propiedad.contacto.dias)));
             campos.Add(new KeyValuePair<string, JsonValue>(StringResources.GetString(-114110297), new JsonPrimitive(propiedad.contacto.slogan)));
-            if (propiedad.contacto_photo_path != string.Empty)
+            if (!string.IsNullOrEmpty(propiedad.contacto_photo_path))
             {
-                byte[] foto = null;
+                byte[] foto = File.ReadAllBytes(propiedad.contacto_photo_path);
                 campos.Add(new KeyValuePair<string, JsonValue>(StringResources.GetString(-114110284), new JsonPrimitive(Convert.ToBase64String(foto))));
             }
 
