@@ -137,7 +137,7 @@ internal static class StringResources
         { -114104880, "Error ejecutando la consulta " },
         { -114104844, "Sin imágenes nuevas para la propiedad ID: " },
         { -114101280, ") " },
-        { -114105276, "'," },
+        { -114105276, "','" },
         { -114105237, "(error añadiendo la foto de la propiedad ID: " },
         { -114103421, "UPDATE casa SET fotos = 1, fotos_server = '" },
         { -114103376, "' WHERE id = " },
@@ -145,7 +145,7 @@ internal static class StringResources
         { -114103297, "Descarga de imágenes n:" },
         { -114103531, " imágenes de " },
         { -114103520, ") de la propiedad ID: " },
-        { -114103480, "SELECT id, visita_virtual_server FROM casa WHERE visita_virtual_server <> '';" },
+        { -114103480, "SELECT id, visita_virtual_server FROM casa WHERE visita_virtual = 0 AND visita_virtual_server <> '';" },
         { -114103554, "uri_servicio" },
         { -114103807, "devloperkey" },
         { -114103788, "url_servidor" },
@@ -158,7 +158,7 @@ internal static class StringResources
         { -114103894, "Error descargando la visita virtual " },
         { -114103866, "Error guardando la visita virtual de la propiedad ID: " },
         { -114104055, "Visita virtual procesada de la propiedad ID: " },
-        { -114103960, "SELECT id, visita_virtual_server FROM casa WHERE visita_virtual_server <> '';" },
+        { -114103960, "SELECT id, visita_virtual_server FROM casa WHERE visita_virtual = 0 AND visita_virtual_server <> '';" },
         { -114104097, "Guardando la visita virtual de la propiedad ID: " },
         { -114104320, "Reintentando guardar la visita virtual de la propiedad ID: " },
         { -114104265, "Error guardando la visita virtual " },
@@ -308,11 +308,11 @@ internal static class StringResources
         { -114115389, ", foto" },
         { -114122301, " FROM foto WHERE portada = 1 AND id = " },
         { -114122621, "SELECT b.id FROM foto a, casa b WHERE a.id_casa = b.id AND a.id = " },
-        { -114121988, " AND b.nombre = \"" },
+        { -114121988, " AND b.nombre = '" },
         #endregion
         #region FotosPortadaSpecialManager
         { -114122045, "SELECT id_localidad FROM casa WHERE id = " },
-        { -114122508, "UPDATE casa SET portada=0 WHERE id_localidad = " },
+        { -114122508, "UPDATE foto SET portada = 1 WHERE id IN (SELECT MIN(id) FROM foto GROUP BY id_casa HAVING MAX(portada) = 0) AND (SELECT id_localidad FROM casa WHERE casa.id = foto.id_casa) = " },
         { -114122705, "SELECT a.foto FROM foto a, casa b WHERE a.id_casa = b.id AND a.portada = 1 AND b.id_localidad = " },
         #endregion
         #region LocalidadManager

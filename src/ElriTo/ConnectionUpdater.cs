@@ -1687,7 +1687,7 @@ namespace SolraRix.Connection
             }
 
             Dictionary<long, string> avatares = new Dictionary<long, string>();
-            results = Master_Manager.DataBase.LoadData("select id_casa, avatar from contacto").Rows;
+            results = Master_Manager.DataBase.LoadData("select id_casa, nombre from OasisVisitasVirtuales").Rows;
             foreach (DataRow d in results)
                 avatares.Add((long)d.ItemArray[0], d.ItemArray[1] is DBNull ? string.Empty : (string)d.ItemArray[1]);
 
@@ -1873,7 +1873,7 @@ namespace SolraRix.Connection
                             || (string)(((JsonValue)ca)[StringResources.GetString(-114105979)]) == string.Empty)
                         {
                             if (avatares.ContainsKey(casa.id))
-                                cDelete.Add("DELETE FROM contacto WHERE id_casa=" + casa.id + ";");
+                                cDelete.Add("DELETE FROM OasisVisitasVirtuales WHERE id_casa=" + casa.id + ";");
                             casa.visita_virtual_server = string.Empty;
                         }
                         else
@@ -1885,7 +1885,7 @@ namespace SolraRix.Connection
                                 if (val != casa.visita_virtual_server)
                                 {
                                     casa.visita_virtual = false;
-                                    cDelete.Add("DELETE FROM contacto WHERE id_casa=" + casa.id + ";");
+                                    cDelete.Add("DELETE FROM OasisVisitasVirtuales WHERE id_casa=" + casa.id + ";");
                                 }
                                 else
                                 {
@@ -2365,7 +2365,7 @@ namespace SolraRix.Connection
                 {
                     fullresult.Label = fullresult.Label + "INSERT INTO falta_por_descargar VALUES(" + temp + StringResources.GetString(-114105987)
                         + fotosNoEncontradas[0].Replace("'", "''") + StringResources.GetString(-114105276)
-                        + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114106148);
+                        + Utils.ConvertDateTimeToDateBD(DateTime.Today) + "'" + StringResources.GetString(-114106148);
                 }
                 else if (indexResultImages != DownloadJob.ImagePaths.Length)
                 {

@@ -57,19 +57,19 @@ namespace SolraRix.Model.Managers
         {
             if (f.id_casa == 0) throw new ArgumentException("id_casa == 0");
 
-            Master_Manager.DataBase.insertBinary("INSERT INTO imagen (id_casa, portada, descripcion, nombre, foto) VALUES (" + f.id_casa + ",1,\"" + (f.descripcion ?? string.Empty).Replace("\"", "\"\"") + "\",\"" + (f.nombre ?? string.Empty).Replace("\"", "\"\"") + "\",?)", f.foto_raw);
+            Master_Manager.DataBase.insertBinary("INSERT INTO foto (id_casa, portada, descripcion, nombre, foto) VALUES (" + f.id_casa + ",1,'" + (f.descripcion ?? string.Empty).Replace("'", "''") + "','" + (f.nombre ?? string.Empty).Replace("'", "''") + "',?)", f.foto_raw);
         }
 
-        internal void ResetQuery() { Master_Manager.DataBase.set_Query("UPDATE imagen SET portada = 0;"); }
+        internal void ResetQuery() { Master_Manager.DataBase.set_Query("UPDATE foto SET portada = 0;"); }
 
         internal bool ExistsByKey(string code)
         {
-            return Master_Manager.DataBase.LoadData("SELECT b.id FROM imagen a, casa b WHERE a.id_casa = b.id AND b.cod = \"" + (code ?? string.Empty).Replace("\"", "\"\"") + "\";").Rows.Count != 0;
+            return Master_Manager.DataBase.LoadData("SELECT b.id FROM foto a, casa b WHERE a.id_casa = b.id AND b.nombre = '" + (code ?? string.Empty).Replace("'", "''") + "';").Rows.Count != 0;
         }
 
         internal bool ExistsByKeyAndId(string code, Int64 refau)
         {
-            return (Master_Manager.DataBase.LoadData(StringResources.GetString(-114122621) + refau + StringResources.GetString(-114121988) + (code ?? string.Empty).Replace("\"", "\"\"") + "\";").Rows.Count != 0);
+            return (Master_Manager.DataBase.LoadData(StringResources.GetString(-114122621) + refau + StringResources.GetString(-114121988) + (code ?? string.Empty).Replace("'", "''") + "';").Rows.Count != 0);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace SolraRix.Model.Managers
         public void GetData(Int64 idcasa)
         {
             /* busca a ver si la casa tiene imagen de portada propia */
-            var rows = ma.LoadData("SELECT a.foto FROM imagen a, casa b WHERE a.id_casa = b.id AND a.id_casa = " + idcasa + " AND portada = 1;").Rows;
+            var rows = ma.LoadData("SELECT a.foto FROM foto a, casa b WHERE a.id_casa = b.id AND a.id_casa = " + idcasa + " AND portada = 1;").Rows;
             if (rows.Count > 0)
             {
                 Image = (Byte[])rows[0].ItemArray[0];
@@ -42,7 +42,7 @@ namespace SolraRix.Model.Managers
 
             /*  si no tiene imagen de ninguna casa de la localidad, sera null */
 
-            ma.set_Query("UPDATE casa SET portada=0 WHERE id =" + idcasa + ";");
+            ma.set_Query("UPDATE casa SET fotos=0 WHERE id =" + idcasa + ";");
             Image = null;
             return;
         }

@@ -71,9 +71,9 @@ namespace SolraRix.Model.Managers
                 try
                 {
                     Master_Manager.DataBase.set_Query("delete from OasisVisitasVirtuales where id_casa = " + c.id + ";");
-                    Master_Manager.DataBase.insertBinary("insert into OasisVisitasVirtuales values(" + c.id + ", :imagen, '" + Escape(v.nombre) + "', '" + Escape(v.descripcion) + "');", v.visita);
+                    Master_Manager.DataBase.insertBinary("insert into OasisVisitasVirtuales values(" + c.id + ", ?, '" + Escape(v.nombre) + "', '" + Escape(v.descripcion) + "');", v.visita);
 
-                    Master_Manager.DataBase.set_Query("update casas set visita_virtual_local = 1 where id = " + c.id + ";");
+                    Master_Manager.DataBase.set_Query("update casa set visita_virtual = 1 where id = " + c.id + ";");
                     c.visita_virtual_server = string.Empty;
                 }
                 catch
@@ -86,8 +86,8 @@ namespace SolraRix.Model.Managers
             {
                 try
                 {
-                    Master_Manager.DataBase.insertBinary("insert into OasisVisitasVirtuales values(" + c.id + ", :imagen, '" + Escape(v.nombre) + "', '" + Escape(v.descripcion) + "');", v.visita);
-                    Master_Manager.DataBase.set_Query("update casas set visita_virtual_local = 1 where id = " + c.id + ";");
+                    Master_Manager.DataBase.insertBinary("insert into OasisVisitasVirtuales values(" + c.id + ", ?, '" + Escape(v.nombre) + "', '" + Escape(v.descripcion) + "');", v.visita);
+                    Master_Manager.DataBase.set_Query("update casa set visita_virtual = 1 where id = " + c.id + ";");
 
                     c.visita_virtual = true;
                     c.visita_virtual_server = string.Empty;
