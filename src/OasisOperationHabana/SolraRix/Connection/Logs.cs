@@ -164,7 +164,7 @@ namespace ElriTo.Connection
         /// <param name="e"></param>
         void _finishedDownload(object sender, RunWorkerCompletedEventArgs e)
         {
-            _pushInfo(e.Error != null ? "Error en la actualizacion automatica: " + e.Error.Message : "Actualizacion automatica terminada: " + e.Result);
+            _pushInfo(e.Error != null ? "Error en la actualizacion en segundo plano: " + e.Error.Message : "Actualizacion en segundo plano terminada: " + e.Result);
             _setUpdating(false);
         }
 
