@@ -45,7 +45,7 @@ namespace SolraRix.Model.Managers
 
         private static void setTablasSistema()
         {
-            _dataBase.set_Query(@"CREATE TABLE version (
+            _dataBase.set_Query(@"CREATE TABLE IF NOT EXISTS version (
                                   	id 			INTEGER	PRIMARY KEY AUTOINCREMENT,
                                   	version		INTEGER NOT NULL
                                   );");
@@ -72,7 +72,7 @@ namespace SolraRix.Model.Managers
                 data.Add("domain", @"'www.listings-host.example'");
                 data.Add("username", @"'user@listings-host.example'");
                 data.Add("password", @"'YOUR_PASSWORD'");
-
+                //CONFIG-DEFAULTS
                 insertString(_dataBaseConfig, "INSERT into configuraciones values", data);
             }
             catch (Exception) { }
@@ -91,21 +91,36 @@ namespace SolraRix.Model.Managers
 
         private static void _createNewDataBaseFav(object sender, EventArgs e)
         {
-            _dataBaseFav.set_Query(@"CREATE TABLE favorito(
-                                        sys_id        TEXT PRIMARY KEY,
-                                        codigo        TEXT,
-                                        fecha         TEXT,
-                                        desde         TEXT,
-                                        hasta         TEXT,
-                                        comentario    TEXT,
-                                        nombre        TEXT,
-                                        telefono      INTEGER,
-                                        email         TEXT,                                    
-                                        version       INTEGER NOT NULL DEFAULT 1,
-                                        version_anterior INTEGER NOT NULL DEFAULT 1,
-                                        accion        INTEGER NOT NULL  DEFAULT 0                                    
-                                    )");
+            _dataBaseFav.set_Query(_tablaFavorito);
+            _dataBaseFav.set_Query(_tablaBalance);
         }
+
+        /// <summary>
+        /// Tabla de favoritos, igual en la BD principal y en la de favoritos
+        /// </summary>
+        const string _tablaFavorito = @"CREATE TABLE favorito(
+                                        id_casa       INTEGER PRIMARY KEY,
+                                        venta         INTEGER NOT NULL DEFAULT 0,
+                                        renta         INTEGER NOT NULL DEFAULT 0,
+                                        permuta       INTEGER NOT NULL DEFAULT 0
+                                    )";
+
+        /// <summary>
+        /// Balance mensual de los favoritos, igual en la BD principal y en la de favoritos
+        /// </summary>
+        const string _tablaBalance = @"CREATE TABLE balance(
+                                        periodo                 TEXT PRIMARY KEY,
+                                        fecha_inicio            DATE,
+                                        fecha_fin               DATE,
+                                        casas_en_venta          INTEGER NOT NULL DEFAULT 0,
+                                        valor_casas_en_venta    INTEGER NOT NULL DEFAULT 0,
+                                        casas_en_renta          INTEGER NOT NULL DEFAULT 0,
+                                        valor_casas_en_renta    INTEGER NOT NULL DEFAULT 0,
+                                        casas_en_permuta        INTEGER NOT NULL DEFAULT 0,
+                                        valor_casas_en_permuta  INTEGER NOT NULL DEFAULT 0,
+                                        casas_visitadas         INTEGER NOT NULL DEFAULT 0,
+                                        casas_favoritas         INTEGER NOT NULL DEFAULT 0
+                                    )";
 
         private static void _createNewDataBase(object sender, EventArgs e)
         {
@@ -129,59 +144,148 @@ namespace SolraRix.Model.Managers
         /// </summary>
         private static void _createDataBase()
         {
+            _dataBase.set_Query(@"CREATE TABLE casa (
+                                  	id 				        INTEGER	PRIMARY KEY,
+                                  	id_provincia	        INTEGER,
+                                  	id_municipio	        INTEGER,
+                                  	id_localidad	        INTEGER,
+                                  	id_contacto		        INTEGER,
+                                  	dormitorios		        REAL,
+                                  	bannos			        INTEGER,
+                                  	fotos			        INTEGER NOT NULL DEFAULT 0,
+                                  	fotos_server	        TEXT,
+                                  	descripcion		        TEXT,
+                                  	latitud			        REAL,
+                                  	longitud		        REAL,
+                                  	fecha_ingreso	        DATE,
+                                  	fecha_vencimiento       DATE,
+                                  	mostrar			        INTEGER NOT NULL DEFAULT 1,
+                                  	visita_virtual	        INTEGER NOT NULL DEFAULT 0,
+                                  	visita_virtual_server   TEXT,
+                                  	permuta			        INT NOT NULL DEFAULT 0,
+                                  	vende			        INT NOT NULL DEFAULT 0,
+                                  	renta			        INT NOT NULL DEFAULT 0,
+                                  	extras			        TEXT,
+                                  	plantas			        INTEGER NOT NULL DEFAULT 0,
+                                  	id_tipo_cocina	        INTEGER NOT NULL DEFAULT 0,
+                                  	id_estado_casa	        INTEGER NOT NULL DEFAULT 0,
+                                  	id_tipo_casa	        INTEGER NOT NULL DEFAULT 0,
+                                  	superficie		        REAL,
+                                  	id_tipo_construccion    INTEGER NOT NULL DEFAULT 0,
+                                  	piso			        INT NOT NULL DEFAULT 0,
+                                  	priorizado		        INTEGER NOT NULL DEFAULT 0,
+                                  	fecha_modificado        DATE,
+                                  	nombre			        TEXT,
+                                  	gratis			        INT NOT NULL DEFAULT 0,
+                                  	acciones		        TEXT,
+                                  	direccion		        TEXT
+                                  );");
+            _dataBase.set_Query(@"CREATE TABLE venta (
+                                  	id 				INTEGER	PRIMARY KEY,
+                                  	precio			INTEGER NOT NULL DEFAULT 0,
+                                  	descripcion		TEXT,
+                                  	vendida			INTEGER NOT NULL DEFAULT 0,
+                                  	id_casa			INTEGER,
+                                  	id_contacto		INTEGER,
+                                  	nuevo			INTEGER NOT NULL DEFAULT 0,
+                                  	fecha			DATE,
+                                  	estado			INTEGER NOT NULL DEFAULT 1
+                                  );");
+            _dataBase.set_Query(@"CREATE TABLE renta (
+                                  	id 				INTEGER	PRIMARY KEY,
+                                  	precio			INTEGER NOT NULL DEFAULT 0,
+                                  	descripcion		TEXT,
+                                  	id_servicios	TEXT,
+                                  	periodo			INT NOT NULL DEFAULT 0,
+                                  	fecha_reserva	DATE,
+                                  	dias_reserva	INT NOT NULL DEFAULT 0,
+                                  	id_casa			INTEGER,
+                                  	id_contacto		INTEGER,
+                                  	nuevo			INTEGER NOT NULL DEFAULT 0
+                                  );");
+            _dataBase.set_Query(@"CREATE TABLE permuta (
+                                  	id 				INTEGER	PRIMARY KEY,
+                                  	condicion		TEXT,
+                                  	descripcion		TEXT,
+                                  	permutada		INTEGER NOT NULL DEFAULT 0,
+                                  	id_casa			INTEGER,
+                                  	id_contacto		INTEGER,
+                                  	nuevo			INTEGER NOT NULL DEFAULT 0,
+                                  	valor			INTEGER NOT NULL DEFAULT 0
+                                  );");
+            _dataBase.set_Query("CREATE TABLE condiciones(_key TEXT PRIMARY KEY, valor INTEGER NOT NULL DEFAULT 0);");
+            _dataBase.set_Query(@"CREATE TABLE contacto (
+                                  	id 				INTEGER	PRIMARY KEY,
+                                  	nombre			TEXT,
+                                  	direccion		TEXT,
+                                  	correos			TEXT,
+                                  	web				TEXT,
+                                  	telefonos		TEXT,
+                                  	horario			TEXT,
+                                  	dias			TEXT,
+                                  	fecha_creado	DATE,
+                                  	fecha_modificado DATE,
+                                  	slogan			TEXT,
+                                  	servicios		TEXT,
+                                  	presentador		INTEGER NOT NULL DEFAULT 0,
+                                  	avatarserver	TEXT,
+                                  	id_avatarimage	INTEGER NOT NULL DEFAULT 0
+                                  );");
+            _dataBase.set_Query("CREATE TABLE avatar(id INTEGER PRIMARY KEY, id_contacto INTEGER, avatarserver TEXT, avatar BLOB);");
+            _dataBase.set_Query(@"CREATE TABLE foto (
+                                  	id 				INTEGER	PRIMARY KEY AUTOINCREMENT,
+                                  	id_casa			INTEGER,
+                                  	descripcion		TEXT,
+                                  	portada			INTEGER NOT NULL DEFAULT 0,
+                                  	nombre			TEXT,
+                                  	foto			BLOB
+                                  );");
+            _dataBase.set_Query("CREATE TABLE OasisVisitasVirtuales(id_casa INTEGER, visita BLOB, nombre TEXT, descripcion TEXT);");
+            _dataBase.set_Query("CREATE TABLE CasasLocalStorage(id_casa INTEGER PRIMARY KEY, nombreLocal TEXT);");
+            _dataBase.set_Query("CREATE TABLE falta_por_descargar(id_casa INTEGER, nombre TEXT, fecha DATE);");
             _dataBase.set_Query(@"CREATE TABLE publicidad (
-                                  	id 				    INTEGER	PRIMARY KEY AUTOINCREMENT,
-                                    codigo              TEXT,
-                                  	titulo			    TEXT,
-                                  	image				TEXT,
-                                  	image_incognita	    BLOB,
-                                  	bitmapIncognita     BLOB ,
-                                  	fecha_desde		    TEXT,
-                                  	fecha_hasta		    TEXT,
-                                  	content				TEXT,
-                                  	celular				TEXT,
-                                  	telefono			TEXT
+                                  	id 				    INTEGER	PRIMARY KEY,
+                                  	id_usuario		    INTEGER NOT NULL DEFAULT 0,
+                                  	nombre			    TEXT,
+                                  	telefono			TEXT,
+                                  	link				TEXT,
+                                  	lugares_en_app	    TEXT,
+                                  	server_resource     TEXT,
+                                  	descripcion		    TEXT,
+                                  	prioridad		    INTEGER NOT NULL DEFAULT 0,
+                                  	fecha_creado	    DATE,
+                                  	fecha_modificado    DATE,
+                                  	fecha_vencimiento   DATE,
+                                  	mostrar			    INTEGER NOT NULL DEFAULT 1,
+                                  	foto_banner		    BLOB,
+                                  	foto				BLOB
                                   );");
-            _dataBase.set_Query(@"CREATE TABLE configuracion(
-                                  	id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,
-                                  	tipo_inmueble_busqueda INTEGER,
-                                   	Phone_or_Pound INTEGER,
-                                   	Answer_enter_or_SendingKeys INTEGER,
-                                    Play_Sound_at_Key  INTEGER,
-                                  	momento_busqueda INTEGER,
-                                  	local int DEFAULT '0'
+            _dataBase.set_Query("CREATE TABLE banner(id INTEGER PRIMARY KEY AUTOINCREMENT, foto BLOB);");
+            _dataBase.set_Query(@"CREATE TABLE actualizacion (
+                                  	id 						INTEGER	PRIMARY KEY,
+                                  	ultima_actualizacion	TEXT,
+                                  	version					TEXT,
+                                  	estado_bd				TEXT
                                   );");
+            _dataBase.set_Query("CREATE TABLE estado(estado INTEGER NOT NULL DEFAULT 0);");
+            _dataBase.set_Query("INSERT INTO estado(estado) VALUES(0);");
+            _dataBase.set_Query(_tablaFavorito);
+            _dataBase.set_Query(_tablaBalance);
 
-            _dataBase.set_Query("CREATE TABLE equivalencia_municipio(id INTEGER, provincia INTEGER NOT NULL DEFAULT '1', nombre VARCHAR(100), fecha_update VARCHAR(100) );");
-            _dataBase.set_Query(@"CREATE TABLE favorito(
-                                        sys_id        TEXT PRIMARY KEY,
-                                        codigo        TEXT,
-                                        fecha         TEXT,
-                                        desde         TEXT,
-                                        hasta         TEXT,
-                                        comentario    TEXT,
-                                        nombre        TEXT,
-                                        telefono      INTEGER,
-                                        email         TEXT,                                    
-                                        version       INTEGER NOT NULL DEFAULT 1,
-                                        version_anterior INTEGER NOT NULL DEFAULT 1,
-                                        accion        INTEGER NOT NULL  DEFAULT 0                                    
-                                    )");
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data.Add("tipo_inmueble_busqueda", Utils.ConvertDateTimeToDateBD(new DateTime(1980, 1, 1)).Replace("'", String.Empty));
-            data.Add("momento_busqueda", "30");
-            data.Add("Phone_or_Pound", "0");
-            insertString("INSERT INTO configuracion", data);
+            string[] _listaClave = new string[] {  "id",
+                                                    "nombre",
+                                                    "sys_id",
+                                                    "codigo" };
+            string[] _listaValor = new string[] {  "INTEGER PRIMARY KEY",
+                                                    "TEXT",
+                                                    "TEXT",
+                                                    "TEXT" };
 
             string[] _extrasClave = new string[] {  "id",
                                                      "sys_id",
                                                      "codigo",
-                                                     "descripcion" };
-            string[] _extrasValor = new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                                     "TEXT",
-                                                     "TEXT",
-                                                     "TEXT" };
-            _createTable("extras", _extrasClave, _extrasValor);
+                                                     "nombre" };
+            _createTable("extras", _listaClave, _listaValor);
             _insert("INSERT INTO extras", _extrasClave, new List<string[]>() {
                       new string[] { String.Empty
                                      ,"0381"
@@ -197,59 +301,22 @@ namespace SolraRix.Model.Managers
                                      ,""}
             });
             
-            _createTable("provincia", new string[]{"id", "sys_id", "codigo", "nombre"}, new string[]{"INTEGER PRIMARY KEY AUTOINCREMENT", "TEXT", "TEXT", "TEXT"});
+            _dataBase.set_Query("CREATE TABLE provincia(id INTEGER PRIMARY KEY, nombre TEXT);");
 
-            _createTable("municipio", new string[]{"id", "sys_id", "codigo", "provincia", "nombre"}, new string[]{"INTEGER PRIMARY KEY AUTOINCREMENT", "TEXT", "TEXT", "TEXT", "TEXT"});
+            _dataBase.set_Query("CREATE TABLE municipio(id INTEGER PRIMARY KEY, nombre TEXT, id_localizacion INTEGER);");
 
-            _createTable("localidad",
+            _dataBase.set_Query("CREATE TABLE localidad(id INTEGER PRIMARY KEY, nombre TEXT, lf INTEGER);");
+
+            _createTable("servicio", _listaClave, _listaValor);
+
+            _createTable("tipococina", _listaClave, _listaValor);
+
+            _createTable("tipoconstruccion", _listaClave, _listaValor);
+            _insert("INSERT INTO tipoconstruccion",
                 new string[] {  "id",
                                 "sys_id",
                                 "codigo" ,
-                                "nombre",
-                                "municipio",
-                                "provincia",
-                                "version",
-                                "tipo",
-                                "accion",
-                                "version_anterior",
-                                "eliminar"},
-                new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT",
-                                "INTEGER NOT NULL DEFAULT '1'",
-                                "INTEGER NOT NULL DEFAULT '0'",
-                                "INTEGER NOT NULL DEFAULT '0'",
-                                "INTEGER NOT NULL DEFAULT '0'",
-                                "INTEGER NOT NULL DEFAULT '1'"});
-
-             _createTable("servicio",
-                new string[] {  "id",
-                                "sys_id",
-                                "codigo" ,
-                                "descripcion"},
-                new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT"});
-
-
-            _createTable("tipo_construccion",
-                new string[] {  "id",
-                                "sys_id",
-                                "codigo" ,
-                                "descripcion"},
-                new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT"});
-            _insert("INSERT INTO tipo_construccion",
-                new string[] {  "id",
-                                "sys_id",
-                                "codigo" ,
-                                "descripcion"},
+                                "nombre"},
                 new List<string[]>() {
                     new string[] {  "0",
                                     "0a6fd047-5c5c-4988-95e6-142c94ae035b",
@@ -273,20 +340,12 @@ namespace SolraRix.Model.Managers
                                     "T. EBANISTERIA"}
                     });
 
-            _createTable("tipo_casa",
+            _createTable("tipocasa", _listaClave, _listaValor);
+            _insert("INSERT INTO tipocasa",
                 new string[] {  "id",
                                 "sys_id",
                                 "codigo" ,
-                                "descripcion"},
-                new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT"});
-            _insert("INSERT INTO tipo_casa",
-                new string[] {  "id",
-                                "sys_id",
-                                "codigo" ,
-                                "descripcion"},
+                                "nombre"},
                 new List<string[]>() {
                     new string[] {  "0",
                                     "4cb715e6-d586-4465-8509-168333450036",
@@ -309,7 +368,7 @@ new string[] {  "0",
                 new string[] {  "id",
                                 "sys_id",
                                 "codigo" ,
-                                "descripcion"},
+                                "nombre"},
                 new List<string[]>()
                 {
                     
@@ -790,20 +849,12 @@ new string[] {  "0",
                 }
                 );
 
-            _createTable("estado_casa",
+            _createTable("estadocasa", _listaClave, _listaValor);
+            _insert("INSERT INTO estadocasa",
                 new string[] {  "id",
                                 "sys_id",
                                 "codigo" ,
-                                "descripcion"},
-                new string[] {  "INTEGER PRIMARY KEY AUTOINCREMENT",
-                                "TEXT",
-                                "TEXT",
-                                "TEXT"});
-            _insert("INSERT INTO estado_casa",
-                new string[] {  "id",
-                                "sys_id",
-                                "codigo" ,
-                                "descripcion"},
+                                "nombre"},
                 new List<string[]>() {
                     new string[] {  "0",
                                     "719f2ecc-f77c-405b-8b23-558af7b74e09",
@@ -837,185 +888,90 @@ new string[] {  "0",
                                     "A REPARAR - Factores Económicos, Sociales y/o Politicos Favorables"}
                 });
             
-            _createTable("busqueda",
-                new string[] {
-                    "id",
-                    "sys_id",
-                    "private_code",
-                    "provincia",
-                    "municipio",
-                    "tipo_inmueble",
-                    "tipo_busqueda",
-                    "fecha_desde",
-                    "fecha_hasta",
-                    "fecha_actualizacion",
-                    "habitacion_desde",
-                    "habitacion_hasta",
-                    "nivel_baño_desde",
-                    "nivel_baño_hasta",
-                    "tipo_uso_desde",
-                    "tipo_uso_hasta",
-                    "precio_desde",
-                    "precio_hasta",
-                    "cocina_desde",
-                    "cocina_hasta",
-                    "tipo_construccion_desde",
-                    "tipo_construccion_hasta",
-                    "tipo_servicio_sanitario_desde",
-                    "tipo_servicio_sanitario_hasta",
-                    "calidad_construccion_desde",
-                    "calidad_construccion_hasta",
-                    "telefono_fijo_desde",
-                    "telefono_fijo_hasta",
-                    "tipo_construccion",
-                    "estado_conservacion_general_desde",
-                    "estado_conservacion_general_hasta",
-                    "estado_conservacion_piso_desde",
-                    "estado_conservacion_piso_hasta",
-                    "edad_construccion_desde",
-                    "edad_construccion_hasta",
-                    "edad_reparacion_desde",
-                    "edad_reparacion_hasta",
-                    "variante_desde",
-                    "variante_hasta"
-                },
-                new string[] {
-                    "INTEGER PRIMARY KEY AUTOINCREMENT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "INTEGER",
-                    "INTEGER NOT NULL DEFAULT '0'",
-                    "TEXT",
-                    "TEXT",
-                    "DATETIME",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "TEXT",
-                    "TEXT"
-                });
-           _createTable("banner",
-                new string[] {
-                    "id INTEGER PRIMARY KEY AUTOINCREMENT",
-                    "sys_id TEXT",
-                    "codigo TEXT",
-                    "codigo_eq_casa TEXT",
-                    "image_banner",
-                    "substitutode",
-                    "empleado",
-                    "nit_ci",
-                    "execucion",
-                    "fecha_update DATETIME",
-                    "fecha_desde DATETIME",
-                    "fecha_hasta DATETIME",
-                    "reportaren DATETIME",
-                    "numero TEXT",
-                    "prefijo TEXT",
-                    "private_code",
-                    "reporta_provincia",
-                    "reporta_municipio"
-                    
-                },
-               new string[] {
-                    "INTEGER PRIMARY KEY AUTOINCREMENT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "INTEGER NOT NULL DEFAULT '0'",
-                    "INTEGER NOT NULL DEFAULT '0'",
-                    "TEXT",
-                    "INTEGER NOT NULL DEFAULT '0'",
-                    "DATETIME",
-                    "DATETIME",
-                    "DATETIME",
-                    "DATETIME",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT"
-                });
+            _dataBase.set_Query("CREATE TABLE diasemana(id INTEGER PRIMARY KEY, nombre TEXT);");
+            _dataBase.set_Query("INSERT INTO diasemana(id, nombre) VALUES (1,'Lunes'),(2,'Martes'),(3,'Miércoles'),(4,'Jueves'),(5,'Viernes'),(6,'Sábado'),(7,'Domingo');");
 
-            _createTable("periodo",
+            _dataBase.set_Query("CREATE TABLE periodo(id INTEGER PRIMARY KEY, nombre TEXT, valor INT NOT NULL DEFAULT 0);");
+            _dataBase.set_Query("INSERT INTO periodo(id, nombre, valor) VALUES (1,'Diario',1),(2,'Semanal',7),(3,'Quincenal',15),(4,'Mensual',30),(5,'Bimestral',60),(6,'Trimestral',90);");
+
+            #region Tablas del codigo antiguo
+            _dataBase.set_Query("CREATE TABLE habitacion(id_casa INTEGER, habitaciones TEXT);");
+            _dataBase.set_Query(@"CREATE TABLE servicios_adicionales (
+                                  	id_casa				INTEGER,
+                                  	amueblada			INTEGER NOT NULL DEFAULT 0,
+                                  	aire_acondicionado	INTEGER NOT NULL DEFAULT 0,
+                                  	bomba_agua			INTEGER NOT NULL DEFAULT 0,
+                                  	calefaccion			INTEGER NOT NULL DEFAULT 0,
+                                  	cercado				INTEGER NOT NULL DEFAULT 0,
+                                  	comision			INTEGER NOT NULL DEFAULT 0,
+                                  	confort				INTEGER NOT NULL DEFAULT 0,
+                                  	domotica			INTEGER NOT NULL DEFAULT 0,
+                                  	electricidad		INTEGER NOT NULL DEFAULT 0,
+                                  	gas					INTEGER NOT NULL DEFAULT 0,
+                                  	hipotecable			INTEGER NOT NULL DEFAULT 0,
+                                  	linea_fija			INTEGER NOT NULL DEFAULT 0,
+                                  	luz_krolar			INTEGER NOT NULL DEFAULT 0,
+                                  	oportunidad			INTEGER NOT NULL DEFAULT 0,
+                                  	rapido_gestion		INTEGER NOT NULL DEFAULT 0,
+                                  	reformado			INTEGER NOT NULL DEFAULT 0
+                                  );");
+            _dataBase.set_Query("CREATE TABLE proveedor(id_casa INTEGER);");
+            _dataBase.set_Query("CREATE TABLE afhabanas(id INTEGER PRIMARY KEY, id_casa TEXT);");
+
+            string[] _inspeccionClave = new string[] {
+                    "file_index",
+                    "file_index_start",
+                    "file_index_end",
+                    "ucp1",
+                    "adm_ucp",
+                    "adm_validated",
+                    "ADM_CPO_AGENT",
+                    "state_add",
+                    "Synced",
+                    "DataSynced"
+                };
+            string[] _inspeccionValor = new string[] {
+                    "INTEGER PRIMARY KEY",
+                    "INTEGER",
+                    "INTEGER",
+                    "TEXT",
+                    "TEXT",
+                    "INTEGER",
+                    "TEXT",
+                    "INTEGER NOT NULL DEFAULT 0",
+                    "INTEGER NOT NULL DEFAULT 0",
+                    "DATETIME"
+                };
+            _createTable("inspections", _inspeccionClave, _inspeccionValor);
+            _createTable("InspectionsTO1", _inspeccionClave, _inspeccionValor);
+            _createTable("inspections_commerce",
                 new string[] {
-                    "id",
-                    "sys_id",
-                    "codigo",
-                    "fecha_desde",
-                    "fecha_hasta",
-                    "nombre",
-                    "descripcion",
-                    "incluir_cierre_mes",
-                    "publicado",
-                    "inactivo",
-                    "precio",
-                    "solo_telefono",
-                    "rebaja",
-                    "hasta_cantidad"
-            },
-              new string[] {
-                    "INTEGER PRIMARY KEY AUTOINCREMENT",
+                    "file_index",
+                    "Estado_Send",
+                    "IDCheck",
+                    "IDCheckXML",
+                    "fecha_cierre",
+                    "estado_actual",
+                    "state_competition",
+                    "Synced",
+                    "DataSynced"
+                },
+                new string[] {
+                    "INTEGER PRIMARY KEY",
+                    "INTEGER",
                     "TEXT",
                     "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
-                    "TEXT",
+                    "DATE",
                     "INTEGER",
                     "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER",
-                    "INTEGER"
-            });
+                    "INTEGER NOT NULL DEFAULT 0",
+                    "DATETIME"
+                });
+            _dataBase.set_Query("CREATE TABLE inspectionscommitter(file_index INTEGER PRIMARY KEY, file_index_start INTEGER, file_index_end INTEGER);");
+            _dataBase.set_Query("CREATE TABLE FacturadorEnvios_ComerInstacion(if_idSend INTEGER PRIMARY KEY, if_file_index INTEGER, CorrectaFactura INTEGER);");
+            _dataBase.set_Query("CREATE TABLE Cupsmartle(file_index INTEGER, estado_send TEXT, idcheck TEXT, idcheckxml TEXT, fecha DATE);");
+            #endregion
         }  
-
-        private static void insertString(string tabla, Dictionary<string, string> valores) 
-        {
-            bool flag = true;
-            string consulta = string.Empty;
-            foreach (var item in valores)
-            {
-                if (flag)
-                {
-                    consulta = tabla + "(" + item.Key + ") values(" + item.Value + ")";
-                    flag = false;
-                    continue;
-                }
-                consulta = consulta + ",(" + item.Key + ") values(" + item.Value + ")";
-            }
-            consulta = consulta + ";";
-            _dataBase.set_Query(consulta);
-        }
 
         private static void insertString(DataBase db, string tabla, Dictionary<string, string> valores)
         {
@@ -1025,11 +981,11 @@ new string[] {  "0",
             {
                 if (flag)
                 {
-                    consulta = tabla + "(" + item.Key + ") values(" + item.Value + ")";
+                    consulta = tabla + "('" + item.Key + "'," + item.Value + ")";
                     flag = false;
                     continue;
                 }
-                consulta = consulta + ",(" + item.Key + ") values(" + item.Value + ")";
+                consulta = consulta + ",('" + item.Key + "'," + item.Value + ")";
             }
             consulta = consulta + ";";
             db.set_Query(consulta);
@@ -1051,15 +1007,15 @@ new string[] {  "0",
 
         private static void _insert(string tabla, string[] claves, List<string[]> data)
         {
-            string v = "(";
-            v += (("'" + data[0][0]) + "'");
+            // el id (primera clave) lo asigna la BD
+            string v = "(NULL";
             
             for (int index = 0; index < data.Count; index++)
             {
                 
                 if (index != 0)
                 {
-                    v += ",('" + data[index][0]+"'";
+                    v += ",(NULL";
                 }
                 for (int index2 = 1; index2 < data[index].Length; index2++)
                 {

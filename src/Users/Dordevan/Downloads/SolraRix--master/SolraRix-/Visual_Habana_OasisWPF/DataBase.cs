@@ -139,7 +139,7 @@ namespace SolraRix.Model
                                           "Read Only=False;" + 
                                           "Pooling=True;" + 
                                           "Version=3;" + 
-                                          (pass == string.Empty ? "New=True;FailIfMissing=False" : "New=False;FailIfMissing=True"));
+                                          (pass == string.Empty ? "New=True;FailIfMissing=False" : "New=False;FailIfMissing=False"));
             if (pass != string.Empty) m_dbConnection.SetPassword(pass);
             if (!has_eventhandler) 
             {
