@@ -72,7 +72,44 @@ namespace SolraRix.Model.Managers
                 data.Add("domain", @"'www.listings-host.example'");
                 data.Add("username", @"'user@listings-host.example'");
                 data.Add("password", @"'YOUR_PASSWORD'");
-                //CONFIG-DEFAULTS
+
+                data.Add("url_servidor", "'http://www.listings-host.example'");
+                data.Add("uri_listas", "'/listas/'");
+                data.Add("uri_actualizacion", "'/actualizacion'");
+                data.Add("uri_version_bd", "'/version_bd.txt'");
+                data.Add("uri_publicidad", "'/publicidad'");
+                data.Add("uri_visitas_virtuales", "'/visitas/{id_casa}/{nombre}'");
+                data.Add("uri_servicio", "'/servicio'");
+                data.Add("carpeta_imagenes", "'/imagenes/'");
+                data.Add("imagenes_ultra", "'ultra/'");
+                data.Add("imagenes_alta", "'alta/'");
+                data.Add("imagenes_media", "'media/'");
+                data.Add("imagenes_baja", "'baja/'");
+                data.Add("user_agent", "'Mozilla/5.0 (compatible; HabanaOasis)'");
+
+                data.Add("smtp_servidor", "'smtp.listings-host.example'");
+                data.Add("smtp_puerto", "'587'");
+                data.Add("smtp_ssl", "'true'");
+                data.Add("correo_remitente", "'habanaoasis@listings-host.example'");
+                data.Add("correo_destino", "'propiedades@listings-host.example'");
+                data.Add("correo_asunto", "'Nueva propiedad desde Habana Oasis'");
+
+                data.Add("Xkey", "'{0}1[2]3\"4:5,60718293a4b5c6d7e8f9gahbicjdkelfmgnhoipjqkrlsmtnuovpwqxryszt{u}v[w]x\"y:z,'");
+                data.Add("dias_visibleset", "'7'");
+                data.Add("UPD.Path", "'http://www.listings-host.example/actualizacion'");
+                data.Add("UPD.Token", "'YOUR_TOKEN'");
+
+                data.Add("last_view_mode", "'lista'");
+                data.Add("last_operation", "'venta'");
+                data.Add("facebook", "'http://www.listings-host.example/facebook'");
+                data.Add("tweeter", "'http://www.listings-host.example/twitter'");
+                data.Add("dorlevan", "'http://www.listings-host.example/'");
+                data.Add("youtube", "'http://www.listings-host.example/youtube'");
+                data.Add("contact_mail", "'contacto@listings-host.example'");
+                data.Add("contact_phone", "'+53 7 000 0000'");
+                data.Add("max_properties_to_show", "'50'");
+                data.Add("window_state", "'Maximized'");
+
                 insertString(_dataBaseConfig, "INSERT into configuraciones values", data);
             }
             catch (Exception) { }

@@ -120,6 +120,8 @@ namespace ElriTo.Connection
              {
                  DataBase db = (DataBase)sender;
                  db.set_Query(StringResources.GetString(-114137877));
+                 db.set_Query("create table if not exists AplicacionLogs (Log Text,Time Text);");
+                 db.set_Query("create table if not exists ReportesLogs (LogClase Text,Log Text,Time Text);");
                  db.set_Query(@"insert into VersionLog(VersionName) values('" + _sbase1 + "');");
              }
              catch (Exception) 

@@ -34,7 +34,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
          while (enumerator.MoveNext())
          {
             System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
-            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[4] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108196));
+            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[1] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108196));
          }
       }
       finally
@@ -61,7 +61,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
          while (enumerator.MoveNext())
          {
             System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
-            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[4] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108313));
+            SolraRix.Utils.Logs.Add_ReportLog(StringResources.GetString(-114108257) + dataRow.ItemArray[0].ToString() + " => [ " + dataRow.ItemArray[1] + ", " + dataRow.ItemArray[2] + ", " + dataRow.ItemArray[3], StringResources.GetString(-114108313));
          }
       }
       finally
@@ -88,9 +88,9 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
       }
       System.DateTime startDate = System.DateTime.Today.AddDays((double)(-(double)RetentionManager.retentionDays));
       string text = string.Empty;
-      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = GetDate() WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ") AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select top 1 iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc), 1)=1");
-      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = GetDate() WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");");
-      System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index FROM inspections_commerce WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");").Rows;
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ") AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc limit 1), 1)=1");
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");");
+      System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE FILE_INDEX in (" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + ");").Rows;
       bool flag = dataRowCollection.Count != 0;
       if (flag)
       {
@@ -145,8 +145,19 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
       }
    }
 
-   public void RunMaintenanceQuery()
+   public void SetData()
    {
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("INSERT INTO InspectionsTO1 Select * From inspections where file_index not in (select file_index from inspectionsto1);");
+   }
+
+   public void Reset()
+   {
+      SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("DELETE FROM InspectionsTO1;");
+   }
+
+   public void Flush()
+   {
+      this.LogScheduledReports();
+      this.ApplyRetentionWindow();
    }
 }

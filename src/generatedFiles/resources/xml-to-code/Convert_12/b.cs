@@ -6,7 +6,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
    {
    }
 
-   internal void RunDatabaseCleanup()
+   internal void Refresh()
    {
       try
       {

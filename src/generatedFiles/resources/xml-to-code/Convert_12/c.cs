@@ -17,7 +17,7 @@ internal sealed class IdBatchUpdater
       if (!flag4)
       {
          SolraRix.Concatenater concatenater = new SolraRix.Concatenater();
-         string text = "UPDATE inspections_commerce SET synced = 1 WHERE " + tableName + " in (";
+         string text = "DELETE FROM " + tableName + " WHERE id in (";
          int num = 1;
          int num2 = 1;
          int num3 = 500;
