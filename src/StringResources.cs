@@ -244,7 +244,7 @@ internal static class StringResources
         { -114108196, "Reportes de la semana pasada" },
         { -114108313, "Reportes de la semana próxima" },
         { -114106681, "INSERT INTO " },
-        { -114106842, ");" },
+        { -114106842, "');" },
         #endregion
         #region b
         { -114120678, "SELECT file_index FROM inspections WHERE file_index IN (SELECT file_index FROM InspectionsTO1 WHERE state_add = 2)" },

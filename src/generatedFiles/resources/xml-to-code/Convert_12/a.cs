@@ -110,15 +110,15 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
                string text2 = string.Concat(new string[]
                {
                   text,
-                  "Cupsmartle(",
+                  "Cupsmartle VALUES(",
                   num2.ToString(),
                   ",",
-                  flag3 ? "T" : "N/D",
+                  flag3 ? "'T'" : "'N/D'",
                   ",",
-                  flag4 ? "T" : "N/D",
+                  flag4 ? "'T'" : "'N/D'",
                   ",",
-                  flag5 ? "T" : "N/D",
-                  ",",
+                  flag5 ? "'T'" : "'N/D'",
+                  ",'",
                   SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today),
                   StringResources.GetString(-114106842)
                });
