@@ -149,14 +149,14 @@ namespace SolraRix.Model.Managers
                                         periodo                 TEXT PRIMARY KEY,
                                         fecha_inicio            DATE,
                                         fecha_fin               DATE,
-                                        casas_en_venta          INTEGER NOT NULL DEFAULT 0,
-                                        valor_casas_en_venta    INTEGER NOT NULL DEFAULT 0,
-                                        casas_en_renta          INTEGER NOT NULL DEFAULT 0,
-                                        valor_casas_en_renta    INTEGER NOT NULL DEFAULT 0,
-                                        casas_en_permuta        INTEGER NOT NULL DEFAULT 0,
-                                        valor_casas_en_permuta  INTEGER NOT NULL DEFAULT 0,
-                                        casas_visitadas         INTEGER NOT NULL DEFAULT 0,
-                                        casas_favoritas         INTEGER NOT NULL DEFAULT 0
+                                        casas_en_venta          INTEGER DEFAULT 0,
+                                        valor_casas_en_venta    INTEGER DEFAULT 0,
+                                        casas_en_renta          INTEGER DEFAULT 0,
+                                        valor_casas_en_renta    INTEGER DEFAULT 0,
+                                        casas_en_permuta        INTEGER DEFAULT 0,
+                                        valor_casas_en_permuta  INTEGER DEFAULT 0,
+                                        casas_visitadas         INTEGER DEFAULT 0,
+                                        casas_favoritas         INTEGER DEFAULT 0
                                     )";
 
         private static void _createNewDataBase(object sender, EventArgs e)
