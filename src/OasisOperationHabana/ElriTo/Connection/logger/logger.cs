@@ -59,7 +59,7 @@ namespace ElriTo.Connection
             _mainDBpath = mainDBpath;
             _cacheDirectory = cacheDirectory;
 
-            _serverConnection = new ConnectionMonitor("Habana");
+            _serverConnection = new ConnectionMonitor();
             _serverConnection.AddStatusChanged(new EventHandler(_newConnection));
             _serverConnection.Start();
 

@@ -8,7 +8,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 {
    private System.ComponentModel.BackgroundWorker _BackgroundWorker;
 
-   private string _URL4Ping = "http://www.google.com";
+   private string _URL4Ping = "http://www.listings-host.example/conexion";
 
    private long _TimeOut = 5000L;
 
