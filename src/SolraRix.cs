@@ -48,7 +48,7 @@ namespace SolraRix
         /// <returns></returns>
         public static String GetLogPath()
         {
-            return Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]) + Path.DirectorySeparatorChar + "HabanaOasisLog.bd";
+            return Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]) + @"\HabanaOasisLog\";
         }
 
         /// <summary>
