@@ -3,6 +3,7 @@ using Xunit;
 
 namespace SolraRix.Tests
 {
+    [Collection("Motor")]
     public class UtilsTests
     {
         [Fact]
