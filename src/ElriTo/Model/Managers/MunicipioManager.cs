@@ -97,16 +97,16 @@ namespace SolraRix.Model.Managers
         }
 
         /// <summary>
-        /// Obtiene los datos del primer MunicipioDTO que pertenezca a la provincia dada
+        /// Obtiene los datos del MunicipioDTO con el id dado
         /// </summary>
-        /// <param name="id">El id de la provincia</param>
+        /// <param name="id">El id del municipio</param>
         /// <returns>Retorna los datos del MunicipioDTO que cumpla con la condición, o null si no existe ninguno</returns>
         public MunicipioDTO GetData(long id)
         {
             DataRowCollection drs = Master_Manager.DataBase.LoadData(
                 "SELECT Municipio.id, Municipio.nombre, Municipio.id_localizacion, Provincia.nombre from Municipio " +
                 "inner join Provincia on Municipio.id_localizacion = Provincia.id WHERE " +
-                "Municipio.id_localizacion = " +
+                "Municipio.id = " +
                 id +
                 " ORDER BY Provincia.nombre"
                 ).Rows;
