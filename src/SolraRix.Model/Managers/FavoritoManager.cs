@@ -26,9 +26,9 @@ namespace SolraRix.Model.Managers
 				return r;
 			r.id = (long)y[0].ItemArray[0];
 			r.id_casa = id_casa;
-			r.venta = ((long)y[0].ItemArray[2]) == 1 ? true : false;
-			r.renta = ((long)y[0].ItemArray[3]) == 1 ? true : false;
-			r.permuta = ((long)y[0].ItemArray[4]) == 1 ? true : false;
+			r.venta = ((long)y[0].ItemArray[1]) == 1 ? true : false;
+			r.renta = ((long)y[0].ItemArray[2]) == 1 ? true : false;
+			r.permuta = ((long)y[0].ItemArray[3]) == 1 ? true : false;
 
 			#endregion
 			return r;
@@ -173,28 +173,31 @@ namespace SolraRix.Model.Managers
             #region Query
 			if (new_value)
 			{
+				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = venta.id_casa, venta = true } });
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			else
 			{
+				Master_Manager.DataBase.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + venta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + venta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
 				if (!fav.renta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			#endregion
@@ -211,28 +214,31 @@ namespace SolraRix.Model.Managers
             #region Query
 			if (new_value)
 			{
+				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = renta.id_casa, renta = true } });
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_renta = casas_en_renta + 1, valor_casas_en_renta = valor_casas_en_renta + (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_renta = casas_en_renta + 1, valor_casas_en_renta = valor_casas_en_renta + (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_renta = casas_en_renta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta + 1, valor_casas_en_renta = valor_casas_en_renta + (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta + 1, valor_casas_en_renta = valor_casas_en_renta + (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			else
 			{
+				Master_Manager.DataBase.set_Query("UPDATE favorito SET renta = 0 WHERE id_casa = " + renta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET renta = 0 WHERE id_casa = " + renta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
 				if (!fav.venta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_renta = casas_en_renta - 1, valor_casas_en_renta = valor_casas_en_renta - (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_renta = casas_en_renta - 1, valor_casas_en_renta = valor_casas_en_renta - (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_renta = casas_en_renta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta - 1, valor_casas_en_renta = valor_casas_en_renta - (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta - 1, valor_casas_en_renta = valor_casas_en_renta - (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_renta = casas_en_renta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			#endregion
@@ -249,28 +255,31 @@ namespace SolraRix.Model.Managers
             #region Query
 			if (new_value)
 			{
+				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = permuta.id_casa, permuta = true } });
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_permuta = casas_en_permuta + 1, valor_casas_en_permuta = valor_casas_en_permuta + (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_permuta = casas_en_permuta + 1, valor_casas_en_permuta = valor_casas_en_permuta + (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_permuta = casas_en_permuta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta + 1, valor_casas_en_permuta = valor_casas_en_permuta + (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta + 1, valor_casas_en_permuta = valor_casas_en_permuta + (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			else
 			{
+				Master_Manager.DataBase.set_Query("UPDATE favorito SET permuta = 0 WHERE id_casa = " + permuta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET permuta = 0 WHERE id_casa = " + permuta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
 				if (!fav.venta && !fav.renta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_permuta = casas_en_permuta - 1, valor_casas_en_permuta = valor_casas_en_permuta - (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_permuta = casas_en_permuta - 1, valor_casas_en_permuta = valor_casas_en_permuta - (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_permuta = casas_en_permuta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta - 1, valor_casas_en_permuta = valor_casas_en_permuta - (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta - 1, valor_casas_en_permuta = valor_casas_en_permuta - (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_permuta = casas_en_permuta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			#endregion
@@ -287,28 +296,31 @@ namespace SolraRix.Model.Managers
 			#region Query
 			if (new_value)
 			{
+				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = id_casa, venta = true } });
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta + 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			else
 			{
+				Master_Manager.DataBase.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + id_casa + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + id_casa + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
 				if (!fav.renta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 				else
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
-					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
+					Master_Manager.DataBaseFav.set_Query("UPDATE balance SET casas_en_venta = casas_en_venta - 1 WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
 				}
 			}
 			#endregion
@@ -319,8 +331,10 @@ namespace SolraRix.Model.Managers
         {
             for (int i = 0; i < f.Length; i++)
             {
-				DataRowCollection b = Master_Manager.DataBase.LoadData("SELECT fecha FROM venta WHERE estado > 0 AND id_casa = " + f[i].id_casa.ToString() + " LIMIT 1").Rows;
+				DataRowCollection b = Master_Manager.DataBase.LoadData("SELECT fecha, estado FROM venta WHERE estado > 0 AND id_casa = " + f[i].id_casa.ToString() + " LIMIT 1").Rows;
 				if ((b.Count != 0 && DateTime.Compare(b[0].ItemArray[0] is DateTime ? (DateTime)b[0].ItemArray[0] : DateTime.Today, DateTime.Today) >= 0 && (long)b[0].ItemArray[1] != 0) == false)
+					f[i].venta = false;
+				if (!f[i].venta && !f[i].renta && !f[i].permuta)
 					continue;
 
                 #region Validar Tipo
@@ -353,7 +367,7 @@ namespace SolraRix.Model.Managers
 			try
 			{
 				Master_Manager.DataBase.set_Query("DELETE FROM balance WHERE (casas_en_venta = 0 AND casas_en_renta = 0 AND casas_en_permuta = 0 AND casas_visitadas = 0 AND casas_favoritas = 0) OR (periodo = '1900-01') OR (NOT fecha_inicio < fecha_fin)");
-				Master_Manager.DataBase.set_Query("DELETE FROM casas WHERE (dimensiones = 0 AND id NOT IN (SELECT id_casa FROM renta) AND id NOT IN (SELECT id_casa FROM venta) AND id NOT IN (SELECT id_casa FROM permuta))");
+				Master_Manager.DataBase.set_Query("DELETE FROM casa WHERE (superficie = 0 AND id NOT IN (SELECT id_casa FROM renta) AND id NOT IN (SELECT id_casa FROM venta) AND id NOT IN (SELECT id_casa FROM permuta))");
 				Master_Manager.DataBase.set_Query("DELETE FROM foto WHERE foto IS NULL OR id_casa = 0");
 				Master_Manager.DataBase.set_Query("DELETE FROM habitacion WHERE habitaciones IS NULL OR habitaciones = ''");
 				Master_Manager.DataBase.set_Query("DELETE FROM servicios_adicionales WHERE amueblada = 0 AND aire_acondicionado = 0 AND bomba_agua = 0 AND calefaccion = 0 AND cercado = 0 AND comision = 0 AND confort = 0 AND domotica = 0 AND electricidad = 0 AND gas = 0 AND hipotecable = 0 AND linea_fija = 0 AND luz_krolar = 0 AND oportunidad = 0 AND rapido_gestion = 0  AND reformado = 0 AND id_casa NOT IN (SELECT id_casa FROM proveedor)");
