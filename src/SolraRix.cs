@@ -68,9 +68,16 @@ namespace SolraRix
         {
             foreach (Process process in Process.GetProcesses())
             {
-                if (process.ProcessName == StringResources.GetString(-114108881) || process.ProcessName == StringResources.GetString(-114108879))
+                try
                 {
-                    return true;
+                    if (process.ProcessName == StringResources.GetString(-114108881) || process.ProcessName == StringResources.GetString(-114108879))
+                    {
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // el proceso terminó después de listarlo
                 }
             }
             return false;
