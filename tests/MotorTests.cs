@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -49,7 +50,7 @@ namespace SolraRix.Tests
         {
             string path = BasesDeDatos.AbrirNuevas();
 
-            Assert.ThrowsAny<Exception>(() => Master_Manager.InitializeDatabases(path, "otra contraseña"));
+            Assert.Throws<SQLiteException>(() => Master_Manager.InitializeDatabases(path, "otra contraseña"));
         }
 
         [Fact]
@@ -126,8 +127,12 @@ namespace SolraRix.Tests
             for (int i = 0; i < 100 && (aplicacion == 0 || reportes == 0); i++)
             {
                 Thread.Sleep(100);
-                aplicacion = logs.LoadData("SELECT Time FROM AplicacionLogs WHERE Log = 'log " + marca + "'").Rows.Count;
-                reportes = logs.LoadData("SELECT Time FROM ReportesLogs WHERE LogClase = 'MotorTests' AND Log = 'reporte " + marca + "'").Rows.Count;
+                try
+                {
+                    aplicacion = logs.LoadData("SELECT Time FROM AplicacionLogs WHERE Log = 'log " + marca + "'").Rows.Count;
+                    reportes = logs.LoadData("SELECT Time FROM ReportesLogs WHERE LogClase = 'MotorTests' AND Log = 'reporte " + marca + "'").Rows.Count;
+                }
+                catch (SQLiteException) { } // el hilo de los logs aún no ha creado sus tablas
             }
 
             Assert.Equal(1, aplicacion);
