@@ -196,7 +196,7 @@ internal static class StringResources
         { -114108432, "smtp_ssl" },
         { -114108657, "Enviando la propiedad por correo" },
         { -114108651, "Error enviando la propiedad por correo: " },
-        { -114108620, "Propiedad enviada correctamente" },
+        { -114108620, "Envío de la propiedad en curso" },
         { -114108571, "Envío de correo terminado " },
         #endregion
         #region CasaManager

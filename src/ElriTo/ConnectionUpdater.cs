@@ -2951,8 +2951,8 @@ namespace SolraRix.Connection
             campos.Add(new KeyValuePair<string, JsonValue>("id_provincia", new JsonPrimitive(propiedad.casa.id_provincia)));
             campos.Add(new KeyValuePair<string, JsonValue>("id_municipio", new JsonPrimitive(propiedad.casa.id_municipio)));
             campos.Add(new KeyValuePair<string, JsonValue>("id_localidad", new JsonPrimitive(propiedad.casa.id_localidad)));
-            campos.Add(new KeyValuePair<string, JsonValue>("longitude", propiedad.casa.longituded == double.NaN ? null : propiedad.casa.longituded.ToString()));
-            campos.Add(new KeyValuePair<string, JsonValue>("latitude", propiedad.casa.latituded == double.NaN ? null : propiedad.casa.latituded.ToString()));
+            campos.Add(new KeyValuePair<string, JsonValue>("longitude", double.IsNaN(propiedad.casa.longituded) ? null : propiedad.casa.longituded.ToString()));
+            campos.Add(new KeyValuePair<string, JsonValue>("latitude", double.IsNaN(propiedad.casa.latituded) ? null : propiedad.casa.latituded.ToString()));
 
             JsonPrimitive[] valores = new JsonPrimitive[propiedad.casa.id_extras.Length];
             if (valores.Length != 0)
@@ -3060,7 +3060,7 @@ namespace SolraRix.Connection
                 UploadProgress(this, new TaskProgressEventHandle(0, 0, StringResources.GetString(-114108657), false, false));
             try
             {
-                smtp.Send(mensaje);
+                smtp.SendAsync(mensaje, null);
             }
             catch (Exception ex)
             {

@@ -68,6 +68,7 @@ namespace SolraRix.DorleVanTV
             this.m_TVgenerator.ProgressChanged += this.M_TVgenerator_ProgressChanged;
             this.m_TVgenerator.DoWork += this.M_TVgenerator_DoWork;
 
+            this.SetIsWorking(true);
             this.m_TVgenerator.RunWorkerAsync(this.m_TVargs);
         }
 
@@ -209,10 +210,68 @@ namespace SolraRix.DorleVanTV
             this.SetIsWorking(false);
         }
 
-        private static string[] GetStringsInBasquedaResult(BusquedaResultDTO BusqRes, TV_arg arguments)
+        internal static string[] GetStringsInBasquedaResult(BusquedaResultDTO BusqRes, TV_arg arguments)
         {
-            string[] Return = new string[0];
-            return Return;
+            List<string> Return = new List<string>();
+            BusquedaVentaResultDTO venta = BusqRes as BusquedaVentaResultDTO;
+            BusquedaPermutaResultDTO permuta = BusqRes as BusquedaPermutaResultDTO;
+
+            foreach (Info info in arguments.Info)
+            {
+                switch (info)
+                {
+                    case Info.ref_number: Return.Add("Ref: " + BusqRes.casa.id); break;
+                    case Info.cuartos_Banos: Return.Add("Cuartos: " + BusqRes.Dormitorios + " - Banos: " + BusqRes.Bannos); break;
+                    case Info.superficie: Return.Add("Superficie: " + BusqRes.Superficie + " m2"); break;
+                    case Info.piso: Return.Add("Piso: " + BusqRes.Piso); break;
+                    case Info.tipo_propiedad: Return.Add("Tipo: " + BusqRes.Tipo_casa); break;
+                    case Info.tipo_construccion: Return.Add("Construccion: " + BusqRes.Tipo_construccion); break;
+                    case Info.tipo_estado: Return.Add("Estado: " + BusqRes.Estado_casa); break;
+                    case Info.tipo_cocina: Return.Add("Cocina: " + BusqRes.Tipo_cocina); break;
+                    case Info.provincia: Return.Add(BusqRes.Provincia); break;
+                    case Info.municipio: Return.Add(BusqRes.Municipio); break;
+                    case Info.localidad: if (BusqRes.Localidad != string.Empty) Return.Add(BusqRes.Localidad); break;
+                    case Info.contact_nombre:
+                    case Info.contact_telefono:
+                    case Info.contact_correo:
+                    case Info.contact_es_gestor:
+                    case Info.servicios:
+                        string contacto = GetStringInContacto(BusqRes, info);
+                        if (contacto != string.Empty) Return.Add(contacto);
+                        break;
+                    case Info.precio_condicion:
+                        if (venta != null) Return.Add("Precio: " + venta.Precio);
+                        if (permuta != null) Return.Add("Condicion: " + permuta.Condicion);
+                        break;
+                    case Info.descripcion_inmueble: if (BusqRes.Casa_Descripcion != string.Empty) Return.Add(BusqRes.Casa_Descripcion); break;
+                    case Info.descripcion_operacion:
+                        if (venta != null && venta.Venta_Descripcion != string.Empty) Return.Add(venta.Venta_Descripcion);
+                        if (permuta != null && permuta.Permuta_Descripcion != string.Empty) Return.Add(permuta.Permuta_Descripcion);
+                        break;
+                    case Info.extras: if (BusqRes.Extras != string.Empty) Return.Add("Extras: " + BusqRes.Extras); break;
+                }
+            }
+
+            return Return.ToArray();
+        }
+
+        /// <summary>
+        /// Linea con los datos del contacto de la casa (el contacto tiene el avatar, tipo WPF: aparte del resto)
+        /// </summary>
+        private static string GetStringInContacto(BusquedaResultDTO BusqRes, Info info)
+        {
+            ContactoDTO contacto = BusqRes.Contacto;
+            if (contacto == null) return string.Empty;
+
+            switch (info)
+            {
+                case Info.contact_nombre: return "Contacto: " + contacto.nombre;
+                case Info.contact_telefono: return contacto.telefonos == string.Empty ? string.Empty : "Tel: " + contacto.telefonos;
+                case Info.contact_correo: return contacto.correos == string.Empty ? string.Empty : "Correo: " + contacto.correos;
+                case Info.contact_es_gestor: return contacto.nombre_gestor == string.Empty ? string.Empty : "Gestor: " + contacto.nombre_gestor;
+                case Info.servicios: return contacto.servicios == string.Empty ? string.Empty : "Servicios: " + contacto.servicios;
+            }
+            return string.Empty;
         }
 
         private static Bitmap WriteOnRawImage(byte[] RawImage, int ImageWidth, int ImageHeight, string[] Strings)

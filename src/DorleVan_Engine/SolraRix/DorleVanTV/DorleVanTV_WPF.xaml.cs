@@ -116,6 +116,7 @@ namespace SolraRix.DorleVanTV
             this.m_TVgenerator.ProgressChanged += this.M_TVgenerator_ProgressChanged;
             this.m_TVgenerator.DoWork += this.M_TVgenerator_DoWork;
 
+            this.SetIsWorking(true);
             this.m_TVgenerator.RunWorkerAsync(this.m_TVargs);
         }
 
@@ -205,7 +206,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs));
 
                             ImageRoute = venta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -244,7 +245,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs));
 
                             ImageRoute = permuta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -254,6 +255,14 @@ namespace SolraRix.DorleVanTV
                             }
 
                             ImageRoute = ImageRoute + Path.DirectorySeparatorChar + result.casa.id + ".jpg";
+
+                            JpegBitmapEncoder encoder = new JpegBitmapEncoder();
+                            encoder.Frames.Add(BitmapFrame.Create(ImageData));
+
+                            using (Stream stream = File.Create(ImageRoute))
+                            {
+                                encoder.Save(stream);
+                            }
                         }
                         catch (Exception exc)
                         {
@@ -279,12 +288,6 @@ namespace SolraRix.DorleVanTV
         private void M_TVgenerator_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.SetIsWorking(false);
-        }
-
-        private static string[] GetStringsInBasquedaResult(BusquedaResultDTO BusqRes, TV_arg arguments)
-        {
-            string[] Return = new string[0];
-            return Return;
         }
 
         private MainWindow temporal_window = null;
