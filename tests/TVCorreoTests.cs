@@ -47,7 +47,7 @@ namespace SolraRix.Tests
         {
             BasesDeDatos.AbrirNuevas();
             CargarCasas(false);
-            TV_arg args = Argumentos(Path.GetTempPath(), Info.ref_number, Info.cuartos_Banos, Info.superficie,
+            TV_arg args = Argumentos(Path.GetTempPath(), Info.ref_number, Info.cuartos_Banos, Info.superficie, Info.piso, Info.localidad,
                                      Info.provincia, Info.municipio, Info.precio_condicion, Info.descripcion_operacion);
 
             BusquedaVentaResultDTO[] ventas = Master_Manager.BusquedaVentaManager.SearchVentas(new BusquedaVentaDTO(), false);

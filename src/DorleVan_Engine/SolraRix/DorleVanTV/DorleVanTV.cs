@@ -223,7 +223,7 @@ namespace SolraRix.DorleVanTV
                     case Info.ref_number: Return.Add("Ref: " + BusqRes.casa.id); break;
                     case Info.cuartos_Banos: Return.Add("Cuartos: " + BusqRes.Dormitorios + " - Banos: " + BusqRes.Bannos); break;
                     case Info.superficie: Return.Add("Superficie: " + BusqRes.Superficie + " m2"); break;
-                    case Info.piso: Return.Add("Piso: " + BusqRes.Piso); break;
+                    case Info.piso: if (BusqRes.Piso != new CasaDTO().piso) Return.Add("Piso: " + BusqRes.Piso); break;
                     case Info.tipo_propiedad: Return.Add("Tipo: " + BusqRes.Tipo_casa); break;
                     case Info.tipo_construccion: Return.Add("Construccion: " + BusqRes.Tipo_construccion); break;
                     case Info.tipo_estado: Return.Add("Estado: " + BusqRes.Estado_casa); break;
