@@ -32,6 +32,6 @@ namespace SolraRix.Connection
         /// <summary>
         /// All resources
         /// </summary>
-        All = 1 << 20
+        All = Imagenes | visitasVirtuales | ImagenesContactos | ImagenesPublicidad
     }
 }
