@@ -14,7 +14,7 @@
 # Direcciones (claves de configuración en el motor):
 #   /conexion                         comprobación de conexión (CheckIfDorleVanConnection, ConnectionMonitor)
 #   /                                 página de inicio (CheckIfInternetConnection)
-#   /version_bd.txt                   versión de la base de datos (uri_version_bd)
+#   /version_bd.txt                   versión de la base de datos (uri_version_bd; ?version=X contesta X, para probar otra versión)
 #   /listas/<lista>                   provincias, municipios, localidades, ... (uri_listas), codificado
 #   /actualizacion?init=A-M-D&end=A-M-D   {"casas","contactos","acciones"} modificados en [init, end) (uri_actualizacion), codificado
 #   /publicidad                       anuncios (uri_publicidad), codificado
@@ -113,7 +113,14 @@ def jpeg(nombre):
 # --- Datos ---
 def cargar():
     with open(DATOS, encoding='utf-8') as f:
-        return json.load(f)
+        datos = json.load(f)
+    # como el servidor real, cada objeto lleva todas sus claves (null si no aplica): el motor lee item[clave] sin ContainsKey
+    for accion in datos['acciones']:
+        for clave in ('precio', 'periodo', 'condicion', 'descripcion', 'servicios'):
+            accion.setdefault(clave, None)
+    for casa in datos['casas']:
+        casa.setdefault('visita_virtual_server', None)
+    return datos
 
 
 def fecha(texto):
@@ -175,7 +182,8 @@ class Manejador(BaseHTTPRequestHandler):
         if partes == ['conexion']:
             return self.responder(200, 'OK\n')
         if partes == ['version_bd.txt']:
-            return self.responder(200, datos['version_bd'] + '\n')
+            version = parse_qs(url.query).get('version', [datos['version_bd']])[0]   # ?version=X: un servidor de otra versión
+            return self.responder(200, version + '\n')
         if len(partes) == 2 and partes[0] == 'listas' and partes[1] in LISTAS:
             return self.json(datos[partes[1]])
         if partes == ['actualizacion']:

@@ -99,17 +99,6 @@ namespace SolraRix.Tests
         }
 
         [Fact]
-        public void Depurar()
-        {
-            BasesDeDatos.AbrirNuevas();
-            string t = new WebClient().DownloadString("http://www.listings-host.example/actualizacion?init=2019-4-20&end=2019-10-17&random=2087041831");
-            string d = Utils.DecodeText(t);
-            Console.WriteLine(d);
-            Type jv = Assembly.Load(typeof(Updater).Assembly.GetReferencedAssemblies().First(a => a.Name == "System.Json")).GetType("System.Json.JsonValue");
-            try { jv.GetMethod("Parse").Invoke(null, new object[] { d }); } catch (Exception e) { Console.WriteLine(e.InnerException); }
-        }
-
-        [Fact]
         public void Actualizar_por_internet_carga_las_listas_y_pide_todas_las_fechas()
         {
             Motor.SinContextoDeXunit();
@@ -117,9 +106,8 @@ namespace SolraRix.Tests
             List<string> mensajes = new List<string>();
             Updater u = NuevoUpdater(mensajes);
 
-            Exception wpf = Record.Exception(() => u.UpdateByInternet());
-            foreach (string m in mensajes) Console.WriteLine("progreso: " + m);
-            Console.WriteLine("se detiene en: " + (wpf == null ? "(nada)" : wpf.GetType().Name + ": " + wpf.Message));
+            // Bajo Mono se detiene en el paso de los contactos (ContactoDTO tiene un campo WPF).
+            Record.Exception(() => u.UpdateByInternet());
 
             Assert.Equal(new long[] { 1, 2 }, Master_Manager.ProvinciaManager.loadIdFromDB().OrderBy(x => x));
             Assert.Equal(new long[] { 10, 11, 20 }, Master_Manager.MunicipioManager.loadIdFromDB().OrderBy(x => x));
@@ -128,6 +116,131 @@ namespace SolraRix.Tests
             Assert.False(Master_Manager.ActualizacionManager.GetInicialStateBD());
             Assert.Contains("100%", mensajes);
             Assert.Equal(FinalResult.OK, u.FinalResult);
+        }
+
+        // --- ayudas: System.Json no está referenciado por las pruebas; se usa el del motor ---
+        static object Json(string texto)
+        {
+            AssemblyName nombre = typeof(Updater).Assembly.GetReferencedAssemblies().First(a => a.Name == "System.Json");
+            return Assembly.Load(nombre).GetType("System.Json.JsonValue").GetMethod("Parse").Invoke(null, new object[] { texto });
+        }
+
+        static object Campo(object json, string clave)
+        {
+            return json.GetType().GetProperty("Item", new[] { typeof(string) }).GetValue(json, new object[] { clave });
+        }
+
+        static int Cuenta(object json)
+        {
+            return (int)json.GetType().GetProperty("Count").GetValue(json, null);
+        }
+
+        static long[] Ids(string sql)
+        {
+            return Master_Manager.DataBase.LoadData(sql).Rows.Cast<System.Data.DataRow>().Select(r => (long)r[0]).OrderBy(x => x).ToArray();
+        }
+
+        static CasaDTO Casa(long id, string visita)
+        {
+            CasaDTO c = new CasaDTO();
+            c.id = id;
+            c.nombre = "Casa " + id;
+            c.id_extras = new long[0];
+            c.id_acciones_asociadas = new long[0];
+            c.visita_virtual_server = visita;
+            return c;
+        }
+
+        [Fact]
+        public void El_fichero_del_servidor_se_decodifica_y_sus_acciones_son_ventas_rentas_y_permutas()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            object datos = Json(Utils.DecodeText(File.ReadAllText(servidor.EscribirFichero())));
+            Assert.Equal(6, Cuenta(Campo(datos, "casas")));
+            Assert.Equal(3, Cuenta(Campo(datos, "contactos")));
+            Assert.Equal(7, Cuenta(Campo(datos, "acciones")));
+
+            Master_Manager.CasaManager.loadData(Enumerable.Range(1, 6).Select(i => Casa(i, string.Empty)).ToArray());
+            List<string> mensajes = new List<string>();
+            Updater u = NuevoUpdater(mensajes);
+            typeof(Updater).GetMethod("actualizarAcciones", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(u, new object[] { Campo(datos, "acciones") });
+
+            // la acción 7 (venta de la casa 6) venció: no se guarda
+            Assert.Equal(new long[] { 1, 5 }, Ids("SELECT id FROM venta"));
+            Assert.Equal(new long[] { 2, 3 }, Ids("SELECT id FROM renta"));
+            Assert.Equal(new long[] { 4, 6 }, Ids("SELECT id_casa FROM permuta"));
+            Assert.Contains("Acción vencida ID: 7", mensajes);
+        }
+
+        [Fact]
+        public void Una_visita_virtual_se_descarga_se_guarda_y_se_lee()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            Master_Manager.CasaManager.loadData(new[] { Casa(1, "vedado.jpg"), Casa(2, string.Empty) });
+
+            NuevoUpdater(new List<string>()).DownloadVirtualVisits();
+
+            VisitaVirtualDTO visita = Master_Manager.VisitaVirtualManager.GetData(1);
+            Assert.Equal("vedado.jpg", visita.nombre);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, visita.visita.Take(2));
+            Assert.Null(Master_Manager.VisitaVirtualManager.GetData(2));
+            Assert.Equal(new long[] { 1 }, Ids("SELECT id FROM casa WHERE visita_virtual = 1"));
+        }
+
+        [Fact]
+        public void Las_comprobaciones_de_conexion_dependen_del_servidor()
+        {
+            Assert.True(Updater.CheckIfDorleVanConnection());
+            Assert.True(Updater.CheckIfInternetConnection());
+
+            ServidorDePrueba.Desconectar();
+            Assert.False(Updater.CheckIfDorleVanConnection());
+            Assert.False(Updater.CheckIfInternetConnection());
+        }
+
+        [Fact]
+        public void Sin_servidor_la_actualizacion_termina_con_error_de_conexion()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            ServidorDePrueba.Desconectar();
+            Updater u = NuevoUpdater(new List<string>());
+
+            Assert.False(u.UpdateByInternet());
+            Assert.Equal(FinalResult.ConnetionError, u.FinalResult);
+            Assert.Empty(Master_Manager.ProvinciaManager.loadIdFromDB());
+        }
+
+        [Fact]
+        public void Con_otra_version_de_base_de_datos_no_se_actualiza()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            Master_Manager.ConfiguracionManager.set_("uri_version_bd", "/version_bd.txt?version=1.5");
+            Updater u = NuevoUpdater(new List<string>());
+
+            Assert.False(u.UpdateByInternet());
+            Assert.Equal(FinalResult.DataBaseErrorVersion, u.FinalResult);
+            Assert.Empty(Master_Manager.ProvinciaManager.loadIdFromDB());
+        }
+
+        [Fact]
+        public void La_actualizacion_en_segundo_plano_carga_las_listas()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            ElriTo.Connection.AsyncUpdater a = new ElriTo.Connection.AsyncUpdater();
+
+            a.Update();
+            for (int i = 0; i < 600 && a.Updating; i++)
+                System.Threading.Thread.Sleep(100);
+
+            Assert.False(a.Updating);
+            Assert.True(a.Inicialized);
+            Assert.Equal(new long[] { 1, 2 }, Master_Manager.ProvinciaManager.loadIdFromDB().OrderBy(x => x));
         }
     }
 }

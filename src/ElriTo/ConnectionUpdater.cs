@@ -2903,7 +2903,7 @@ namespace SolraRix.Connection
                 PingReply reply = ping.Send(ip);
                 conectado = reply.Status == IPStatus.Success;
             }
-            catch (PingException)
+            catch (Exception)
             {
             }
             return conectado;

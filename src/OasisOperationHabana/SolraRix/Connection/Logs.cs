@@ -85,7 +85,7 @@ namespace ElriTo.Connection
             _UpdRepPath = SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.get_("UPD.Path");
 
             //Conn
-            _serverConnection = new ConnectionMonitor("Habana");
+            _serverConnection = new ConnectionMonitor();
             _serverConnection.AddStatusChanged(new EventHandler(_newConnection));
             _serverConnection.Start();
 

@@ -21,7 +21,7 @@ namespace SolraRix.Model.Managers
         /// <returns></returns>
         public VisitaVirtualDTO GetData(long id_casa)
         {
-            string query = "select id_casa,descripcion,visita from OasisVisitasVirtuales where id_casa = " + id_casa + ";";
+            string query = "select id_casa,descripcion,visita,nombre from OasisVisitasVirtuales where id_casa = " + id_casa + ";";
             System.Data.DataRowCollection nData = Master_Manager.DataBase.LoadData(query).Rows;
             VisitaVirtualDTO v;
 
@@ -32,6 +32,7 @@ namespace SolraRix.Model.Managers
             v.id_casa = (long)nData[0].ItemArray[0];
             v.descripcion = nData[0].ItemArray[1] is string ? (string)nData[0].ItemArray[1] : string.Empty;
             v.visita = nData[0].ItemArray[2] is byte[] ? (byte[])nData[0].ItemArray[2] : null;
+            v.nombre = nData[0].ItemArray[3] is string ? (string)nData[0].ItemArray[3] : string.Empty;
             return v;
         }
 
