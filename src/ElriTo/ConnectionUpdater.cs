@@ -906,7 +906,8 @@ namespace SolraRix.Connection
 
             if (contacts != null)
                 foreach (ContactoDTO c in contacts)
-                    colaTareas.Enqueue(new ContactSaveTask(c));
+                    if (c.avatarserver != string.Empty)
+                        colaTareas.Enqueue(new ContactSaveTask(c));
         }
 
         bool actualizarAcciones(JsonArray accionesUpd)
@@ -1672,22 +1673,8 @@ namespace SolraRix.Connection
                     fotosTemp.Add(fotoKey, new List<FotoDTO>(new FotoDTO[] { foto }));
             }
 
-            DataRowCollection results = Master_Manager.DataBase.LoadData("select id_casa, foto.nombre from foto").Rows;
-            Dictionary<long, List<string>> nombrefotobd = new Dictionary<long, List<string>>();
-
-            foreach (DataRow d in results)
-            {
-                long id_casa = (long)d.ItemArray[0];
-                string nombre = (string)d.ItemArray[1];
-
-                if (nombrefotobd.ContainsKey(id_casa))
-                    nombrefotobd[id_casa].Add(nombre);
-                else
-                    nombrefotobd.Add(id_casa, new List<string>(new string[] { nombre }));
-            }
-
             Dictionary<long, string> avatares = new Dictionary<long, string>();
-            results = Master_Manager.DataBase.LoadData("select id_casa, nombre from OasisVisitasVirtuales").Rows;
+            DataRowCollection results = Master_Manager.DataBase.LoadData("select id_casa, nombre from OasisVisitasVirtuales").Rows;
             foreach (DataRow d in results)
                 avatares.Add((long)d.ItemArray[0], d.ItemArray[1] is DBNull ? string.Empty : (string)d.ItemArray[1]);
 
@@ -1912,9 +1899,6 @@ namespace SolraRix.Connection
 
                     JsonArray fotos = (JsonArray)(((JsonValue)ca)["fotos"]);
                     casa.fotos_server = string.Empty;
-                    List<string> nombresfotosbd = nombrefotobd.ContainsKey(casa.id)
-                        ? nombrefotobd[casa.id]
-                        : new List<string>();
                     Dictionary<string, FotoDTO> fotosDic = new Dictionary<string, FotoDTO>();
                     List<FotoDTO> fotosCasaLocal = new List<FotoDTO>();
                     if (fotosTemp.ContainsKey(casa.id))
@@ -1930,28 +1914,25 @@ namespace SolraRix.Connection
                         try
                         {
                             f = (JsonObject)fotos[i];
-                            if (!nombresfotosbd.Contains((string)((JsonValue)f)["original_name"]))
+                            foto = new FotoDTO();
+                            foto.id = long.Parse(((JsonPrimitive)(((JsonValue)f)["id"])).ToString());
+                            foto.id_casa = casa.id;
+                            foto.nombre = (string)((JsonValue)f)["original_name"];
+                            if (((JsonValue)f).ContainsKey("order"))
+                                foto.portada = !(0 == (int.Parse(((JsonPrimitive)(((JsonValue)f)["order"])).ToString())));
+                            if (((JsonValue)f).ContainsKey(StringResources.GetString(-114098753)))
+                                foto.descripcion = ((JsonValue)f)[StringResources.GetString(-114098753)] == null
+                                    ? string.Empty
+                                    : getString((JsonPrimitive)(((JsonValue)f)[StringResources.GetString(-114098753)]));
+                            fotosDic.Add(foto.nombre, foto);
+                            if (service_image)
                             {
-                                foto = new FotoDTO();
-                                foto.id = long.Parse(((JsonPrimitive)(((JsonValue)f)["id"])).ToString());
-                                foto.id_casa = casa.id;
-                                foto.nombre = (string)((JsonValue)f)["original_name"];
-                                if (((JsonValue)f).ContainsKey("order"))
-                                    foto.portada = !(0 == (int.Parse(((JsonPrimitive)(((JsonValue)f)["order"])).ToString())));
-                                if (((JsonValue)f).ContainsKey(StringResources.GetString(-114098753)))
-                                    foto.descripcion = ((JsonValue)f)[StringResources.GetString(-114098753)] == null
-                                        ? string.Empty
-                                        : getString((JsonPrimitive)(((JsonValue)f)[StringResources.GetString(-114098753)]));
-                                fotosDic.Add(foto.nombre, foto);
-                                if (service_image)
-                                {
-                                    fpRef = foto;
-                                    service_image = false;
-                                }
-
-                                if (foto.portada)
-                                    fp = foto;
+                                fpRef = foto;
+                                service_image = false;
                             }
+
+                            if (foto.portada)
+                                fp = foto;
                         }
                         catch (Exception e)
                         {

@@ -115,8 +115,8 @@ namespace SolraRix.Model.Managers
                                                             FormatDate(p.fecha_modificado) + "," +
                                                             FormatDate(p.fecha_vencimiento) + "," +
                                                             (p.mostrar? "1": "0") + "," +
-                                                            ":foto_banner," +
-                                                            ":foto" +
+                                                            "@value0," +
+                                                            "@value1" +
                                                         ")", p.foto_banner_raw, p.foto_raw);
         }
         public static void SetData(DTO.PublicidadDTO p, DataBase db)
@@ -155,8 +155,8 @@ namespace SolraRix.Model.Managers
                                                             FormatDate(p.fecha_modificado) + "," +
                                                             FormatDate(p.fecha_vencimiento) + "," +
                                                             (p.mostrar ? "1" : "0") + "," +
-                                                            ":foto_banner," +
-                                                            ":foto" +
+                                                            "@value0," +
+                                                            "@value1" +
                                                         ")", p.foto_banner_raw, p.foto_raw);
             }
             catch (Exception)
@@ -197,8 +197,8 @@ namespace SolraRix.Model.Managers
                                                             FormatDate(p.fecha_modificado) + "," +
                                                             FormatDate(p.fecha_vencimiento) + "," +
                                                             (p.mostrar ? "1" : "0") + "," +
-                                                            ":foto_banner," +
-                                                            ":foto" +
+                                                            "@value0," +
+                                                            "@value1" +
                                                         ")", p.foto_banner_raw, p.foto_raw);
         }
  
@@ -303,7 +303,7 @@ namespace SolraRix.Model.Managers
             }
 
             if (first_data_has_change)
-                c.Add("WHERE id=" + x.id + ";");
+                c.Add(" WHERE id=" + x.id + ";");
 
             return first_data_has_change ? c.Concatenate() : string.Empty;
         }

@@ -277,9 +277,14 @@ namespace SolraRix.Model.Managers
                 throw new ArgumentException("Debe ser >= 1 !");
             }
 
+            //el avatar se guarda con el id del contacto si aun no tiene uno
+            if (contacto.id_avatarimage == 0)
+                contacto.id_avatarimage = contacto.id;
+
             try
             {
                 dataBase.insertBinary("INSERT OR REPLACE INTO avatar VALUES(" + contacto.id_avatarimage + "," + contacto.id + ",'" + EscapeSql(contacto.avatarserver) + "',@value);", contacto.avatar_raw);
+                dataBase.set_Query("UPDATE contacto SET id_avatarimage = " + contacto.id_avatarimage + " WHERE id = " + contacto.id + ";");
             }
             catch (Exception) { }
         }
