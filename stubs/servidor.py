@@ -8,6 +8,8 @@
 #   python3 stubs/servidor.py --puerto 8765      sirve HTTP en 127.0.0.1:8765 como destino de
 #                                                 http_proxy=http://127.0.0.1:8765 (las peticiones
 #                                                 llegan con la URL absoluta http://www.listings-host.example/...)
+#   python3 stubs/servidor.py --puerto 0 --hasta-cerrar-entrada
+#                                                 un puerto libre (lo imprime); termina al cerrarse su entrada
 #   python3 stubs/servidor.py --fichero RUTA     escribe el fichero codificado que lee
 #                                                 Updater.UpdateByServerFile(RUTA) y termina
 #
@@ -29,6 +31,7 @@ import json
 import os
 import random
 import sys
+import threading
 import zlib
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit, parse_qs, unquote
@@ -214,6 +217,8 @@ def main():
     g = p.add_mutually_exclusive_group(required=True)
     g.add_argument('--puerto', type=int, help='puerto local donde servir (0 = uno libre)')
     g.add_argument('--fichero', help='escribe aquí el fichero codificado para UpdateByServerFile y termina')
+    p.add_argument('--hasta-cerrar-entrada', action='store_true',
+                   help='termina cuando se cierra su entrada estándar (cuando muere el proceso que lo arrancó)')
     a = p.parse_args()
 
     if a.fichero:
@@ -226,6 +231,11 @@ def main():
     servidor.daemon_threads = True
     print('servidor de prueba en http://127.0.0.1:%d (use http_proxy=http://127.0.0.1:%d)'
           % (servidor.server_address[1], servidor.server_address[1]), flush=True)
+    if a.hasta_cerrar_entrada:
+        def vigilar():
+            sys.stdin.read()
+            servidor.shutdown()
+        threading.Thread(target=vigilar, daemon=True).start()
     try:
         servidor.serve_forever()
     except KeyboardInterrupt:

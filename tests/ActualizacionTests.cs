@@ -34,11 +34,13 @@ namespace SolraRix.Tests
             Proxy = Environment.GetEnvironmentVariable("http_proxy");
             if (string.IsNullOrEmpty(Proxy))
             {
-                propio = Process.Start(new ProcessStartInfo("python3", "stubs/servidor.py --puerto 0")
+                // termina solo cuando se cierra su entrada, aunque este proceso muera sin llamar a Dispose
+                propio = Process.Start(new ProcessStartInfo("python3", "stubs/servidor.py --puerto 0 --hasta-cerrar-entrada")
                 {
                     WorkingDirectory = Raiz,
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
+                    RedirectStandardInput = true,
                 });
                 // "servidor de prueba en http://127.0.0.1:PUERTO (use http_proxy=...)"
                 string linea = propio.StandardOutput.ReadLine();
