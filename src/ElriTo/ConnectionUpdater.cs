@@ -602,7 +602,7 @@ namespace SolraRix.Connection
                     Utils.Logs.Add_Log("Intento #" + intentos + " Error actualizando Publicidad");
                 }
             }
-            if (intentos == 3)
+            if (intentos == 3 || servidor == null)
             {
                 Utils.Logs.Add_Log("No se pudo actualizar la Publicidad desde el servidor");
                 return;
@@ -610,7 +610,7 @@ namespace SolraRix.Connection
 
             Dictionary<long, PublicidadDTO> publicidad = new Dictionary<long, PublicidadDTO>();
 
-            PublicidadDTO[] publicidadAux = null;
+            PublicidadDTO[] publicidadAux = new PublicidadDTO[0];
             try
             {
                 publicidadAux = Master_Manager.PublicidadManager.GetData(false, false);
