@@ -33,17 +33,11 @@ namespace Visual_Habana_OasisWPF
 
             #region Conexión y actualización
             Console.WriteLine("Conexión con el servidor: " + Updater.CheckIfDorleVanConnection());
-            try
-            {
-                Console.WriteLine("Conexión a Internet: " + Updater.CheckIfInternetConnection());
-            }
-            catch (Exception ex)
-            {
-                // Bajo Mono, Ping.Send lanza SocketException (no PingException) si el nombre no resuelve.
-                Console.WriteLine("Conexión a Internet: falló, " + ex.GetType().Name + ": " + ex.Message);
-            }
+            Console.WriteLine("Conexión a Internet: " + Updater.CheckIfInternetConnection());
 
             Updater updater = new Updater();
+            // Sin imágenes ni visitas virtuales: sin licencia, pedirlas actualiza antes la publicidad, que usa tipos de WPF.
+            updater.DownloadsResources = DownloadsResources.None;
             string ultimo = "";
             updater.DownloadProgress += delegate (object sender, TaskProgressEventHandle e)
             {
