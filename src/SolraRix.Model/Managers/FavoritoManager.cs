@@ -162,6 +162,15 @@ namespace SolraRix.Model.Managers
 		#endregion
         
 		#region Insert/Update
+		/// <summary>
+		/// Quita la operacion de los favoritos de la casa en las dos BD; la fila que se queda sin operaciones se borra
+		/// </summary>
+		private static void Quitar(long id_casa, string operacion)
+		{
+			string query = "UPDATE favorito SET " + operacion + " = 0 WHERE id_casa = " + id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0";
+			Master_Manager.DataBase.set_Query(query);
+			Master_Manager.DataBaseFav.set_Query(query);
+		}
 
         public bool Update(VentaDTO venta, bool new_value)
         {
@@ -187,8 +196,7 @@ namespace SolraRix.Model.Managers
 			}
 			else
 			{
-				Master_Manager.DataBase.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + venta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
-				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + venta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Quitar(venta.id_casa, "venta");
 				if (!fav.renta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
@@ -228,8 +236,7 @@ namespace SolraRix.Model.Managers
 			}
 			else
 			{
-				Master_Manager.DataBase.set_Query("UPDATE favorito SET renta = 0 WHERE id_casa = " + renta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
-				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET renta = 0 WHERE id_casa = " + renta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Quitar(renta.id_casa, "renta");
 				if (!fav.venta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_renta = casas_en_renta - 1, valor_casas_en_renta = valor_casas_en_renta - (SELECT precio FROM renta WHERE id_casa = " + renta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
@@ -269,8 +276,7 @@ namespace SolraRix.Model.Managers
 			}
 			else
 			{
-				Master_Manager.DataBase.set_Query("UPDATE favorito SET permuta = 0 WHERE id_casa = " + permuta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
-				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET permuta = 0 WHERE id_casa = " + permuta.id_casa.ToString() + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Quitar(permuta.id_casa, "permuta");
 				if (!fav.venta && !fav.renta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_permuta = casas_en_permuta - 1, valor_casas_en_permuta = valor_casas_en_permuta - (SELECT valor FROM permuta WHERE id_casa = " + permuta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
@@ -310,8 +316,7 @@ namespace SolraRix.Model.Managers
 			}
 			else
 			{
-				Master_Manager.DataBase.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + id_casa + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
-				Master_Manager.DataBaseFav.set_Query("UPDATE favorito SET venta = 0 WHERE id_casa = " + id_casa + "; DELETE FROM favorito WHERE venta = 0 AND renta = 0 AND permuta = 0");
+				Quitar(id_casa, "venta");
 				if (!fav.renta && !fav.permuta)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas - 1, casas_en_venta = casas_en_venta - 1, valor_casas_en_venta = valor_casas_en_venta - (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
