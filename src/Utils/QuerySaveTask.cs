@@ -110,18 +110,18 @@ internal sealed partial class ContactSaveTask : SyncTask
 
     public override string Execute(DownloadQueue sender)
     {
-        //Chequear si no se esta usando en este momento
-        if (sender.IsCancelled)
-        {
-            return StringResources.GetString(-114101333);
-        }
-
         string url = DownloadQueue.ImageBaseUrl + StringResources.GetString(-114101322) + mContacto.avatarserver;
 
         for (int rounds = 0; rounds < DownloadQueue.MaxRounds; rounds++)
         {
             try
             {
+                //Chequear si no se esta usando en este momento
+                if (sender.IsCancelled)
+                {
+                    return StringResources.GetString(-114101333);
+                }
+
                 // Hace un download synchronico del avatar del contacto
                 mContacto.avatar_raw = sender.Downloader.DownloadData(url);
 
@@ -135,6 +135,12 @@ internal sealed partial class ContactSaveTask : SyncTask
             {
                 // Guardar el error en el log
                 Utils.Logs.Add_Log(StringResources.GetString(-114101298) + sender.CurrentName + StringResources.GetString(-114101289) + url + StringResources.GetString(-114101280) + ex.Message);
+
+                // Si el recurso no existe no se vuelve a intentar
+                if (ex is WebException && ex.Message.Contains(StringResources.GetString(-114101493)))
+                {
+                    break;
+                }
             }
         }
 
