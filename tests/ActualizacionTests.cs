@@ -174,6 +174,60 @@ namespace SolraRix.Tests
             Assert.Equal(new long[] { 2, 3 }, Ids("SELECT id FROM renta"));
             Assert.Equal(new long[] { 4, 6 }, Ids("SELECT id_casa FROM permuta"));
             Assert.Contains("Acción vencida ID: 7", mensajes);
+
+            // una acción de una casa que no está no se calla: Updater la anota en el log
+            Assert.Throws<KeyNotFoundException>(() => Master_Manager.GetSearchHelper().loadData(new[] {
+                new AccionDTO { id = 8, id_tipo_accion = 1, id_casas = new long[] { 99 }, fecha_vencimiento = DateTime.Today.AddDays(30) } }));
+        }
+
+        [Fact]
+        public void Las_casas_con_decimales_se_guardan_tambien_con_coma_decimal()
+        {
+            BasesDeDatos.AbrirNuevas();
+            CasaDTO casa = Casa(1, string.Empty);
+            casa.latituded = 23.13;
+            casa.superficie = 85.5;
+            casa.dormitorios = 2.5;
+            System.Globalization.CultureInfo cultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+            try
+            {
+                Master_Manager.CasaManager.loadData(new[] { casa });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultura;
+            }
+            CasaDTO leida = Master_Manager.CasaManager.GetData(1).Single();
+            Assert.Equal(new[] { 23.13, 85.5, 2.5 }, new[] { leida.latituded, leida.superficie, leida.dormitorios });
+        }
+
+        [Fact]
+        public void Las_fotos_repetidas_de_una_casa_se_quitan_y_quedan_la_portada_y_una_de_cada_nombre()
+        {
+            BasesDeDatos.AbrirNuevas();
+            Master_Manager.DataBase.set_Query("INSERT INTO foto (id_casa, portada, nombre, foto) VALUES (1, 1, 'a.jpg', x'FFD8'), (1, 0, 'b.jpg', x'FFD8'), "
+                + "(1, 0, 'b.jpg', x'FFD8'), (1, 0, 'o''c.jpg', x'FFD8'), (2, 0, 'b.jpg', x'FFD8')");
+
+            Master_Manager.FotosManager.RemoveFotoNameFromCasaList();
+
+            var filas = Master_Manager.DataBase.LoadData("SELECT id_casa, nombre FROM foto ORDER BY id").Rows.Cast<System.Data.DataRow>();
+            Assert.Equal(new[] { "1 a.jpg", "1 b.jpg", "1 o'c.jpg", "2 b.jpg" }, filas.Select(r => r[0] + " " + r[1]));
+        }
+
+        [Fact]
+        public void La_limpieza_y_la_retencion_finales_tratan_las_inspecciones_que_les_tocan()
+        {
+            BasesDeDatos.AbrirNuevas();
+            Master_Manager.DataBase.set_Query("INSERT INTO inspections (file_index, file_index_start, file_index_end, ADM_CPO_AGENT) VALUES (1, 0, 0, NULL), (2, 0, 0, 'ANA')");
+            Master_Manager.GetAuxiliaryHelper().Refresh();
+            Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections"));
+
+            Master_Manager.DataBase.set_Query("INSERT INTO inspections_commerce (file_index, fecha_cierre, estado_actual) VALUES (2, '"
+                + Utils.ConvertDateTimeToDateBD(DateTime.Today.AddDays(-30)) + "', 1), (3, '" + Utils.ConvertDateTimeToDateBD(DateTime.Today) + "', 1)");
+            Master_Manager.GetDataSeeder().ApplyRetentionWindow();
+            Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections_commerce WHERE Synced = 1"));
+            Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections WHERE Synced = 1"));
         }
 
         [Fact]
@@ -243,6 +297,13 @@ namespace SolraRix.Tests
             Assert.False(a.Updating);
             Assert.True(a.Inicialized);
             Assert.Equal(new long[] { 1, 2 }, Master_Manager.ProvinciaManager.loadIdFromDB().OrderBy(x => x));
+
+            // la de prueba actualiza una vez tras otra
+            ElriTo.Connection.AsyncUpdaterTest prueba = new ElriTo.Connection.AsyncUpdaterTest();
+            prueba.Inicilize();
+            prueba.Update();
+            prueba.Update();
+            Assert.False(prueba.Updating);
         }
     }
 }

@@ -79,6 +79,36 @@ namespace SolraRix.Tests
         }
 
         [Fact]
+        public void Clone_copia_los_criterios_sin_compartirlos()
+        {
+            CargarDatos();
+            var venta = new BusquedaVenta();
+            venta.Set_Provincia(Elegir(venta.Get_Provincia(), 1));
+            venta.Set_Precio_min(40000);
+            BusquedaVenta copia = venta.Clone();
+            Assert.Equal(new long[] { 1, 3 }, Ordenados(copia.Busca()));
+            copia.Reset_Precio();
+            Assert.Equal(new long[] { 1, 3 }, Ordenados(venta.Busca()));
+
+            var permuta = new BusquedaPermuta();
+            permuta.Set_Superficie_min(100);
+            permuta.Mostrar_Permutadas = true;
+            BusquedaPermuta copiaPermuta = permuta.Clone();
+            Assert.True(copiaPermuta.Mostrar_Permutadas);
+            Assert.Equal(new long[] { 1, 3 }, Ordenados(copiaPermuta.Busca()));
+        }
+
+        [Fact]
+        public void Mostrar_nuevos_da_solo_las_ventas_nuevas_y_las_lee_como_nuevas()
+        {
+            CargarDatos();
+            Master_Manager.BusquedaVentaManager.BuildVentaQueryText(new VentaDTO { id_casa = 5, precio = 1000, nuevo = true });
+            BusquedaVentaResultDTO[] res = Master_Manager.BusquedaVentaManager.SearchVentas(new BusquedaVentaDTO { mostrar_nuevos = true }, false);
+            Assert.Equal(new long[] { 5 }, Ordenados(res));
+            Assert.True(res[0].venta.nuevo);
+        }
+
+        [Fact]
         public void Busca_rentas_devuelve_las_casas_que_cumplen_los_criterios_con_su_periodo()
         {
             CargarDatos();
@@ -210,11 +240,15 @@ namespace SolraRix.Tests
             Assert.False(busqueda.Cambio);
             Assert.True(busqueda.IsDefaultState);
             busqueda.Set_Precio_min(60000);
+            busqueda.Set_elementos_desde(0);
+            busqueda.Set_Habitaciones(busqueda.Get_Habitaciones());
             Assert.True(busqueda.Cambio);
             Assert.False(busqueda.IsDefaultState);
             Assert.Equal(new long[] { 3 }, Ids(busqueda.Busca()));
 
+            busqueda.Cambio = false;
             busqueda.Reset_Precio();
+            Assert.True(busqueda.Cambio);
             Assert.Equal(0, busqueda.Get_Precio().valor_min);
             busqueda.Set_Provincia(Elegir(busqueda.Get_Provincia(), 1));
             busqueda.Set_Habitaciones_max(2);

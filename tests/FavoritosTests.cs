@@ -94,6 +94,11 @@ namespace SolraRix.Tests
 
             Assert.Equal("1:vr 2:r 3:p", Filas(Master_Manager.FavoritoManager.Get_Data()));
             Assert.Equal("1:vr 2:r 3:p", Filas(FavoritoManager.LoadAllFromFavoriteDatabase()));
+
+            // la casa 2 no tiene venta: marcarla no la hace favorita ni la cuenta en el balance del mes
+            Master_Manager.DataBase.set_Query("INSERT INTO balance (periodo) VALUES (strftime('%Y-%m',date('now', 'localtime')))");
+            Assert.False(Master_Manager.FavoritoManager.Update(new VentaDTO() { id_casa = 2 }, true));
+            Assert.Equal(0L, Master_Manager.DataBase.LoadData("SELECT casas_en_venta FROM balance").Rows[0][0]);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace SolraRix.Controller
             BusquedaPermutaDTO busqueda_ = (BusquedaPermutaDTO)this.busqueda;
             BusquedaPermutaDTO busqueda_d = (BusquedaPermutaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.condicion_inicial != item.valor_min || busqueda_.condicion_final != item.valor_max);
+            Cambio = Cambio || (busqueda_.condicion_inicial != item.valor_min || busqueda_.condicion_final != item.valor_max);
 
             busqueda_.condicion_inicial = item.valor_min;
             busqueda_.condicion_final = item.valor_max;
@@ -124,7 +124,7 @@ namespace SolraRix.Controller
             BusquedaPermutaDTO busqueda_ = (BusquedaPermutaDTO)this.busqueda;
             BusquedaPermutaDTO busqueda_d = (BusquedaPermutaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.condicion_inicial != val);
+            Cambio = Cambio || (busqueda_.condicion_inicial != val);
 
             busqueda_.condicion_inicial = val;
 
@@ -146,7 +146,7 @@ namespace SolraRix.Controller
             BusquedaPermutaDTO busqueda_ = (BusquedaPermutaDTO)this.busqueda;
             BusquedaPermutaDTO busqueda_d = (BusquedaPermutaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.condicion_final != val);
+            Cambio = Cambio || (busqueda_.condicion_final != val);
 
             busqueda_.condicion_final = val;
 
@@ -160,6 +160,7 @@ namespace SolraRix.Controller
         /// </summary>
         public void Reset_Condicion()
         {
+            Cambio = true;
             ((BusquedaPermutaDTO)busqueda).condicion_inicial = ((BusquedaPermutaDTO)busqueda_default).condicion_inicial;
             ((BusquedaPermutaDTO)busqueda).condicion_final = ((BusquedaPermutaDTO)busqueda_default).condicion_final;
         }
@@ -205,7 +206,8 @@ namespace SolraRix.Controller
 
         public BusquedaPermuta Clone()
         {
-            BusquedaPermuta clone = new BusquedaPermuta();
+            BusquedaPermuta clone = (BusquedaPermuta)this.MemberwiseClone();
+            clone.busqueda = this.busqueda.Clone();
             return clone;
         }
     }

@@ -238,7 +238,7 @@ namespace SolraRix.Controller
         {
             if(pos<0)
                 throw new ArgumentException("No se puede retornar un resultado menor que :cero:");
-            Cambio = busqueda.elementos_desde != pos;
+            Cambio = Cambio || busqueda.elementos_desde != pos;
             busqueda.elementos_desde = pos;
         }
 
@@ -246,7 +246,7 @@ namespace SolraRix.Controller
         {
             if (cantidad < 1)
                 throw new ArgumentException("La cantidad de elementos a retornar na puede ser menor que :uno:");
-            Cambio = busqueda.elementos_cantidad != cantidad;
+            Cambio = Cambio || busqueda.elementos_cantidad != cantidad;
             busqueda.elementos_cantidad = cantidad;
         }
 
@@ -384,7 +384,7 @@ namespace SolraRix.Controller
         {
             if (item.valor_min < 0 || item.valor_max < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.habitaciones_min != item.valor_min || busqueda.habitaciones_max != item.valor_max;
+            Cambio = Cambio || busqueda.habitaciones_min != item.valor_min || busqueda.habitaciones_max != item.valor_max;
             busqueda.habitaciones_min = item.valor_min;
             busqueda.habitaciones_max = item.valor_max;
             if (item.valor_min != busqueda_default.habitaciones_min || item.valor_max != busqueda_default.habitaciones_max)
@@ -394,7 +394,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.habitaciones_min != val;
+            Cambio = Cambio || busqueda.habitaciones_min != val;
             busqueda.habitaciones_min = val;
             if (val != busqueda_default.habitaciones_min)
                 IsDefaultState = false;
@@ -403,7 +403,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.habitaciones_max != val;
+            Cambio = Cambio || busqueda.habitaciones_max != val;
             busqueda.habitaciones_max = val;
             if (val != busqueda_default.habitaciones_max)
                 IsDefaultState = false;
@@ -413,7 +413,7 @@ namespace SolraRix.Controller
         {
             if (item.valor_min < 0 || item.valor_max < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.bannos_min != item.valor_min || busqueda.bannos_max != item.valor_max;
+            Cambio = Cambio || busqueda.bannos_min != item.valor_min || busqueda.bannos_max != item.valor_max;
             busqueda.bannos_min = item.valor_min;
             busqueda.bannos_max = item.valor_max;
             if (item.valor_min != busqueda_default.bannos_min || item.valor_max != busqueda_default.bannos_max)
@@ -423,7 +423,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.bannos_min != val;
+            Cambio = Cambio || busqueda.bannos_min != val;
             busqueda.bannos_min = val;
             if (val != busqueda_default.bannos_min)
                 IsDefaultState = false;
@@ -432,7 +432,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.bannos_max != val;
+            Cambio = Cambio || busqueda.bannos_max != val;
             busqueda.bannos_max = val;
             if (val != busqueda_default.bannos_max)
                 IsDefaultState = false;
@@ -442,7 +442,7 @@ namespace SolraRix.Controller
         {
             if (item.valor_min < 0 || item.valor_max < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.plantas_min != item.valor_min || busqueda.plantas_max != item.valor_max;
+            Cambio = Cambio || busqueda.plantas_min != item.valor_min || busqueda.plantas_max != item.valor_max;
             busqueda.plantas_min = item.valor_min;
             busqueda.plantas_max = item.valor_max;
             if (item.valor_min != busqueda_default.plantas_min || item.valor_max != busqueda_default.plantas_max)
@@ -452,7 +452,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.plantas_min != val;
+            Cambio = Cambio || busqueda.plantas_min != val;
             busqueda.plantas_min = val;
             if (val != busqueda_default.plantas_min)
                 IsDefaultState = false;
@@ -461,7 +461,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.plantas_max != val;
+            Cambio = Cambio || busqueda.plantas_max != val;
             busqueda.plantas_max = val;
             if (val != busqueda_default.plantas_max)
                 IsDefaultState = false;
@@ -469,7 +469,7 @@ namespace SolraRix.Controller
         //piso
         public void Set_Piso(Item_Value item)
         {
-            Cambio = busqueda.piso_min != item.valor_min || busqueda.piso_max != item.valor_max;
+            Cambio = Cambio || busqueda.piso_min != item.valor_min || busqueda.piso_max != item.valor_max;
             busqueda.piso_min = item.valor_min;
             busqueda.piso_max = item.valor_max;
             if (item.valor_min != busqueda_default.piso_min || item.valor_max != busqueda_default.piso_max)
@@ -477,14 +477,14 @@ namespace SolraRix.Controller
         }
         public void Set_Piso_min(int val)
         {
-            Cambio = busqueda.piso_min != val;
+            Cambio = Cambio || busqueda.piso_min != val;
             busqueda.piso_min = val;
             if (val != busqueda_default.piso_min)
                 IsDefaultState = false;
         }
         public void Set_Piso_max(int val)
         {
-            Cambio = busqueda.piso_max != val;
+            Cambio = Cambio || busqueda.piso_max != val;
             busqueda.piso_max = val;
             if (val != busqueda_default.piso_max)
                 IsDefaultState = false;
@@ -494,7 +494,7 @@ namespace SolraRix.Controller
         {
             if (item.valor_min < 0 || item.valor_max < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.superficie_min != item.valor_min || busqueda.superficie_max != item.valor_max;
+            Cambio = Cambio || busqueda.superficie_min != item.valor_min || busqueda.superficie_max != item.valor_max;
             busqueda.superficie_min = item.valor_min;
             busqueda.superficie_max = item.valor_max;
             if (item.valor_min != busqueda_default.superficie_min || item.valor_max != busqueda_default.superficie_max)
@@ -504,7 +504,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.superficie_min != val;
+            Cambio = Cambio || busqueda.superficie_min != val;
             busqueda.superficie_min = val;
             if (val != busqueda_default.superficie_min)
                 IsDefaultState = false;
@@ -513,7 +513,7 @@ namespace SolraRix.Controller
         {
             if (val < 0)
                 throw new ArgumentException("Los valores no pueden ser menores que :cero:");
-            Cambio = busqueda.superficie_max != val;
+            Cambio = Cambio || busqueda.superficie_max != val;
             busqueda.superficie_max = val;
             if (val != busqueda_default.superficie_max)
                 IsDefaultState = false;
@@ -536,11 +536,13 @@ namespace SolraRix.Controller
         }
         public void Reset_Mostrar_Gestores_Inmovoliarios()
         {
+            Cambio = true;
             busqueda.mostrar_gestores = busqueda_default.mostrar_gestores;
         }
         //---------------Ubicacion--------------------
         public void Reset_Ubicacion()
         {
+            Cambio = true;
             busqueda.id_provincia = busqueda_default.id_provincia;
             provincia = null;
             busqueda.id_municipio = busqueda_default.id_municipio;
@@ -550,16 +552,19 @@ namespace SolraRix.Controller
         }
         public void Reset_Provincia()
         {
+            Cambio = true;
             busqueda.id_provincia = busqueda_default.id_provincia;
             provincia = null;
         }
         public void Reset_Municipio()
         {
+            Cambio = true;
             busqueda.id_municipio = busqueda_default.id_municipio;
             municipio = null;
         }
         public void Reset_Localidad()
         {
+            Cambio = true;
             busqueda.id_localidad = busqueda_default.id_localidad;
             localidad = null;
         }
@@ -567,6 +572,7 @@ namespace SolraRix.Controller
         //---------------tipo de casa--------------------
         public void Reset_TipoCasa()
         {
+            Cambio = true;
             busqueda.id_tipoCasa = busqueda_default.id_tipoCasa;
             tipoCasa = null;
         }
@@ -574,6 +580,7 @@ namespace SolraRix.Controller
         //---------------estado de la casa--------------------
         public void Reset_EstadoCasa()
         {
+            Cambio = true;
             busqueda.id_estadoCasa = busqueda_default.id_estadoCasa;
             estadoCasa = null;
         }
@@ -581,6 +588,7 @@ namespace SolraRix.Controller
         //---------------tipo de construccion--------------------
         public void Reset_TipoConstruccion()
         {
+            Cambio = true;
             busqueda.id_tipoConstruccion = busqueda_default.id_tipoConstruccion;
             tipoConstruccion = null;
         }
@@ -588,6 +596,7 @@ namespace SolraRix.Controller
         //---------------tipo de cocina--------------------
         public void Reset_TipoCocina()
         {
+            Cambio = true;
             busqueda.id_tipoCocina = busqueda_default.id_tipoCocina;
             tipoCocina = null;
         }
@@ -595,6 +604,7 @@ namespace SolraRix.Controller
         //---------------extrass--------------------
         public void Reset_Extras()
         {
+            Cambio = true;
             busqueda.id_extras = busqueda_default.id_extras;
             extras = null;
         }
@@ -602,6 +612,7 @@ namespace SolraRix.Controller
         //---------------Habitaciones--------------------
         public void Reset_Habitaciones()
         {
+            Cambio = true;
             busqueda.habitaciones_min = busqueda_default.habitaciones_min;
             busqueda.habitaciones_max = busqueda_default.habitaciones_max;
         }
@@ -609,6 +620,7 @@ namespace SolraRix.Controller
         //---------------bannoss--------------------
         public void Reset_Bannos()
         {
+            Cambio = true;
             busqueda.bannos_min = busqueda_default.bannos_min;
             busqueda.bannos_max = busqueda_default.bannos_max;
         }
@@ -616,6 +628,7 @@ namespace SolraRix.Controller
         //---------------Plantass--------------------
         public void Reset_Plantas()
         {
+            Cambio = true;
             busqueda.plantas_min = busqueda_default.plantas_min;
             busqueda.plantas_max = busqueda_default.plantas_max;
         }
@@ -623,6 +636,7 @@ namespace SolraRix.Controller
         //---------------Piso--------------------
         public void Reset_Piso()
         {
+            Cambio = true;
             busqueda.piso_min = busqueda_default.piso_min;
             busqueda.piso_max = busqueda_default.piso_max;
         }
@@ -630,6 +644,7 @@ namespace SolraRix.Controller
         //---------------superficies--------------------
         public void Reset_Superficie()
         {
+            Cambio = true;
             busqueda.superficie_min = busqueda_default.superficie_min;
             busqueda.superficie_max = busqueda_default.superficie_max;
         }

@@ -173,7 +173,7 @@ namespace SolraRix.Connection
         /// </summary>
         void iniciarHilos()
         {
-            colaMensajes.Clear();
+            lock (colaMensajes) colaMensajes.Clear();
             if (!encolado)
             {
                 hiloMensajes = new BackgroundWorker();
@@ -193,8 +193,8 @@ namespace SolraRix.Connection
 
             if (hiloBaseDatosActivo)
             {
-                colaTareas.Clear();
-                colaTareasBD.Clear();
+                lock (colaTareas) colaTareas.Clear();
+                lock (colaTareasBD) colaTareasBD.Clear();
                 return;
             }
 
@@ -257,7 +257,8 @@ namespace SolraRix.Connection
             {
                 try
                 {
-                    string tosend = colaMensajes.Dequeue();
+                    string tosend;
+                    lock (colaMensajes) tosend = colaMensajes.Dequeue();
                     invokeFunction(tosend + " Enviada", false, false);
                 }
                 catch (Exception)
@@ -290,7 +291,8 @@ namespace SolraRix.Connection
             {
                 try
                 {
-                    SyncTask tarea = colaTareasBD.Dequeue();
+                    SyncTask tarea;
+                    lock (colaTareasBD) tarea = colaTareasBD.Dequeue();
                     string resultado = tarea.Execute(db);
                 }
                 catch (Exception)
@@ -322,9 +324,9 @@ namespace SolraRix.Connection
                 SyncTask tarea = null;
                 try
                 {
-                    tarea = colaTareas.Dequeue();
+                    lock (colaTareas) tarea = colaTareas.Dequeue();
                     string resultado = tarea.Execute(cola);
-                    colaMensajes.Enqueue(resultado);
+                    lock (colaMensajes) colaMensajes.Enqueue(resultado);
                 }
                 catch (Exception)
                 {
@@ -360,7 +362,7 @@ namespace SolraRix.Connection
             string extParams = "&random=" + rand.Next(1000, int.MaxValue - 1);
 
             bool inicialState = Master_Manager.ActualizacionManager.GetInicialStateBD();
-            colaMensajes.Enqueue("Verificando la conexión con el servidor");
+            lock (colaMensajes) colaMensajes.Enqueue("Verificando la conexión con el servidor");
             invokeFunction("Verificando la conexión con el servidor");
 
             if (CheckBDFiles())
@@ -370,7 +372,7 @@ namespace SolraRix.Connection
             else
             {
                 finalResult = FinalResult.ConnetionError;
-                colaMensajes.Enqueue("No se pudo verificar la conexión a Internet");
+                lock (colaMensajes) colaMensajes.Enqueue("No se pudo verificar la conexión a Internet");
                 invokeFunction("No se pudo verificar la conexión a Internet", false, false);
                 Utils.Logs.Add_Log("Fallo la conexión con el servidor");
                 return false;
@@ -711,7 +713,7 @@ namespace SolraRix.Connection
 
             if (publicidadInsertar.Count != 0)
                 foreach (PublicidadDTO pub in publicidadInsertar)
-                    colaTareas.Enqueue(new AdvertisementSaveTask(pub));
+                    lock (colaTareas) colaTareas.Enqueue(new AdvertisementSaveTask(pub));
         }
 
         string carpetaBD()
@@ -907,7 +909,7 @@ namespace SolraRix.Connection
             if (contacts != null)
                 foreach (ContactoDTO c in contacts)
                     if (c.avatarserver != string.Empty)
-                        colaTareas.Enqueue(new ContactSaveTask(c));
+                        lock (colaTareas) colaTareas.Enqueue(new ContactSaveTask(c));
         }
 
         bool actualizarAcciones(JsonArray accionesUpd)
@@ -1705,7 +1707,7 @@ namespace SolraRix.Connection
 
                     try
                     {
-                        casa.superficie = double.Parse(((JsonPrimitive)(((JsonValue)ca)["superficie"])).ToString());
+                        casa.superficie = double.Parse(((JsonPrimitive)(((JsonValue)ca)["superficie"])).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception e)
                     {
@@ -1714,7 +1716,7 @@ namespace SolraRix.Connection
 
                     try
                     {
-                        casa.dormitorios = double.Parse(((JsonPrimitive)(((JsonValue)ca)["dormitorios"])).ToString());
+                        casa.dormitorios = double.Parse(((JsonPrimitive)(((JsonValue)ca)["dormitorios"])).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception e)
                     {
@@ -1842,9 +1844,9 @@ namespace SolraRix.Connection
                     try
                     {
                         if (((JsonValue)ca)["latitude"] != null)
-                            casa.latituded = double.Parse(((JsonPrimitive)(((JsonValue)ca)["latitude"])).ToString());
+                            casa.latituded = double.Parse(((JsonPrimitive)(((JsonValue)ca)["latitude"])).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         if (((JsonValue)ca)["longitude"] != null)
-                            casa.longituded = double.Parse(((JsonPrimitive)(((JsonValue)ca)["longitude"])).ToString());
+                            casa.longituded = double.Parse(((JsonPrimitive)(((JsonValue)ca)["longitude"])).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception e)
                     {
@@ -2109,7 +2111,8 @@ namespace SolraRix.Connection
                 if (imagenesreordanadas.Count == 0)
                     continue;
 
-                VisitPayload tempProcesado = imagenesreordanadas.Dequeue();
+                VisitPayload tempProcesado;
+                lock (imagenesreordanadas) tempProcesado = imagenesreordanadas.Dequeue();
                 if (tempProcesado.Photos.Count != 0)
                 {
                     long idCasa = tempProcesado.Photos[0].id_casa;
@@ -2174,7 +2177,7 @@ namespace SolraRix.Connection
 
         void hiloTerminado(object sender, EventArgs e)
         {
-            subprosResults--;
+            Interlocked.Decrement(ref subprosResults);
         }
 
         /// <summary>
@@ -2200,7 +2203,7 @@ namespace SolraRix.Connection
                     proc.VisitId = res.Total;
                     proc.Photos = res.Photos;
                     proc.Name = res.Label;
-                    imagenesreordanadas.Enqueue(proc);
+                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2213,7 +2216,7 @@ namespace SolraRix.Connection
                     VisitPayload proc = new VisitPayload();
                     proc.VisitId = res.Total;
                     proc.Name = res.Label;
-                    imagenesreordanadas.Enqueue(proc);
+                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2232,7 +2235,6 @@ namespace SolraRix.Connection
                         try
                         {
                             backth.CancelAsync();
-                            backth.Dispose();
                         }
                         catch
                         {
@@ -2541,7 +2543,8 @@ namespace SolraRix.Connection
                 if (imagenesreordanadas.Count == 0)
                     continue;
 
-                VisitPayload procesado = imagenesreordanadas.Dequeue();
+                VisitPayload procesado;
+                lock (imagenesreordanadas) procesado = imagenesreordanadas.Dequeue();
                 invokeFunction(StringResources.GetString(-114104097) + procesado.Visit.id_casa);
                 VisitaVirtualDTO visita = procesado.Visit;
                 while (true)
@@ -2589,7 +2592,7 @@ namespace SolraRix.Connection
                     VisitPayload proc = new VisitPayload();
                     proc.Visit = res.Visit;
                     proc.Name = res.Label;
-                    imagenesreordanadas.Enqueue(proc);
+                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2608,7 +2611,6 @@ namespace SolraRix.Connection
                         try
                         {
                             backth.CancelAsync();
-                            backth.Dispose();
                         }
                         catch
                         {

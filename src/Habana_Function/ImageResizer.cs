@@ -97,7 +97,7 @@ internal sealed class ImageResizer
             var ms = new MemoryStream();
             drawingImage.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-            return ms.GetBuffer();
+            return ms.ToArray();
         }
 
         catch (Exception)

@@ -301,7 +301,7 @@ internal sealed class ActionSyncManager : Manager
             }
         }
 
-        catch (Exception) { }
+        catch (Exception) { throw; }
     }
 
 	/// <summary>

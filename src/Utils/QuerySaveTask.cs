@@ -126,7 +126,7 @@ internal sealed partial class ContactSaveTask : SyncTask
                 mContacto.avatar_raw = sender.Downloader.DownloadData(url);
 
                 // Add to Queue of Base de Datos
-                DownloadQueue.PendingTasks.Enqueue(this);
+                lock (DownloadQueue.PendingTasks) DownloadQueue.PendingTasks.Enqueue(this);
 
                 return "Avatar: " + mContacto.id + ", bajado exitosamente";
             }
@@ -257,7 +257,7 @@ internal sealed class AdvertisementSaveTask : SyncTask
                     if (ex.Message.Contains(StringResources.GetString(-114101493)))
                     {
                         result = StringResources.GetString(-114101535) + mPublicidad.id + StringResources.GetString(-114101756);
-                        DownloadQueue.FailedIds.Enqueue(result);
+                        lock (DownloadQueue.FailedIds) DownloadQueue.FailedIds.Enqueue(result);
                         return result;
                     }
 
@@ -284,7 +284,7 @@ internal sealed class AdvertisementSaveTask : SyncTask
             mPublicidad.foto_banner_raw = imageData;
 
             // Add to Queue of Banners
-            DownloadQueue.PendingTasks.Enqueue(this);
+            lock (DownloadQueue.PendingTasks) DownloadQueue.PendingTasks.Enqueue(this);
 
             return "Banner: " + mPublicidad.id + ", bajado exitosamente";
         }

@@ -148,7 +148,7 @@ namespace SolraRix.Controller
             BusquedaRentaDTO busqueda_ = (BusquedaRentaDTO)this.busqueda;
             BusquedaRentaDTO busqueda_d = (BusquedaRentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_min != item.valor_min ||
+            Cambio = Cambio || (busqueda_.precio_min != item.valor_min ||
                 busqueda_.precio_max != item.valor_max);
 
             busqueda_.precio_min = item.valor_min;
@@ -174,7 +174,7 @@ namespace SolraRix.Controller
             BusquedaRentaDTO busqueda_ = (BusquedaRentaDTO)this.busqueda;
             BusquedaRentaDTO busqueda_d = (BusquedaRentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_min != val);
+            Cambio = Cambio || (busqueda_.precio_min != val);
 
             busqueda_.precio_min = val;
 
@@ -197,7 +197,7 @@ namespace SolraRix.Controller
             BusquedaRentaDTO busqueda_ = (BusquedaRentaDTO)this.busqueda;
             BusquedaRentaDTO busqueda_d = (BusquedaRentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_max != val);
+            Cambio = Cambio || (busqueda_.precio_max != val);
 
             busqueda_.precio_max = val;
 
@@ -213,6 +213,7 @@ namespace SolraRix.Controller
         /// </summary>
         public void Reset_Servicios()
         {
+            Cambio = true;
             ((BusquedaRentaDTO)busqueda).id_servicios = ((BusquedaRentaDTO)busqueda_default).id_servicios;
             servicios = null;
         }
@@ -222,6 +223,7 @@ namespace SolraRix.Controller
         /// </summary>
         public void Reset_Precio()
         {
+            Cambio = true;
             ((BusquedaRentaDTO)busqueda).precio_min = ((BusquedaRentaDTO)busqueda_default).precio_min;
             ((BusquedaRentaDTO)busqueda).precio_max = ((BusquedaRentaDTO)busqueda_default).precio_max;
         }

@@ -99,7 +99,7 @@ namespace SolraRix.Controller
             BusquedaVentaDTO busqueda_ = (BusquedaVentaDTO)this.busqueda;
             BusquedaVentaDTO busqueda_d = (BusquedaVentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_min != item.valor_min ||
+            Cambio = Cambio || (busqueda_.precio_min != item.valor_min ||
                 busqueda_.precio_max != item.valor_max);
 
             busqueda_.precio_min = item.valor_min;
@@ -124,7 +124,7 @@ namespace SolraRix.Controller
             BusquedaVentaDTO busqueda_ = (BusquedaVentaDTO)this.busqueda;
             BusquedaVentaDTO busqueda_d = (BusquedaVentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_min != val);
+            Cambio = Cambio || (busqueda_.precio_min != val);
 
             busqueda_.precio_min = val;
 
@@ -146,7 +146,7 @@ namespace SolraRix.Controller
             BusquedaVentaDTO busqueda_ = (BusquedaVentaDTO)this.busqueda;
             BusquedaVentaDTO busqueda_d = (BusquedaVentaDTO)this.busqueda_default;
 
-            Cambio = (busqueda_.precio_max != val);
+            Cambio = Cambio || (busqueda_.precio_max != val);
 
             busqueda_.precio_max = val;
 
@@ -160,6 +160,7 @@ namespace SolraRix.Controller
         /// </summary>
         public void Reset_Precio()
         {
+            Cambio = true;
             BusquedaVentaDTO busqueda_ = (BusquedaVentaDTO)busqueda;
             BusquedaVentaDTO busqueda_d = (BusquedaVentaDTO)busqueda_default;
 
@@ -207,7 +208,8 @@ namespace SolraRix.Controller
 
         public BusquedaVenta Clone()
         {
-            BusquedaVenta clone = new BusquedaVenta();
+            BusquedaVenta clone = (BusquedaVenta)this.MemberwiseClone();
+            clone.busqueda = this.busqueda.Clone();
             return clone;
         }
     }

@@ -182,7 +182,7 @@ namespace SolraRix
 
                 htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, @"(\<script(.+?)\</script\>)|(\<style(.+?)\</style\>)", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, @"<!--.+?-->", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, "<(.|\n)*?style=(\")*(.)*>", string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, "<[^>]*?style=(\")*[^>]*>", string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, @"(class=\w+|class="".+?"")", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, "(<p></p>)+", "</p>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 htmlFormattedString = System.Text.RegularExpressions.Regex.Replace(htmlFormattedString, "(<p> </p>)+", string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase);

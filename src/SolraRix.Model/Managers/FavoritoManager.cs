@@ -182,7 +182,10 @@ namespace SolraRix.Model.Managers
             #region Query
 			if (new_value)
 			{
-				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = venta.id_casa, venta = true } });
+				FavoritoDTO nuevo = new FavoritoDTO() { id_casa = venta.id_casa, venta = true };
+				Insert(new FavoritoDTO[] { nuevo });
+				if (!nuevo.venta)
+					return false;
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + venta.id_casa.ToString() + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");
@@ -302,7 +305,10 @@ namespace SolraRix.Model.Managers
 			#region Query
 			if (new_value)
 			{
-				Insert(new FavoritoDTO[] { new FavoritoDTO() { id_casa = id_casa, venta = true } });
+				FavoritoDTO nuevo = new FavoritoDTO() { id_casa = id_casa, venta = true };
+				Insert(new FavoritoDTO[] { nuevo });
+				if (!nuevo.venta)
+					return false;
 				if (fav.id == 0)
 				{
 					Master_Manager.DataBase.set_Query("UPDATE balance SET casas_favoritas = casas_favoritas + 1, casas_en_venta = casas_en_venta + 1, valor_casas_en_venta = valor_casas_en_venta + (SELECT precio FROM venta WHERE id_casa = " + id_casa + ") WHERE periodo = strftime('%Y-%m',date('now', 'localtime'))");

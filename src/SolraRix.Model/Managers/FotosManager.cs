@@ -128,7 +128,7 @@ namespace SolraRix.Model.Managers
 
 		internal void RemoveFotoNameFromCasaList()
 		{
-			DataRowCollection d = Master_Manager.DataBase.LoadData("SELECT foto,nombre,id_casa,id FROM foto").Rows;
+			DataRowCollection d = Master_Manager.DataBase.LoadData("SELECT GROUP_CONCAT(nombre), id_casa, id_casa, MAX(CASE WHEN portada = 1 THEN nombre END) FROM foto GROUP BY id_casa").Rows;
 
 			foreach (DataRow row in d)
 				{
@@ -151,11 +151,11 @@ namespace SolraRix.Model.Managers
 						fotos = string.Empty;
 					else
 					{
-						fotos = l[0];
+						fotos = "'" + EscapeSql(l[0]) + "'";
 						for (int o = 1; o < l.Count; o++)
-							fotos += "," + l[o];
+							fotos += ",'" + EscapeSql(l[o]) + "'";
 					}
-						Master_Manager.DataBase.set_Query("DELETE FROM foto WHERE _rowid_ NOT IN (SELECT MIN(_rowid_) FROM foto WHERE portada = 0 AND nombre IN (" + fotos + ") GROUP BY nombre) AND id_casa = " + id_cas.ToString());
+						Master_Manager.DataBase.set_Query("DELETE FROM foto WHERE portada = 0 AND _rowid_ NOT IN (SELECT MIN(_rowid_) FROM foto WHERE portada = 0 AND id_casa = " + id_cas.ToString() + " AND nombre IN (" + fotos + ") GROUP BY nombre) AND id_casa = " + id_cas.ToString());
 				}
 		}
 

@@ -160,7 +160,7 @@ namespace SolraRix.Model.Managers
                                                         ")", p.foto_banner_raw, p.foto_raw);
             }
             catch (Exception)
-            { }
+            { throw; }
         }
         public void InsertData(DTO.PublicidadDTO p)
         {

@@ -139,7 +139,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, strings.ToArray());
+                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBasquedaResult(result, m_TVargs));
 
                             ImageRoute = venta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 

@@ -137,14 +137,18 @@ namespace SolraRix.DorleVanTV
 
             if (this.temporal_window == null)
             {
-                this.temporal_window = new MainWindow
+                // la ventana se crea en el hilo STA de esta ventana, no en el del BackgroundWorker
+                this.Dispatcher.Invoke(new Action(() =>
                 {
-                    Width = 100,
-                    Height = 100,
-                    Visibility = Visibility.Hidden
-                };
+                    this.temporal_window = new MainWindow
+                    {
+                        Width = 100,
+                        Height = 100,
+                        Visibility = Visibility.Hidden
+                    };
 
-                this.temporal_window.Show();
+                    this.temporal_window.Show();
+                }));
             }
 
 
@@ -206,7 +210,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs))));
 
                             ImageRoute = venta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -245,7 +249,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs))));
 
                             ImageRoute = permuta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -330,6 +334,7 @@ namespace SolraRix.DorleVanTV
 
                 RenderTargetBitmap rtb = new RenderTargetBitmap((int)ImageWidth, (int)ImageHeight, 96, 96, PixelFormats.Pbgra32);
                 rtb.Render(grd);
+                rtb.Freeze();
 
                 return rtb;
             }

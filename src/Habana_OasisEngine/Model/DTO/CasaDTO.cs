@@ -55,6 +55,7 @@ namespace SolraRix.Model.DTO
                     this.fotos_server == temp.fotos_server &&
                     this.mostrar == temp.mostrar &&
                     this.visita_virtual_server == temp.visita_virtual_server &&
+                    this.visita_virtual == temp.visita_virtual &&
                     this.priorizado == temp.priorizado &&
                     this.permuta == temp.permuta &&
                     this.vende == temp.vende &&
@@ -63,8 +64,8 @@ namespace SolraRix.Model.DTO
                     this.nombre == temp.nombre &&
                     this.direccion == temp.direccion &&
                     this.superficie == temp.superficie &&
-                    this.latituded == temp.latituded &&
-                    this.longituded == temp.longituded &&
+                    this.latituded.Equals(temp.latituded) &&
+                    this.longituded.Equals(temp.longituded) &&
                     this.fecha_ingreso == temp.fecha_ingreso &&
                     this.fecha_vencimiento == temp.fecha_vencimiento &&
                     this.fecha_modificado == temp.fecha_modificado)

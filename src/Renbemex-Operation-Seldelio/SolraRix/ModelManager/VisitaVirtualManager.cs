@@ -53,9 +53,9 @@ namespace SolraRix.Model.Managers
 
                 Master_Manager.DataBase.set_Query("delete from OasisVisitasVirtuales where id_casa = " + c.id + ";");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                
+                throw;
             }
         }
 

@@ -262,7 +262,7 @@ namespace SolraRix.Model.Managers
             {
                 Master_Manager.DataBase.set_Query(query);
             }
-            catch (Exception) { }            
+            catch (Exception) { throw; }
         }
 
         internal void ValidateContactosBatch(ContactoDTO[] contacto)
@@ -286,7 +286,7 @@ namespace SolraRix.Model.Managers
                 dataBase.insertBinary("INSERT OR REPLACE INTO avatar VALUES(" + contacto.id_avatarimage + "," + contacto.id + ",'" + EscapeSql(contacto.avatarserver) + "',@value);", contacto.avatar_raw);
                 dataBase.set_Query("UPDATE contacto SET id_avatarimage = " + contacto.id_avatarimage + " WHERE id = " + contacto.id + ";");
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         private static string EscapeSql(string value)

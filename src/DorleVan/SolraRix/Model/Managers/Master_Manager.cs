@@ -169,7 +169,7 @@ namespace SolraRix.Model.Managers
             {
                 if (!File.Exists(_dataBase.Path))
                 {
-                    File.Create(_dataBase.Path);
+                    File.Create(_dataBase.Path).Close();
                 }
 
                 _createDataBase();

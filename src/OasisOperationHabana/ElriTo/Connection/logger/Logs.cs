@@ -101,7 +101,8 @@ namespace ElriTo.Connection
             {
                 try
                 {
-                    logItem log = log_items.Dequeue();
+                    logItem log;
+                    lock (log_items) log = log_items.Dequeue();
                     log.Insert(bd_log);
                 }
                 catch 
@@ -136,7 +137,7 @@ namespace ElriTo.Connection
             if(this.w_argument != null)
                 this.w_argument.working = false;
             
-            this.log_items.Clear();
+            lock (log_items) this.log_items.Clear();
         }
 
         /// <summary>
@@ -149,7 +150,7 @@ namespace ElriTo.Connection
                 throw new InvalidOperationException("Logs are not inicilized, please call the Logs.Inicilize() funcion before");
 
             if (this.Activated && text != string.Empty)
-                this.log_items.Enqueue(new logItem(text));
+                lock (log_items) this.log_items.Enqueue(new logItem(text));
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace ElriTo.Connection
                 throw new InvalidOperationException("Logs are not inicilized, please call the Logs.Inicilize() funcion before");
 
             if (this.Activated && text != string.Empty)
-                this.log_items.Enqueue(new logReport(text,lclass));
+                lock (log_items) this.log_items.Enqueue(new logReport(text,lclass));
         }
 
         public class Worker_argument 

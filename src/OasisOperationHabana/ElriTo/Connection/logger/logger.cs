@@ -149,10 +149,12 @@ namespace ElriTo.Connection
             if (File.Exists(_mainDBpath))
             {
                 _mainDBpath = _mainDBpath;
+                _resetUpdating();
             }
             else
             {
                 ArgumentException ex = new ArgumentException("The file '" + _mainDBpath + "' does not extis");
+                _resetUpdating();
                 throw ex;
             }
         }

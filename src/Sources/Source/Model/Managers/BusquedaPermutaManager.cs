@@ -113,7 +113,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " permuta.nuevo=0 ";
+                sWhere += " permuta.nuevo=1 ";
             }
 
             if (sWhere.Length > 0)
@@ -157,6 +157,7 @@ namespace SolraRix.Model.Managers
                 permutaDTO.condicion = (drRow.ItemArray[++iTmp] is string) ? (string)drRow.ItemArray[iTmp] : string.Empty;
                 permutaDTO.descripcion = (drRow.ItemArray[++iTmp] is string) ? (string)drRow.ItemArray[iTmp] : string.Empty;
                 permutaDTO.permutada = ((long)drRow.ItemArray[++iTmp]) == 0 ? false : true;
+                permutaDTO.nuevo = ((long)drRow.ItemArray[iTmp + 3]) == 0 ? false : true;
 
                 BusquedaPermutaResultDTO busquedaResultDTO = new BusquedaPermutaResultDTO();
                 busquedaResultDTO.SetCasa(casa);

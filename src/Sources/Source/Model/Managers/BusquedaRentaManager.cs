@@ -130,7 +130,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " renta.nuevo=0 ";
+                sWhere += " renta.nuevo=1 ";
             }
 
             if (sWhere.Length > 0)
@@ -197,6 +197,7 @@ namespace SolraRix.Model.Managers
                 rentaDTO.periodo = (int)drRow.ItemArray[++iTmp];
                 rentaDTO.fecha_reserva = (drRow.ItemArray[++iTmp] is DateTime) ? (DateTime)drRow.ItemArray[iTmp] : DateTime.MinValue;
                 rentaDTO.dias_reserva = (int)drRow.ItemArray[++iTmp];
+                rentaDTO.nuevo = ((long)drRow.ItemArray[iTmp + 3] == 0) ? false : true;
 
                 BusquedaRentaResultDTO busquedaResultDTO = new BusquedaRentaResultDTO();
                 busquedaResultDTO.SetCasa(casa);

@@ -112,7 +112,7 @@ namespace SolraRix.Model.Managers
                 if (sWhere.Length > 0)
                     sWhere += " AND ";
 
-                sWhere += " venta.nuevo=0 ";
+                sWhere += " venta.nuevo=1 ";
             }
 
             if (sWhere.Length > 0)
@@ -156,6 +156,7 @@ namespace SolraRix.Model.Managers
                 ventaDTO.precio = System.Convert.ToInt32((long)drRow.ItemArray[++iTmp]);
                 ventaDTO.descripcion = (drRow.ItemArray[++iTmp] is string) ? (string)drRow.ItemArray[iTmp] : string.Empty;
                 ventaDTO.vendida = ((long)drRow.ItemArray[++iTmp] == 0) ? false : true;
+                ventaDTO.nuevo = ((long)drRow.ItemArray[iTmp + 3] == 0) ? false : true;
 
                 BusquedaVentaResultDTO busquedaResultDTO = new BusquedaVentaResultDTO();
                 busquedaResultDTO.SetCasa(casa);

@@ -88,7 +88,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             SolraRix.Utils.Logs.Add_Log("Se eliminan N Inspecciones>FI: " + text + "| Descripción: Inspecciones no pertenecientes para este TO2");
             SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(StringResources.GetString(-114118739));
          }
-         dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index from inspections where File_Index not in (select File_Index from InspectionsTO1) and ADM_CPO_AGENT is null and (ADM_CPO_AGENT = '' or ADM_CPO_AGENT = 'CHUSA')").Rows;
+         dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index from inspections where File_Index not in (select File_Index from InspectionsTO1) and (ADM_CPO_AGENT is null or ADM_CPO_AGENT = '' or ADM_CPO_AGENT = 'CHUSA')").Rows;
          text = string.Empty;
          flag = (dataRowCollection.Count != 0);
          if (flag)

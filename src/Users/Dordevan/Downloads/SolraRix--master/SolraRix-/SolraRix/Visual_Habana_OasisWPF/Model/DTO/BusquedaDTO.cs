@@ -71,5 +71,13 @@ namespace SolraRix.Model.DTO
         public bool mostrar_gestores = true;
 
         #endregion Miembros de la clase
+
+        /// <summary>
+        /// Copia de los criterios de busqueda (las listas de ids se reemplazan, nunca se modifican)
+        /// </summary>
+        public BusquedaDTO Clone()
+        {
+            return (BusquedaDTO)this.MemberwiseClone();
+        }
     }
 }
