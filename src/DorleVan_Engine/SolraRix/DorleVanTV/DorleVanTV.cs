@@ -119,19 +119,10 @@ namespace SolraRix.DorleVanTV
             if (createdd)
             {
 
-                List<string> strings = new List<string>();
-
                 foreach (BusquedaVentaResultDTO result in Venta_Elements)
                 {
                     if (result.Cumplida) continue;
                     
-                    strings.Clear();
-                    strings.Add(result.Provincia + " - " + result.Municipio);
-                    if (result.casa.direccion != null && result.casa.direccion != string.Empty)
-                    {
-                        strings.Add("Dir: " + result.casa.direccion);
-                    }
-
                     if (result.Image_Portada_TopResolution_Raw != null)
                     {
                         string ImageRoute = string.Empty;
