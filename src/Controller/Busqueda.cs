@@ -206,28 +206,23 @@ namespace SolraRix.Controller
         }
         public Item_Value Get_Habitaciones()
         {
-            Item_Value item = new Item_Value(busqueda.habitaciones_min, busqueda.habitaciones_max);
-            return item;
+            return new Item_Value(busqueda.habitaciones_min, busqueda.habitaciones_max);
         }
         public Item_Value Get_Bannos()
         {
-            Item_Value item = new Item_Value(busqueda.bannos_min, busqueda.bannos_max);
-            return item;
+            return new Item_Value(busqueda.bannos_min, busqueda.bannos_max);
         }
         public Item_Value Get_Plantas()
         {
-            Item_Value item = new Item_Value(busqueda.plantas_min, busqueda.plantas_max);
-            return item;
+            return new Item_Value(busqueda.plantas_min, busqueda.plantas_max);
         }
         public Item_Value Get_Piso()
         {
-            Item_Value item = new Item_Value(busqueda.piso_min, busqueda.piso_max);
-            return item;
+            return new Item_Value(busqueda.piso_min, busqueda.piso_max);
         }
         public Item_Value Get_Superficie()
         {
-            Item_Value item = new Item_Value(busqueda.superficie_min, busqueda.superficie_max);
-            return item;
+            return new Item_Value(busqueda.superficie_min, busqueda.superficie_max);
         }
         #endregion
         #region Configurar busqueda
@@ -673,18 +668,15 @@ namespace SolraRix.Controller
         }
         public static BusquedaVentaResultDTO[] Get_Favoritos_Venta()
         {
-            BusquedaVentaResultDTO[] data = Master_Manager.FavoritoManager.Get_Data_Venta(true);
-            return data;
+            return Master_Manager.FavoritoManager.Get_Data_Venta(true);
         }
         public static BusquedaRentaResultDTO[] Get_Favoritos_Renta()
         {
-            BusquedaRentaResultDTO[] data = Master_Manager.FavoritoManager.Get_Data_Renta();
-            return data;
+            return Master_Manager.FavoritoManager.Get_Data_Renta();
         }
         public static BusquedaPermutaResultDTO[] Get_Favoritos_Permuta()
         {
-            BusquedaPermutaResultDTO[] data = Master_Manager.FavoritoManager.Get_Data_Permuta(true);
-            return data;
+            return Master_Manager.FavoritoManager.Get_Data_Permuta(true);
         }
     }
 }
