@@ -243,14 +243,12 @@ namespace SolraRix.Controller
         /// <returns></returns>
         public BusquedaRentaResultDTO[] Busca()
         {
-            BusquedaRentaResultDTO[] res = Master_Manager.BusquedaRentaManager.GetData((BusquedaRentaDTO)busqueda);
-            return res;
+            return Master_Manager.BusquedaRentaManager.GetData((BusquedaRentaDTO)busqueda);
         }
 
         public BusquedaRentaResultDTO[] Busca(DataBase bd)
         {
-            BusquedaRentaResultDTO[] res = Master_Manager.BusquedaRentaManager.GetData((BusquedaRentaDTO)busqueda, bd);
-            return res;
+            return Master_Manager.BusquedaRentaManager.GetData((BusquedaRentaDTO)busqueda, bd);
         }
     }
 }
