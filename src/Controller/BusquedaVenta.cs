@@ -181,14 +181,12 @@ namespace SolraRix.Controller
         /// <returns></returns>
         public BusquedaVentaResultDTO[] Busca()
         {
-            BusquedaVentaResultDTO[] res = Master_Manager.BusquedaVentaManager.GetData((BusquedaVentaDTO)busqueda);
-            return res;
+            return Master_Manager.BusquedaVentaManager.GetData((BusquedaVentaDTO)busqueda);
         }
 
         public BusquedaVentaResultDTO[] Busca(DataBase bd)
         {
-            BusquedaVentaResultDTO[] res = Master_Manager.BusquedaVentaManager.GetData((BusquedaVentaDTO)busqueda, bd);
-            return res;
+            return Master_Manager.BusquedaVentaManager.GetData((BusquedaVentaDTO)busqueda, bd);
         }
 
         /// <summary>
