@@ -179,14 +179,12 @@ namespace SolraRix.Controller
         /// <returns></returns>
         public BusquedaPermutaResultDTO[] Busca()
         {
-            BusquedaPermutaResultDTO[] res = Master_Manager.BusquedaPermutaManager.GetData((BusquedaPermutaDTO)busqueda);
-            return res;
+            return Master_Manager.BusquedaPermutaManager.GetData((BusquedaPermutaDTO)busqueda);
         }
 
         public BusquedaPermutaResultDTO[] Busca(DataBase bd)
         {
-            BusquedaPermutaResultDTO[] res = Master_Manager.BusquedaPermutaManager.GetData((BusquedaPermutaDTO)busqueda, bd);
-            return res;
+            return Master_Manager.BusquedaPermutaManager.GetData((BusquedaPermutaDTO)busqueda, bd);
         }
 
         /// <summary>
