@@ -59,7 +59,7 @@ namespace SolraRix.DorleVanTV
             }
 
             this.m_TVargs = arguments.Clone();
-            this.SetIsWorking(this.m_TVargs);
+            this.SetFonts(this.m_TVargs);
 
             this.m_TVgenerator = new BackgroundWorker();
             this.m_TVgenerator.WorkerSupportsCancellation = true;
@@ -72,7 +72,7 @@ namespace SolraRix.DorleVanTV
             this.m_TVgenerator.RunWorkerAsync(this.m_TVargs);
         }
 
-        private void SetIsWorking(TV_arg param_arguments)
+        private void SetFonts(TV_arg param_arguments)
         {
             PrintFont = new Font("Arial", param_arguments.TargetScreenHeight / 30, FontStyle.Regular, GraphicsUnit.Pixel);
             DestacadoFont = new Font("Arial", param_arguments.TargetScreenHeight / 30, FontStyle.Bold, GraphicsUnit.Pixel);
