@@ -107,7 +107,7 @@ namespace SolraRix.DorleVanTV
             }
 
             this.m_TVargs = arguments.Clone();
-            this.SetIsWorking(this.m_TVargs);
+            this.SetPanelSize(this.m_TVargs);
 
             this.m_TVgenerator = new BackgroundWorker();
             this.m_TVgenerator.WorkerSupportsCancellation = true;
@@ -120,7 +120,7 @@ namespace SolraRix.DorleVanTV
             this.m_TVgenerator.RunWorkerAsync(this.m_TVargs);
         }
 
-        private void SetIsWorking(TV_arg param_arguments)
+        private void SetPanelSize(TV_arg param_arguments)
         {
             this.m_MainPanel.Width = param_arguments.TargetScreenWidth;
             this.m_MainPanel.Height = param_arguments.TargetScreenHeight;
