@@ -332,7 +332,7 @@ namespace SolraRix.DorleVanTV
                 grd.Measure(new System.Windows.Size(ImageWidth, ImageHeight));
                 grd.Arrange(new Rect(new System.Windows.Size(ImageWidth, ImageHeight)));
 
-                RenderTargetBitmap rtb = new RenderTargetBitmap((int)ImageWidth, (int)ImageHeight, 96, 96, PixelFormats.Pbgra32);
+                RenderTargetBitmap rtb = new RenderTargetBitmap(ImageWidth, ImageHeight, 96, 96, PixelFormats.Pbgra32);
                 rtb.Render(grd);
                 rtb.Freeze();
 
