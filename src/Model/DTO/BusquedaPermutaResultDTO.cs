@@ -26,7 +26,6 @@ namespace SolraRix.Model.DTO
                     favoritoValue = Master_Manager.FavoritoManager.Get_Data(permuta);
                     favoritoLoaded = true;
                 }
-                else return favoritoValue;
                 return favoritoValue;
             }
             set
