@@ -30,7 +30,6 @@ namespace SolraRix.Model.DTO
                     favoritoValue = Master_Manager.FavoritoManager.Get_Data(renta);
                     favoritoLoaded = true;
                 }
-                else return favoritoValue;
                 return favoritoValue;
             }
             set
