@@ -27,7 +27,6 @@ namespace SolraRix.Model.DTO
                     favoritoValue = Master_Manager.FavoritoManager.Get_Data(venta);
                     favoritoLoaded = true;
                 }
-                else return favoritoValue;
                 return favoritoValue;
             }
             set
