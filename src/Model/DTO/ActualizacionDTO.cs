@@ -2,7 +2,6 @@ using System;
 
 using System.Data.SQLite;
 using System.Data.SqlClient;
-using System.Data.SqlClient;
 
 namespace SolraRix.Model.DTO
 {
