@@ -124,7 +124,7 @@ namespace SolraRix.Controller
             {
                 ids[i] = items[i].id;
             }
-            ((BusquedaRentaDTO)busqueda).id_servicios = ids; ;
+            ((BusquedaRentaDTO)busqueda).id_servicios = ids;
             _servicios = true;
             Cambio = true;
 
