@@ -15,7 +15,7 @@ namespace SolraRix.Controller
 
         private List<int> rentasStatics = new List<int>();
 
-        private List<int> premutasStatics = new List<int>();
+        private List<int> permutasStatics = new List<int>();
 
         public int venta_Provincia
         {
@@ -69,7 +69,7 @@ namespace SolraRix.Controller
         {
             get
             {
-                return premutasStatics[0];
+                return permutasStatics[0];
             }
         }
 
@@ -77,7 +77,7 @@ namespace SolraRix.Controller
         {
             get
             {
-                return premutasStatics[1];
+                return permutasStatics[1];
             }
         }
 
@@ -85,7 +85,7 @@ namespace SolraRix.Controller
         {
             get
             {
-                return premutasStatics[2];
+                return permutasStatics[2];
             }
         }
 
@@ -116,7 +116,7 @@ namespace SolraRix.Controller
 
         public void Get_permuta_estadisticas()
         {
-            Llenar(premutasStatics, Master_Manager.ProvinciaManager.GetData_Permuta(), Master_Manager.MunicipioManager.GetData_Permuta, Master_Manager.LocalidadManager.GetData_Permutas);
+            Llenar(permutasStatics, Master_Manager.ProvinciaManager.GetData_Permuta(), Master_Manager.MunicipioManager.GetData_Permuta, Master_Manager.LocalidadManager.GetData_Permutas);
         }
 
         public void Get_estadisticas()
