@@ -163,7 +163,7 @@ namespace SolraRix.DorleVanTV
             string venta_files = directory_path + "venta" + Path.DirectorySeparatorChar;
             string permuta_files = directory_path + "permuta" + Path.DirectorySeparatorChar;
             bool deleted = true;
-            bool createdd = true;
+            bool created = true;
             if (Directory.Exists(directory_path))
             {
                 try
@@ -183,11 +183,11 @@ namespace SolraRix.DorleVanTV
                 }
                 catch (Exception exc)
                 {
-                    createdd = false;
+                    created = false;
                 }
             }
 
-            if (createdd)
+            if (created)
             {
 
                 List<string> strings = new List<string>();
