@@ -37,15 +37,11 @@ namespace SolraRix.Model
         public DataTable LoadData(string CommandText)
         {
             
-            SQLiteCommand m_SQLiteCommand = m_dbConnection.CreateCommand();
             SQLiteDataAdapter m_SQLiteDataAdapter = new SQLiteDataAdapter(CommandText, m_dbConnection);
             DataSet m_DataSet = new DataSet();
             m_DataSet.Reset();
             m_SQLiteDataAdapter.Fill(m_DataSet);
-            DataTable temp_table = null;
-
-            temp_table = m_DataSet.Tables[0];
-            return (temp_table);
+            return m_DataSet.Tables[0];
         }
 
 
