@@ -21,9 +21,7 @@ namespace SolraRix
         
         public static string ConvertDateTimeToDateBD(DateTime d)
         {
-            string ddate;
-            ddate = string.Format("{0}-{1}-{2}", d.Year, d.Month < 10 ? "0" + d.Month.ToString() : d.Month.ToString(), d.Day < 10 ? "0" + d.Day.ToString() : d.Day.ToString());
-            return ddate;
+            return string.Format("{0}-{1}-{2}", d.Year, d.Month < 10 ? "0" + d.Month.ToString() : d.Month.ToString(), d.Day < 10 ? "0" + d.Day.ToString() : d.Day.ToString());
         }
 
         public static ImageBrush fromBytesToImageBrush(byte[] source)
@@ -34,8 +32,7 @@ namespace SolraRix
             b.StreamSource = new MemoryStream(source);
             b.EndInit();
 
-            ImageBrush ibr = new ImageBrush(b);
-            return ibr;
+            return new ImageBrush(b);
         }
 
         internal static string DecodeText(string s)
@@ -146,8 +143,7 @@ namespace SolraRix
         /// <returns>An empty string</returns>
         public static string MyStripHtml(string htmlstring)
         {
-            string htmlFormattedString = string.Empty;
-            return htmlFormattedString;
+            return string.Empty;
         }
 	 /// <summary>
         /// Removes HTML tags from string using regular expression.
