@@ -65,12 +65,8 @@ namespace ElriTo.Connection
 
             DataBase bd_log = new DataBase();
             bd_log.CreateNewDataBase+=new EventHandler(bd_log_CreateNewDataBase);
-            bool exist = false;
+            bool exist = File.Exists(this.path_logs);
 
-            if (File.Exists(this.path_logs))
-            {
-                exist = true;
-            }
             bd_log.Inicialize(this.path_logs, Math.Pow(2,30).ToString());
 
             if (exist)
