@@ -22,7 +22,7 @@ namespace ElriTo.Connection
 
         public bool Activated = true;
 
-        string _sbase1 = "0.201303.log";
+        string _versionName = "0.201303.log";
 
         public Logs()
         {
@@ -119,7 +119,7 @@ namespace ElriTo.Connection
                  db.set_Query(StringResources.GetString(-114137877));
                  db.set_Query("create table if not exists AplicacionLogs (Log Text,Time Text);");
                  db.set_Query("create table if not exists ReportesLogs (LogClase Text,Log Text,Time Text);");
-                 db.set_Query(@"insert into VersionLog(VersionName) values('" + _sbase1 + "');");
+                 db.set_Query(@"insert into VersionLog(VersionName) values('" + _versionName + "');");
              }
              catch (Exception) 
              {
