@@ -96,7 +96,7 @@ namespace ElriTo.Connection
                 this.InicializedEvent(this, new EventArgs());
         }
 
-        void _disposing()
+        void _forceTls12()
         { 
             //fuerza TLS 1.2 para las conexiones
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
@@ -119,7 +119,7 @@ namespace ElriTo.Connection
 
                 //Make a downloader
 
-                _disposing();
+                _forceTls12();
 
                 _updDownloader = new BackgroundWorker();
                 
