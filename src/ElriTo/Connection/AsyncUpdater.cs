@@ -15,7 +15,7 @@ namespace ElriTo.Connection
         BackgroundWorker _updDownloader;
         bool _automaticUpdate = false;
         bool _inicialized = false;
-        bool _constUpdate = true;
+        bool _pendingInicialize = true;
         bool _updating = false;
 
         /// <summary>
@@ -76,10 +76,10 @@ namespace ElriTo.Connection
         /// </summary>
         void _finishInicialize() 
         {
-            if (_constUpdate == false)
+            if (_pendingInicialize == false)
                 throw new Exception("Can not inicilize while the aplication is openned");
 
-            _constUpdate = false;
+            _pendingInicialize = false;
 
             //Resource
             _UpdRepPath = SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.get_("UPD.Path");
@@ -114,7 +114,7 @@ namespace ElriTo.Connection
         {
             try
             {
-                if (_constUpdate)
+                if (_pendingInicialize)
                     this._finishInicialize();
 
                 //Make a downloader
