@@ -148,7 +148,6 @@ namespace ElriTo.Connection
 
             if (File.Exists(_mainDBpath))
             {
-                _mainDBpath = _mainDBpath;
                 _resetUpdating();
             }
             else
