@@ -18,23 +18,23 @@ namespace SolraRix.Model.Managers
 
         public static DataBase DataBaseConfig { get { return _dataBaseConfig; } }
 
-        internal static void InitializeDatabases(string path, string pathCarpetaDataBase)
+        internal static void InitializeDatabases(string path, string pass)
         {
             _dataBase = new DataBase();
             _dataBase.CreateNewDataBase += _createNewDataBase;
-            _dataBase.Inicialize(path, pathCarpetaDataBase);
+            _dataBase.Inicialize(path, pass);
 
             string pathConfig = Path.GetDirectoryName(_dataBase.Path);
             pathConfig = pathConfig + Path.DirectorySeparatorChar + "config" + Path.GetExtension(_dataBase.Path);
             _dataBaseConfig = new DataBase();
             _dataBaseConfig.CreateNewDataBase += _createNewDataBaseConfig;
-            _dataBaseConfig.Inicialize(pathConfig, pathCarpetaDataBase);
+            _dataBaseConfig.Inicialize(pathConfig, pass);
 
             string pathFav = Path.GetDirectoryName(_dataBase.Path);
             pathFav = pathFav + Path.DirectorySeparatorChar + "fav" + Path.GetExtension(_dataBase.Path);
             _dataBaseFav = new DataBase();
             _dataBaseFav.CreateNewDataBase += _createNewDataBaseFav;
-            _dataBaseFav.Inicialize(pathFav, pathCarpetaDataBase);
+            _dataBaseFav.Inicialize(pathFav, pass);
 
             _retentionManager.LogScheduledReports();
             _retentionManager.ApplyRetentionWindow();
