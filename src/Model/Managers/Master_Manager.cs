@@ -1012,14 +1012,14 @@ new string[] {  "0",
 
         private static void insertString(DataBase db, string tabla, Dictionary<string, string> valores)
         {
-            bool flag = true;
+            bool primero = true;
             string consulta = string.Empty;
             foreach (var item in valores)
             {
-                if (flag)
+                if (primero)
                 {
                     consulta = tabla + "('" + item.Key + "'," + item.Value + ")";
-                    flag = false;
+                    primero = false;
                     continue;
                 }
                 consulta = consulta + ",('" + item.Key + "'," + item.Value + ")";
