@@ -1045,23 +1045,23 @@ new string[] {  "0",
         private static void _insert(string tabla, string[] claves, List<string[]> data)
         {
             // el id (primera clave) lo asigna la BD
-            string v = "(NULL";
+            string valores = "(NULL";
             
             for (int index = 0; index < data.Count; index++)
             {
                 
                 if (index != 0)
                 {
-                    v += ",(NULL";
+                    valores += ",(NULL";
                 }
-                for (int index2 = 1; index2 < data[index].Length; index2++)
+                for (int columna = 1; columna < data[index].Length; columna++)
                 {
-                    v += ",'" + data[index][index2] + "'";
+                    valores += ",'" + data[index][columna] + "'";
                 }
-                v += ")";
+                valores += ")";
             }
-            v += ";";
-            _dataBase.set_Query(tabla + "(" + string.Join(",", claves) + ") VALUES " + v);
+            valores += ";";
+            _dataBase.set_Query(tabla + "(" + string.Join(",", claves) + ") VALUES " + valores);
             
         }
 
