@@ -155,11 +155,11 @@ namespace SolraRix
             try
             {
                 //remove carriage returns
-                string htmlFormattedString = htmlstring.ToString().Trim().Replace('\r', ' ');
-                htmlFormattedString = htmlFormattedString.ToString().Trim().Replace("\r", "");
-                htmlFormattedString = htmlFormattedString.ToString().Trim().Replace("\r\n\r\n\r\n", "");
-                htmlFormattedString = htmlFormattedString.ToString().Trim().Replace("\r\n\r\n", "");
-                htmlFormattedString = htmlFormattedString.ToString().Trim().Replace("\n", "");
+                string htmlFormattedString = htmlstring.Trim().Replace('\r', ' ');
+                htmlFormattedString = htmlFormattedString.Trim().Replace("\r", "");
+                htmlFormattedString = htmlFormattedString.Trim().Replace("\r\n\r\n\r\n", "");
+                htmlFormattedString = htmlFormattedString.Trim().Replace("\r\n\r\n", "");
+                htmlFormattedString = htmlFormattedString.Trim().Replace("\n", "");
 
 
 
