@@ -137,7 +137,7 @@ namespace ElriTo.Connection
 
                 _updDownloader.RunWorkerAsync();
             }
-            catch (Exception ex) 
+            catch (Exception) 
             {
             }
         }
