@@ -42,14 +42,14 @@ namespace SolraRix
             }
             char[] array = new char[count];
             int index = 0;
-            int index2 = 0;
+            int position = 0;
             
             while (index < Items.Count)
             {
                 for (int i = 0; i < Items[index].Length; i++)
                 {
-                    array[index2] = Items[index][i];
-                    index2++;
+                    array[position] = Items[index][i];
+                    position++;
                 }
                 index++;
             }
