@@ -293,7 +293,7 @@ namespace SolraRix.Connection
                 {
                     SyncTask tarea;
                     lock (colaTareasBD) tarea = colaTareasBD.Dequeue();
-                    string resultado = tarea.Execute(db);
+                    tarea.Execute(db);
                 }
                 catch (Exception)
                 {
@@ -353,13 +353,11 @@ namespace SolraRix.Connection
             }
 
             tareasTotal = 3;
-            Random rand = new Random();
 
             Utils.Logs.Add_Log("Iniciando update By Internet");
             DateTime OldlastUpdate = Master_Manager.ActualizacionManager.GetLastActualizationDate();
             ServerDataDir = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101935));
             string ActualizationTable = ServerDataDir + Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114102048));
-            string extParams = "&random=" + rand.Next(1000, int.MaxValue - 1);
 
             bool inicialState = Master_Manager.ActualizacionManager.GetInicialStateBD();
             lock (colaMensajes) colaMensajes.Enqueue("Verificando la conexión con el servidor");
@@ -2297,8 +2295,8 @@ namespace SolraRix.Connection
 
                         downedData = dwExt.Downloader.DownloadData(uriToInvoke);
 
-                        ImageBrush brush = Utils.fromBytesToImageBrush(downedData);
-                        System.Drawing.Image im = System.Drawing.Image.FromStream(new MemoryStream(downedData));
+                        Utils.fromBytesToImageBrush(downedData);
+                        System.Drawing.Image.FromStream(new MemoryStream(downedData));
                         break;
                     }
                     catch (Exception excep)
@@ -2824,7 +2822,7 @@ namespace SolraRix.Connection
                     try
                     {
                         byte[] datos = client.DownloadData(url);
-                        ImageBrush imagen = Utils.fromBytesToImageBrush(datos);
+                        Utils.fromBytesToImageBrush(datos);
                         ficheros.Add(datos);
                         break;
                     }
