@@ -179,8 +179,8 @@ namespace SolraRix.Connection
                 hiloMensajes = new BackgroundWorker();
                 hiloMensajes.WorkerSupportsCancellation = true;
                 hiloMensajes.WorkerReportsProgress = true;
-                hiloMensajes.DoWork += hiloEnvioImagenes;
-                hiloMensajes.RunWorkerCompleted += hiloEnvioImagenes;
+                hiloMensajes.DoWork += procesarMensajes;
+                hiloMensajes.RunWorkerCompleted += hiloMensajesTerminado;
                 Thread.Sleep(1000);
                 hiloMensajes.RunWorkerAsync();
             }
@@ -246,11 +246,11 @@ namespace SolraRix.Connection
             }
         }
 
-        void hiloEnvioImagenes(object a, RunWorkerCompletedEventArgs e)
+        void hiloMensajesTerminado(object a, RunWorkerCompletedEventArgs e)
         {
             encolado = false;
         }
-        void hiloEnvioImagenes(object a, DoWorkEventArgs b)
+        void procesarMensajes(object a, DoWorkEventArgs b)
         {
             encolado = true;
             while (encolado)
@@ -415,7 +415,7 @@ namespace SolraRix.Connection
                 {
                     tareasTotal++;
                     invokeFunction("Actualizando base de datos local");
-                    if (recibirArchivosnDB())
+                    if (recibirNomencladores())
                     {
                         Master_Manager.ActualizacionManager.SetInicialStateBD(false);
                         invokeFunction("Base de datos correcta", false, false);
@@ -502,7 +502,7 @@ namespace SolraRix.Connection
                 }
                 if (internetConnection)
                 {
-                    actualizarDormitorios();
+                    actualizarAvatares();
 
                     if ((DownloadsResources & DownloadsResources.Imagenes) == DownloadsResources.Imagenes)
                         DownloadPhotos();
@@ -898,7 +898,7 @@ namespace SolraRix.Connection
             return result;
         }
 
-        void actualizarDormitorios()
+        void actualizarAvatares()
         {
             ContactoDTO[] contacts = null;
             try { contacts = Master_Manager.ContactosManager.loadDataFromDB(); }
@@ -1524,7 +1524,7 @@ namespace SolraRix.Connection
             idsTipoCocina = new List<long>(Master_Manager.TipoCocinaManager.loadIdFromDB());
         }
 
-        bool recibirArchivosnDB()
+        bool recibirNomencladores()
         {
             try
             {
