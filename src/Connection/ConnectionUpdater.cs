@@ -1238,7 +1238,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idProvinciaTemp = long.Parse(idProv.ToString());
-            if (!invocator && !idsProvincia.Contains(idProvinciaTemp))
+            if (!nomencladoresCompletos && !idsProvincia.Contains(idProvinciaTemp))
             {
                 JsonArray provinciasUpd = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114102903));
                 if (provinciasUpd.Count == 0)
@@ -1272,7 +1272,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idMunicipioTemp = long.Parse(idMuni.ToString());
-            if (!invocator && !idsMunicipio.Contains(idMunicipioTemp))
+            if (!nomencladoresCompletos && !idsMunicipio.Contains(idMunicipioTemp))
             {
                 JsonArray municipiosUpd = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114102841));
                 if (municipiosUpd.Count == 0)
@@ -1307,7 +1307,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idLocalidadTemp = long.Parse(idLoca.ToString());
-            if (!invocator && !idsLocalidad.Contains(idLocalidadTemp))
+            if (!nomencladoresCompletos && !idsLocalidad.Contains(idLocalidadTemp))
             {
                 JsonArray localidadesUpd = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114102795));
                 if (localidadesUpd.Count == 0)
@@ -1342,7 +1342,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idEstadoTemp = long.Parse(idEsta.ToString());
-            if (!invocator && !idsEstadoCasa.Contains(idEstadoTemp))
+            if (!nomencladoresCompletos && !idsEstadoCasa.Contains(idEstadoTemp))
             {
                 JsonArray estadosUpd = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114103004));
                 if (estadosUpd.Count == 0)
@@ -1376,7 +1376,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idTipoCasaTemp = long.Parse(idTipoCa.ToString());
-            if (!invocator && !idsTipoCasa.Contains(idTipoCasaTemp))
+            if (!nomencladoresCompletos && !idsTipoCasa.Contains(idTipoCasaTemp))
             {
                 JsonArray tipoCasasUpd = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114102940));
                 if (tipoCasasUpd.Count == 0)
@@ -1412,7 +1412,7 @@ namespace SolraRix.Connection
             foreach (JsonPrimitive extraUpd in extrasUpd)
             {
                 long idExtraTemp = long.Parse(extraUpd.ToString());
-                if (!invocator && !idsExtras.Contains(idExtraTemp))
+                if (!nomencladoresCompletos && !idsExtras.Contains(idExtraTemp))
                 {
                     JsonArray extrasTemp = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114106103));
                     if (extrasTemp.Count == 0)
@@ -1449,7 +1449,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idTipoConstru = long.Parse(idTipo.ToString());
-            if (!invocator && !idsTipoConstruccion.Contains(idTipoConstru))
+            if (!nomencladoresCompletos && !idsTipoConstruccion.Contains(idTipoConstru))
             {
                 JsonArray tipoConstCasaUpdTemp = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114103073));
                 if (tipoConstCasaUpdTemp.Count == 0)
@@ -1484,7 +1484,7 @@ namespace SolraRix.Connection
                 return 0L;
 
             idTipoCocina = long.Parse(idTipoCoti.ToString());
-            if (!invocator && !idsTipoCocina.Contains(idTipoCocina))
+            if (!nomencladoresCompletos && !idsTipoCocina.Contains(idTipoCocina))
             {
                 JsonArray tipoCotiUpdTemp = (JsonArray)getJsonFrom(serviceUri + StringResources.GetString(-114103268));
                 if (tipoCotiUpdTemp.Count == 0)
@@ -1641,7 +1641,7 @@ namespace SolraRix.Connection
                 }
                 Master_Manager.TipoCocinaManager.loadData(tiposCocina);
 
-                invocator = true;
+                nomencladoresCompletos = true;
             }
             catch (Exception ex)
             {
@@ -2040,9 +2040,9 @@ namespace SolraRix.Connection
         }
 
         #region varibles para el procesado de imagenes
-        int subprosResults = 0;
+        int hilosDescargaActivos = 0;
         Queue<DataRow> filasImagenesTemp = null;
-        Queue<VisitPayload> imagenesreordanadas = new Queue<VisitPayload>();
+        Queue<VisitPayload> resultadosDescarga = new Queue<VisitPayload>();
         List<BackgroundWorker> backGroundsTh = new List<BackgroundWorker>();
 
         /// <summary>
@@ -2058,7 +2058,7 @@ namespace SolraRix.Connection
                 return;
             }
 
-            imagenesreordanadas = new Queue<VisitPayload>();
+            resultadosDescarga = new Queue<VisitPayload>();
             filasImagenesTemp = new Queue<DataRow>(casaWithOutImages.Count);
 
             int index = casaWithOutImages.Count - 1;
@@ -2103,14 +2103,14 @@ namespace SolraRix.Connection
                 HilosDescargas.RunWorkerAsync(data);
                 index++;
             }
-            subprosResults = backGroundsTh.Count;
-            while (subprosResults != 0 || imagenesreordanadas.Count != 0)
+            hilosDescargaActivos = backGroundsTh.Count;
+            while (hilosDescargaActivos != 0 || resultadosDescarga.Count != 0)
             {
-                if (imagenesreordanadas.Count == 0)
+                if (resultadosDescarga.Count == 0)
                     continue;
 
                 VisitPayload tempProcesado;
-                lock (imagenesreordanadas) tempProcesado = imagenesreordanadas.Dequeue();
+                lock (resultadosDescarga) tempProcesado = resultadosDescarga.Dequeue();
                 if (tempProcesado.Photos.Count != 0)
                 {
                     long idCasa = tempProcesado.Photos[0].id_casa;
@@ -2175,7 +2175,7 @@ namespace SolraRix.Connection
 
         void hiloTerminado(object sender, EventArgs e)
         {
-            Interlocked.Decrement(ref subprosResults);
+            Interlocked.Decrement(ref hilosDescargaActivos);
         }
 
         /// <summary>
@@ -2201,7 +2201,7 @@ namespace SolraRix.Connection
                     proc.VisitId = res.Total;
                     proc.Photos = res.Photos;
                     proc.Name = res.Label;
-                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
+                    lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2214,7 +2214,7 @@ namespace SolraRix.Connection
                     VisitPayload proc = new VisitPayload();
                     proc.VisitId = res.Total;
                     proc.Name = res.Label;
-                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
+                    lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2499,7 +2499,7 @@ namespace SolraRix.Connection
                 return;
             }
 
-            imagenesreordanadas = new Queue<VisitPayload>();
+            resultadosDescarga = new Queue<VisitPayload>();
             filasImagenesTemp = new Queue<DataRow>(results.Count);
             foreach (DataRow fila in results)
                 filasImagenesTemp.Enqueue(fila);
@@ -2535,14 +2535,14 @@ namespace SolraRix.Connection
                 HilosDescargas.RunWorkerAsync(data);
                 index++;
             }
-            subprosResults = backGroundsTh.Count;
-            while (subprosResults != 0 || imagenesreordanadas.Count != 0)
+            hilosDescargaActivos = backGroundsTh.Count;
+            while (hilosDescargaActivos != 0 || resultadosDescarga.Count != 0)
             {
-                if (imagenesreordanadas.Count == 0)
+                if (resultadosDescarga.Count == 0)
                     continue;
 
                 VisitPayload procesado;
-                lock (imagenesreordanadas) procesado = imagenesreordanadas.Dequeue();
+                lock (resultadosDescarga) procesado = resultadosDescarga.Dequeue();
                 invokeFunction(StringResources.GetString(-114104097) + procesado.Visit.id_casa);
                 VisitaVirtualDTO visita = procesado.Visit;
                 while (true)
@@ -2590,7 +2590,7 @@ namespace SolraRix.Connection
                     VisitPayload proc = new VisitPayload();
                     proc.Visit = res.Visit;
                     proc.Name = res.Label;
-                    lock (imagenesreordanadas) imagenesreordanadas.Enqueue(proc);
+                    lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
                 {
@@ -2730,7 +2730,7 @@ namespace SolraRix.Connection
         List<long> idsServicios = new List<long>();
         List<long> idsTipoConstruccion = new List<long>();
         List<long> idsTipoCocina = new List<long>();
-        bool invocator = false;
+        bool nomencladoresCompletos = false;
         #endregion
 
         JsonValue getJsonFrom(string uri)
