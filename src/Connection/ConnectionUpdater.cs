@@ -1673,10 +1673,10 @@ namespace SolraRix.Connection
                     fotosTemp.Add(fotoKey, new List<FotoDTO>(new FotoDTO[] { foto }));
             }
 
-            Dictionary<long, string> avatares = new Dictionary<long, string>();
+            Dictionary<long, string> visitasLocales = new Dictionary<long, string>();
             DataRowCollection results = Master_Manager.DataBase.LoadData("select id_casa, nombre from OasisVisitasVirtuales").Rows;
             foreach (DataRow d in results)
-                avatares.Add((long)d.ItemArray[0], d.ItemArray[1] is DBNull ? string.Empty : (string)d.ItemArray[1]);
+                visitasLocales.Add((long)d.ItemArray[0], d.ItemArray[1] is DBNull ? string.Empty : (string)d.ItemArray[1]);
 
             CasaDTO casa = null;
             foreach (JsonObject ca in casasUpd)
@@ -1859,16 +1859,16 @@ namespace SolraRix.Connection
                         if (((JsonValue)ca)[StringResources.GetString(-114105979)] == null
                             || (string)(((JsonValue)ca)[StringResources.GetString(-114105979)]) == string.Empty)
                         {
-                            if (avatares.ContainsKey(casa.id))
+                            if (visitasLocales.ContainsKey(casa.id))
                                 cDelete.Add("DELETE FROM OasisVisitasVirtuales WHERE id_casa=" + casa.id + ";");
                             casa.visita_virtual_server = string.Empty;
                         }
                         else
                         {
                             casa.visita_virtual_server = (string)(((JsonValue)ca)[StringResources.GetString(-114105979)]);
-                            if (avatares.ContainsKey(casa.id))
+                            if (visitasLocales.ContainsKey(casa.id))
                             {
-                                string val = avatares[casa.id];
+                                string val = visitasLocales[casa.id];
                                 if (val != casa.visita_virtual_server)
                                 {
                                     casa.visita_virtual = false;
@@ -1947,26 +1947,26 @@ namespace SolraRix.Connection
                             fpRef.portada = true;
 
                         Concatenater fotosAct = new Concatenater();
-                        foreach (FotoDTO foton in fotosCasaLocal)
+                        foreach (FotoDTO fotoLocal in fotosCasaLocal)
                         {
-                            if (fotosDic.ContainsKey(foton.nombre))
+                            if (fotosDic.ContainsKey(fotoLocal.nombre))
                             {
-                                FotoDTO fotol = fotosDic[foton.nombre];
+                                FotoDTO fotoServidor = fotosDic[fotoLocal.nombre];
 
-                                if (fotol == foton) //si es igual a la imagen de la base de datos local
+                                if (fotoServidor == fotoLocal) //si es igual a la imagen de la base de datos local
                                 {
-                                    fotosDic.Remove(foton.nombre);
+                                    fotosDic.Remove(fotoLocal.nombre);
                                 }
                                 else //si es diferente se actualiza
                                 {
-                                    string updt = FotosManager.DescribeFotoChanges(fotol, foton);
+                                    string updt = FotosManager.DescribeFotoChanges(fotoServidor, fotoLocal);
                                     if (updt != string.Empty)
                                         fUpdate.Add(updt);
-                                    fotosDic.Remove(foton.nombre);
+                                    fotosDic.Remove(fotoLocal.nombre);
                                 }
                             }
                             else
-                                fotosAct.Add(StringResources.GetString(-114105987) + foton.nombre.Replace("'", "''") + StringResources.GetString(-114105994));
+                                fotosAct.Add(StringResources.GetString(-114105987) + fotoLocal.nombre.Replace("'", "''") + StringResources.GetString(-114105994));
                         }
                         casa.fotos = fotosAct.Lines != fotosCasaLocal.Count;
                         if (fotosDic.Count != 0)
