@@ -2268,8 +2268,8 @@ namespace SolraRix.Connection
             if (StopMultimediaDownload)
                 return;
 
-            long temp = (long)dwExt.Row.ItemArray[0];
-            fullresult.Total = temp;
+            long idCasa = (long)dwExt.Row.ItemArray[0];
+            fullresult.Total = idCasa;
             string[] nombresSql = ((string)dwExt.Row.ItemArray[1]).Split(new char[] { ',' });
             List<string> fotosPorFalta = new List<string>(nombresSql);
             bool portada = false;
@@ -2281,13 +2281,13 @@ namespace SolraRix.Connection
                 errores500 = 0;
                 int intentosYDeerror = 0, intentosYSidonexist = 0, indexResultImages = 0;
                 byte[] downedData = null;
-                string[] fotosNoEncontradas = nombreFoto.Split(new char[] { ':' });
-                portada = fotosNoEncontradas.Length != 1;
+                string[] partesNombre = nombreFoto.Split(new char[] { ':' });
+                portada = partesNombre.Length != 1;
                 string uriToInvoke;
 
                 while (indexResultImages != DownloadJob.ImagePaths.Length)
                 {
-                    uriToInvoke = DownloadJob.AccessToken + temp + "/" + DownloadJob.ImagePaths[indexResultImages] + fotosNoEncontradas[0];
+                    uriToInvoke = DownloadJob.AccessToken + idCasa + "/" + DownloadJob.ImagePaths[indexResultImages] + partesNombre[0];
                     try
                     {
                         if (StopMultimediaDownload)
@@ -2344,16 +2344,16 @@ namespace SolraRix.Connection
 
                 if (errores500 == DownloadJob.ImagePaths.Length)
                 {
-                    fullresult.Label = fullresult.Label + "INSERT INTO falta_por_descargar VALUES(" + temp + StringResources.GetString(-114105987)
-                        + fotosNoEncontradas[0].Replace("'", "''") + StringResources.GetString(-114105276)
+                    fullresult.Label = fullresult.Label + "INSERT INTO falta_por_descargar VALUES(" + idCasa + StringResources.GetString(-114105987)
+                        + partesNombre[0].Replace("'", "''") + StringResources.GetString(-114105276)
                         + Utils.ConvertDateTimeToDateBD(DateTime.Today) + "'" + StringResources.GetString(-114106148);
                 }
                 else if (indexResultImages != DownloadJob.ImagePaths.Length)
                 {
                     FotoDTO foto = new FotoDTO();
-                    foto.id_casa = temp;
+                    foto.id_casa = idCasa;
                     foto.foto_raw = downedData;
-                    foto.nombre = fotosNoEncontradas[0];
+                    foto.nombre = partesNombre[0];
                     foto.portada = portada;
                     portada = false;
                     try
@@ -2363,7 +2363,7 @@ namespace SolraRix.Connection
                     }
                     catch (Exception ex)
                     {
-                        fullresult.Messages.Add("Error arq n:" + dwExt.Message + StringResources.GetString(-114105237) + temp
+                        fullresult.Messages.Add("Error arq n:" + dwExt.Message + StringResources.GetString(-114105237) + idCasa
                             + StringResources.GetString(-114101280) + ex.Message);
                     }
                 }
@@ -2381,16 +2381,16 @@ namespace SolraRix.Connection
                 try
                 {
                     fullresult.Label = fullresult.Label + StringResources.GetString(-114103421) + restantes.Replace("'", "''")
-                        + StringResources.GetString(-114103376) + temp + ";";
+                        + StringResources.GetString(-114103376) + idCasa + ";";
                 }
                 catch (Exception ex)
                 {
-                    fullresult.Messages.Add("Error arq n:" + dwExt.Message + StringResources.GetString(-114103358) + temp
+                    fullresult.Messages.Add("Error arq n:" + dwExt.Message + StringResources.GetString(-114103358) + idCasa
                         + StringResources.GetString(-114101280) + ex.Message);
                 }
             }
             fullresult.Title = StringResources.GetString(-114103297) + dwExt.Message + "(" + (nombresSql.Length - fotosPorFalta.Count).ToString()
-                + StringResources.GetString(-114103531) + nombresSql.Length + StringResources.GetString(-114103520) + temp;
+                + StringResources.GetString(-114103531) + nombresSql.Length + StringResources.GetString(-114103520) + idCasa;
         }
 
         #endregion
@@ -2646,7 +2646,7 @@ namespace SolraRix.Connection
             if (StopMultimediaDownload)
                 return;
 
-            long temp = (long)dwExt.Row.ItemArray[0];
+            long idCasa = (long)dwExt.Row.ItemArray[0];
             string nombre = (string)dwExt.Row.ItemArray[1];
             if (StopMultimediaDownload)
                 return;
@@ -2656,7 +2656,7 @@ namespace SolraRix.Connection
             string uriSend = string.Empty;
             while (elegido != 3)
             {
-                uriSend = StringResources.GetString(-114103687) + temp + StringResources.GetString(-114103933) + nombre;
+                uriSend = StringResources.GetString(-114103687) + idCasa + StringResources.GetString(-114103933) + nombre;
                 try
                 {
                     if (StopMultimediaDownload)
@@ -2710,11 +2710,11 @@ namespace SolraRix.Connection
             if (elegido != 3)
             {
                 VisitaVirtualDTO visita = new VisitaVirtualDTO();
-                visita.id_casa = temp;
+                visita.id_casa = idCasa;
                 visita.visita = descargado;
                 visita.nombre = nombre;
                 fullresult.Visit = visita;
-                fullresult.Title = StringResources.GetString(-114104217) + dwExt.Message + "(" + nombre + StringResources.GetString(-114103520) + temp;
+                fullresult.Title = StringResources.GetString(-114104217) + dwExt.Message + "(" + nombre + StringResources.GetString(-114103520) + idCasa;
             }
         }
 
