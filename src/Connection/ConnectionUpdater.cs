@@ -2076,12 +2076,12 @@ namespace SolraRix.Connection
             DownloadJob.AccessToken = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101935))
                 + Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101862));
 
-            string[] k = new string[4];
-            k[0] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114102004));
-            k[1] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101780));
-            k[2] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101814));
-            k[3] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101845));
-            DownloadJob.ImagePaths = k;
+            string[] rutasImagenes = new string[4];
+            rutasImagenes[0] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114102004));
+            rutasImagenes[1] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101780));
+            rutasImagenes[2] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101814));
+            rutasImagenes[3] = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101845));
+            DownloadJob.ImagePaths = rutasImagenes;
 
             backGroundsTh.Clear();
             index = 0;
