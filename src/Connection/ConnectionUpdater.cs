@@ -585,7 +585,7 @@ namespace SolraRix.Connection
         {
             Utils.Logs.Add_Log("Actualizando Publicidad");
             JsonArray servidor = null;
-            string UriToUpdate = ServerDataDir + Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114099710));
+            string uriPublicidad = ServerDataDir + Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114099710));
             int intentos = 0;
 
             while (intentos < 3)
@@ -593,7 +593,7 @@ namespace SolraRix.Connection
                 servidor = null;
                 try
                 {
-                    servidor = (JsonArray)getJsonFrom(UriToUpdate);
+                    servidor = (JsonArray)getJsonFrom(uriPublicidad);
                     break;
                 }
                 catch (Exception)
