@@ -6,22 +6,17 @@ internal sealed class IdBatchUpdater
 
    internal static void BuildBatchedUpdateQueries(SolraRix.Model.DTO.DTO[] objects, string tableName)
    {
-      bool flag = tableName == null || tableName == string.Empty;
-      bool flag2 = flag;
-      if (flag2)
+      if (tableName == null || tableName == string.Empty)
       {
          throw new System.ArgumentException(StringResources.GetString(-114131627));
       }
-      bool flag3 = objects.Length == 0;
-      bool flag4 = flag3;
-      if (!flag4)
+      if (objects.Length != 0)
       {
          SolraRix.Concatenater concatenater = new SolraRix.Concatenater();
          string text = "DELETE FROM " + tableName + " WHERE id in (";
          int num = 1;
          int num2 = 1;
          int num3 = 500;
-         bool flag5;
          do
          {
             concatenater.Add(text + objects[(num - 1) * num3].id);
@@ -35,9 +30,8 @@ internal sealed class IdBatchUpdater
             SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(concatenater.Concatenate());
             concatenater.Reset();
             num++;
-            flag5 = ((num - 1) * num3 < objects.Length);
          }
-         while (flag5);
+         while ((num - 1) * num3 < objects.Length);
       }
    }
 }
