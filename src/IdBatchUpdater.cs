@@ -13,25 +13,25 @@ internal sealed class IdBatchUpdater
       if (objects.Length != 0)
       {
          SolraRix.Concatenater concatenater = new SolraRix.Concatenater();
-         string text = "DELETE FROM " + tableName + " WHERE id in (";
-         int num = 1;
-         int num2 = 1;
-         int num3 = 500;
+         string deletePrefix = "DELETE FROM " + tableName + " WHERE id in (";
+         int batchNumber = 1;
+         int index = 1;
+         int batchSize = 500;
          do
          {
-            concatenater.Add(text + objects[(num - 1) * num3].id);
-            int num4 = System.Math.Min(num3 * num, objects.Length);
-            while (num2 < num4)
+            concatenater.Add(deletePrefix + objects[(batchNumber - 1) * batchSize].id);
+            int batchEnd = System.Math.Min(batchSize * batchNumber, objects.Length);
+            while (index < batchEnd)
             {
-               concatenater.Add(", " + objects[num2].id);
-               num2++;
+               concatenater.Add(", " + objects[index].id);
+               index++;
             }
             concatenater.Add(");");
             SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(concatenater.Concatenate());
             concatenater.Reset();
-            num++;
+            batchNumber++;
          }
-         while ((num - 1) * num3 < objects.Length);
+         while ((batchNumber - 1) * batchSize < objects.Length);
       }
    }
 }
