@@ -12,21 +12,16 @@ internal sealed class LocalizedStrings
 
    internal static ResourceManager GetResourceManager()
    {
-      bool flag = object.ReferenceEquals(LocalizedStrings.ResMgr, null);
-      bool flag2 = flag;
-      if (flag2)
+      if (object.ReferenceEquals(LocalizedStrings.ResMgr, null))
       {
-         System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager("ElriTo.Resources.Localize", typeof(LocalizedStrings).Assembly);
-         LocalizedStrings.ResMgr = resourceManager;
+         LocalizedStrings.ResMgr = new ResourceManager("ElriTo.Resources.Localize", typeof(LocalizedStrings).Assembly);
       }
-      ResourceManager resMgr = LocalizedStrings.ResMgr;
-      return resMgr;
+      return LocalizedStrings.ResMgr;
    }
 
    internal static CultureInfo GetCulture()
    {
-      CultureInfo resourceCulture = LocalizedStrings._resourceCulture;
-      return resourceCulture;
+      return LocalizedStrings._resourceCulture;
    }
 
    internal static void SetCulture(CultureInfo value)
