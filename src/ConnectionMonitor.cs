@@ -31,16 +31,12 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 
    public void Start()
    {
-      bool isChecking = this._IsChecking;
-      bool flag = isChecking;
-      if (!flag)
+      if (!this._IsChecking)
       {
          this.Unsubscribe();
          try
          {
-            bool flag2 = this._BackgroundWorker != null;
-            bool flag3 = flag2;
-            if (flag3)
+            if (this._BackgroundWorker != null)
             {
                this._BackgroundWorker.CancelAsync();
                this._BackgroundWorker.Dispose();
@@ -76,15 +72,12 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
          System.ComponentModel.BackgroundWorker backgroundWorker = (System.ComponentModel.BackgroundWorker)sender;
          int num = 0;
          bool success = false;
-         bool flag2 = flag;
-         if (flag2)
+         if (flag)
          {
             System.Threading.Thread.Sleep(10000);
          }
          flag = true;
-         bool isChecking = this._IsChecking;
-         bool flag3 = !isChecking;
-         if (flag3)
+         if (!this._IsChecking)
          {
             break;
          }
@@ -96,9 +89,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
             {
                using (System.IO.Stream responseStream = httpWebResponse.GetResponseStream())
                {
-                  bool flag5 = httpWebResponse.StatusCode == System.Net.HttpStatusCode.OK;
-                  bool flag6 = flag5;
-                  if (flag6)
+                  if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                   {
                      success = true;
                      num = System.Environment.TickCount - num;
@@ -115,8 +106,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
             success = false;
          }
          this._Success = success;
-         bool flag7 = success;
-         if (flag7)
+         if (success)
          {
             this._IsSlow = num >= this._TimeOut;
          }
@@ -124,9 +114,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
          {
             this._IsSlow = false;
          }
-         isChecking = this._IsChecking;
-         bool flag8 = !isChecking;
-         if (flag8)
+         if (!this._IsChecking)
          {
             break;
          }
@@ -162,8 +150,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 
    private void bgCheckerOnline_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
    {
-      bool flag = this.ConnectionChanged != null;
-      if (flag)
+      if (this.ConnectionChanged != null)
       {
          this.ConnectionChanged(this, new System.EventArgs());
       }
@@ -175,9 +162,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 
    public void Stop()
    {
-      bool isChecking = this._IsChecking;
-      bool flag = isChecking;
-      if (flag)
+      if (this._IsChecking)
       {
          this._BackgroundWorker.CancelAsync();
          this._IsChecking = false;
@@ -187,14 +172,12 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 
    public bool IsSlow()
    {
-      bool isSlow = this._IsSlow;
-      return isSlow;
+      return this._IsSlow;
    }
 
    public bool LastSucceeded()
    {
-      bool success = this._Success;
-      return success;
+      return this._Success;
    }
 
    private void Unsubscribe()
