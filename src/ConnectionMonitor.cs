@@ -33,7 +33,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
    {
       if (!this._IsChecking)
       {
-         this.Unsubscribe();
+         this.ResetState();
          try
          {
             if (this._BackgroundWorker != null)
@@ -60,7 +60,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
 
    private void bgCheckerOnline_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
    {
-      bool flag = false;
+      bool pingedBefore = false;
       while (this._IsChecking)
       {
          System.Net.HttpWebRequest httpWebRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(this._URL4Ping);
@@ -70,18 +70,18 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
          httpWebRequest.Method = "GET";
          httpWebRequest.Timeout = 10000;
          System.ComponentModel.BackgroundWorker backgroundWorker = (System.ComponentModel.BackgroundWorker)sender;
-         int num = 0;
+         int pingTime = 0;
          bool success = false;
-         if (flag)
+         if (pingedBefore)
          {
             System.Threading.Thread.Sleep(10000);
          }
-         flag = true;
+         pingedBefore = true;
          if (!this._IsChecking)
          {
             break;
          }
-         num = System.Environment.TickCount;
+         pingTime = System.Environment.TickCount;
          success = false;
          try
          {
@@ -92,7 +92,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
                   if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                   {
                      success = true;
-                     num = System.Environment.TickCount - num;
+                     pingTime = System.Environment.TickCount - pingTime;
                   }
                   else
                   {
@@ -108,7 +108,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
          this._Success = success;
          if (success)
          {
-            this._IsSlow = num >= this._TimeOut;
+            this._IsSlow = pingTime >= this._TimeOut;
          }
          else
          {
@@ -180,7 +180,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
       return this._Success;
    }
 
-   private void Unsubscribe()
+   private void ResetState()
    {
       this._IsSlow = false;
       this._IsChecking = false;
