@@ -10,15 +10,12 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
 
    public static int GetRetentionDays()
    {
-      int result = RetentionManager.retentionDays;
-      return result;
+      return RetentionManager.retentionDays;
    }
 
    public static void SetRetentionDays(int value)
    {
-      bool flag = value < 0;
-      bool flag2 = flag;
-      if (flag2)
+      if (value < 0)
       {
          throw new System.Exception("El valor debe ser superior a 0");
       }
@@ -40,8 +37,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
       finally
       {
          System.IDisposable disposable = enumerator as System.IDisposable;
-         bool flag = disposable != null;
-         if (flag)
+         if (disposable != null)
          {
             disposable.Dispose();
          }
@@ -67,8 +63,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
       finally
       {
          System.IDisposable disposable = enumerator as System.IDisposable;
-         bool flag = disposable != null;
-         if (flag)
+         if (disposable != null)
          {
             disposable.Dispose();
          }
@@ -91,13 +86,11 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "' AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc limit 1), 1)=1");
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE FILE_INDEX in (SELECT file_index FROM inspections_commerce WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "');");
       System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "';").Rows;
-      bool flag = dataRowCollection.Count != 0;
-      if (flag)
+      if (dataRowCollection.Count != 0)
       {
          text = StringResources.GetString(-114106681);
          int num = 0;
          System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
-         bool flag2;
          try
          {
             while (enumerator.MoveNext())
@@ -136,8 +129,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
          finally
          {
             System.IDisposable disposable = enumerator as System.IDisposable;
-            flag2 = (disposable == null);
-            if (!flag2)
+            if (disposable != null)
             {
                disposable.Dispose();
             }
