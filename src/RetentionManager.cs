@@ -42,15 +42,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
             disposable.Dispose();
          }
       }
-      SolraRix.Model.DataBase dataBase = SolraRix.Model.Managers.Master_Manager.DataBase;
-      string[] array = new string[5];
-      array[0] = "SELECT File_Index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre>='";
-      array[1] = SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today);
-      array[2] = "' AND fecha_cierre <='";
-      System.DateTime today = System.DateTime.Today;
-      array[3] = SolraRix.Utils.ConvertDateTimeToDateBD(today.Add(new System.TimeSpan(7, 0, 0, 0)));
-      array[4] = "' AND estado_actual < 8 AND Estado_Send=3 AND idcheck IS NULL AND idcheckxml IS NULL";
-      dataRowCollection = dataBase.LoadData(string.Concat(array)).Rows;
+      dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre>='" + SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today) + "' AND fecha_cierre <='" + SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today.Add(new System.TimeSpan(7, 0, 0, 0))) + "' AND estado_actual < 8 AND Estado_Send=3 AND idcheck IS NULL AND idcheckxml IS NULL").Rows;
       enumerator = dataRowCollection.GetEnumerator();
       try
       {
