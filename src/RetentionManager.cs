@@ -73,7 +73,7 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
          RetentionManager.retentionDays = 7;
          SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.set_("dias_visibleset", RetentionManager.retentionDays);
       }
-      System.DateTime startDate = System.DateTime.Today.AddDays((double)(-(double)RetentionManager.retentionDays));
+      System.DateTime startDate = System.DateTime.Today.AddDays(-RetentionManager.retentionDays);
       string text = string.Empty;
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "' AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc limit 1), 1)=1");
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE FILE_INDEX in (SELECT file_index FROM inspections_commerce WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "');");
