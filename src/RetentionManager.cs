@@ -74,48 +74,48 @@ internal sealed class RetentionManager : SolraRix.Model.Managers.Manager
          SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.set_("dias_visibleset", RetentionManager.retentionDays);
       }
       System.DateTime startDate = System.DateTime.Today.AddDays(-RetentionManager.retentionDays);
-      string text = string.Empty;
+      string insertPrefix = string.Empty;
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections_commerce SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "' AND (estado_actual<5 or (estado_actual=8 and state_competition!=3)) AND " + "iif(file_index in (select if_file_index from FacturadorEnvios_ComerInstacion), (select iif(CorrectaFactura,1,0) from FacturadorEnvios_ComerInstacion where if_file_index = file_index order by if_idSend desc limit 1), 1)=1");
       SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("UPDATE inspections SET Synced = 1, DataSynced = datetime('now', 'localtime') WHERE FILE_INDEX in (SELECT file_index FROM inspections_commerce WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "');");
       System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index, Estado_Send, IDCheck, IDCheckXML FROM inspections_commerce WHERE fecha_cierre <= '" + SolraRix.Utils.ConvertDateTimeToDateBD(startDate) + "';").Rows;
       if (dataRowCollection.Count != 0)
       {
-         text = StringResources.GetString(-114106681);
-         int num = 0;
+         insertPrefix = StringResources.GetString(-114106681);
+         int insertedCount = 0;
          System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
          try
          {
             while (enumerator.MoveNext())
             {
                System.Data.DataRow dataRow = (System.Data.DataRow)enumerator.Current;
-               long num2 = long.Parse(dataRow.ItemArray[0].ToString());
-               bool flag3 = !(dataRow.ItemArray[1] is System.DBNull) && !(dataRow.ItemArray[1].ToString() == "N/D");
-               bool flag4 = !(dataRow.ItemArray[2] is System.DBNull) && !(dataRow.ItemArray[2].ToString() == "N/D");
-               bool flag5 = !(dataRow.ItemArray[3] is System.DBNull) && !(dataRow.ItemArray[3].ToString() == "N/D");
-               string text2 = string.Concat(new string[]
+               long fileIndex = long.Parse(dataRow.ItemArray[0].ToString());
+               bool hasEstadoSend = !(dataRow.ItemArray[1] is System.DBNull) && !(dataRow.ItemArray[1].ToString() == "N/D");
+               bool hasIdCheck = !(dataRow.ItemArray[2] is System.DBNull) && !(dataRow.ItemArray[2].ToString() == "N/D");
+               bool hasIdCheckXml = !(dataRow.ItemArray[3] is System.DBNull) && !(dataRow.ItemArray[3].ToString() == "N/D");
+               string insertQuery = string.Concat(new string[]
                {
-                  text,
+                  insertPrefix,
                   "Cupsmartle VALUES(",
-                  num2.ToString(),
+                  fileIndex.ToString(),
                   ",",
-                  flag3 ? "'T'" : "'N/D'",
+                  hasEstadoSend ? "'T'" : "'N/D'",
                   ",",
-                  flag4 ? "'T'" : "'N/D'",
+                  hasIdCheck ? "'T'" : "'N/D'",
                   ",",
-                  flag5 ? "'T'" : "'N/D'",
+                  hasIdCheckXml ? "'T'" : "'N/D'",
                   ",'",
                   SolraRix.Utils.ConvertDateTimeToDateBD(System.DateTime.Today),
                   StringResources.GetString(-114106842)
                });
                try
                {
-                  SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(text2);
+                  SolraRix.Model.Managers.Master_Manager.DataBase.set_Query(insertQuery);
                }
                catch
                {
                   continue;
                }
-               num++;
+               insertedCount++;
             }
          }
          finally
