@@ -12,8 +12,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
       {
          System.Data.DataRowCollection dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index FROM inspections WHERE  FILE_INDEX >= file_index_start AND FILE_INDEX <= file_index_end AND file_index_end !=0 AND (ucp1!='' OR (adm_ucp!='' and adm_ucp!='CHUSA'))").Rows;
          string text = string.Empty;
-         bool flag = dataRowCollection.Count != 0;
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -27,8 +26,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -38,8 +36,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index FROM inspections WHERE FILE_INDEX not in (select file_index from InspectionsTO1 where state_add=0) AND adm_validated!=0 AND adm_validated is not null").Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -53,8 +50,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -64,8 +60,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114120678)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -79,8 +74,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -90,8 +84,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index from inspections where File_Index not in (select File_Index from InspectionsTO1) and (ADM_CPO_AGENT is null or ADM_CPO_AGENT = '' or ADM_CPO_AGENT = 'CHUSA')").Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -105,8 +98,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -116,8 +108,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT file_index FROM inspectionscommitter WHERE File_Index in (select File_Index from inspections) and  FILE_INDEX >= file_index_start AND FILE_INDEX <= file_index_end").Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -131,8 +122,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -142,8 +132,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114119398)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -157,8 +146,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -168,8 +156,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114119454)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -183,8 +170,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -194,8 +180,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114125892)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -209,8 +194,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -220,8 +204,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114126197)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -235,8 +218,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -246,8 +228,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          }
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData(StringResources.GetString(-114126241)).Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -261,8 +242,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
@@ -274,8 +254,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
          SolraRix.Model.Managers.Master_Manager.DataBase.set_Query("DELETE FROM InspectionsTO1 WHERE state_add=1 and Synced = 1 and File_Index not in (select File_Index from inspections);");
          dataRowCollection = SolraRix.Model.Managers.Master_Manager.DataBase.LoadData("SELECT File_Index from inspections WHERE File_index in (SELECT File_Index from inspectionsTO1 WHERE state_add=1 and Synced = 1)").Rows;
          text = string.Empty;
-         flag = (dataRowCollection.Count != 0);
-         if (flag)
+         if (dataRowCollection.Count != 0)
          {
             System.Collections.IEnumerator enumerator = dataRowCollection.GetEnumerator();
             try
@@ -289,8 +268,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
             finally
             {
                System.IDisposable disposable = enumerator as System.IDisposable;
-               bool flag2 = disposable != null;
-               if (flag2)
+               if (disposable != null)
                {
                   disposable.Dispose();
                }
