@@ -119,20 +119,20 @@ internal sealed class ActionSyncManager : Manager
 
 
             // Las casas que seran updated por esta funcion
-            var casasSwap = new CasaDTO();
+            var casaSinFiltro = new CasaDTO();
 
             // Las casas que pueden ser updated por esta funcion
-            CasaDTO[] casasBuscadas = Master_Manager.CasaManager.GetData(casasSwap.id);
+            CasaDTO[] casasBuscadas = Master_Manager.CasaManager.GetData(casaSinFiltro.id);
 
-            var casasMap3 = new Dictionary<long, CasaDTO>();
+            var casasPorId = new Dictionary<long, CasaDTO>();
 
-            foreach (var casa2 in casasBuscadas)
+            foreach (var casaBuscada in casasBuscadas)
             {
-                casasMap3.Add(casa2.id, casa2);
+                casasPorId.Add(casaBuscada.id, casaBuscada);
             }
 
             //La casa que sera updated
-            CasaDTO casa3 = null;
+            CasaDTO casaActualizada = null;
 
             //Rentas, Ventas y permutas se hacen el mismo modo
             foreach (AccionDTO accion in accionesDeDia)
@@ -176,10 +176,10 @@ internal sealed class ActionSyncManager : Manager
 							(venta.nuevo ? "true":"false") + ")"
                             );
 
-                        casa3 = casasMap3[id_casa];
-                        casa3.vende = true;
-                        casa3.fecha_vencimiento = accion.fecha_vencimiento;
-                        casa3.id_contacto = venta.id_contacto;
+                        casaActualizada = casasPorId[id_casa];
+                        casaActualizada.vende = true;
+                        casaActualizada.fecha_vencimiento = accion.fecha_vencimiento;
+                        casaActualizada.id_contacto = venta.id_contacto;
 
                         ventaConMasDeUno = true;
                         break;
@@ -219,10 +219,10 @@ internal sealed class ActionSyncManager : Manager
 								(permuta.nuevo ? "true":"false") + ")"
                                 );
 
-                            casa3 = casasMap3[id_casa];
-                            casa3.permuta = true;
-                            casa3.fecha_vencimiento = accion.fecha_vencimiento;
-                            casa3.id_contacto = permuta.id_contacto;
+                            casaActualizada = casasPorId[id_casa];
+                            casaActualizada.permuta = true;
+                            casaActualizada.fecha_vencimiento = accion.fecha_vencimiento;
+                            casaActualizada.id_contacto = permuta.id_contacto;
 
                             permutaConMasDeUno = true;
                         }
@@ -262,10 +262,10 @@ internal sealed class ActionSyncManager : Manager
                         }
                         rentasConcatenater.Add("(" + renta.id + "," + renta.id_casa + "," + renta.precio + ",'" + EscapeSql(renta.descripcion) + "','" + servicios + "'," + renta.periodo + "," + renta.id_contacto + "," + (renta.nuevo ? "true":"false") +  ")");
 
-                        casa3 = casasMap3[id_casa];
-                        casa3.renta = true;
-                        casa3.fecha_vencimiento = accion.fecha_vencimiento;
-                        casa3.id_contacto = renta.id_contacto;
+                        casaActualizada = casasPorId[id_casa];
+                        casaActualizada.renta = true;
+                        casaActualizada.fecha_vencimiento = accion.fecha_vencimiento;
+                        casaActualizada.id_contacto = renta.id_contacto;
 
                         rentaConMasDeUno = true;
                         break;
