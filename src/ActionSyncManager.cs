@@ -103,8 +103,7 @@ internal sealed class ActionSyncManager : Manager
                     if (casasMap.ContainsKey(habanaId))
                     {
                         
-                        var list = casasMap[habanaId];
-                        list.Add(casaId);
+                        casasMap[habanaId].Add(casaId);
                         
                     }
 
