@@ -249,9 +249,9 @@ internal sealed class ActionSyncManager : Manager
                         if (renta.id_servicios != null && renta.id_servicios.Length != 0)
                         {
                             servicios = ",";
-                            for (int setRentaCounterID = 0; setRentaCounterID < renta.id_servicios.Length; setRentaCounterID++)
+                            for (int i = 0; i < renta.id_servicios.Length; i++)
                             {
-                                servicios += renta.id_servicios[setRentaCounterID] + ",";
+                                servicios += renta.id_servicios[i] + ",";
                             }
                         }
 
