@@ -345,8 +345,7 @@ internal sealed class PhotoSaveTask : SyncTask
 
     public override string Execute(DownloadQueue sender)
     {
-        string result = "Foto de Visita Virtual bajada exitosamente";
-        return result;
+        return "Foto de Visita Virtual bajada exitosamente";
     }
     #endregion
 }
