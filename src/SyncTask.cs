@@ -220,8 +220,8 @@ internal sealed class AdvertisementSaveTask : SyncTask
                 imageData = sender.Downloader.DownloadData(url);
 
                 // Convierte las bytes a imagen para ver si funciono el download
-                System.Windows.Media.ImageBrush imageBrush = Utils.fromBytesToImageBrush(imageData);
-                System.Drawing.Image image = System.Drawing.Image.FromStream(new MemoryStream(imageData));
+                Utils.fromBytesToImageBrush(imageData);
+                System.Drawing.Image.FromStream(new MemoryStream(imageData));
 
                 downloaded = true;
                 break;
