@@ -58,7 +58,7 @@ internal sealed class ImageResizer
         int orgH = theImage.Height;
 
         // Calculate Scale Factor with helper function
-        float MaxPercentage = 0.0F;
+        float scale = 0.0F;
         float wPercentage = 0.0F;
         float hPercentage = 0.0F;
 
@@ -68,16 +68,16 @@ internal sealed class ImageResizer
         //calculate the scale we should use to maintain dimension ratios
         if (hPercentage < wPercentage)
         {
-            MaxPercentage = hPercentage;
+            scale = hPercentage;
         }
 
         else
         {
-            MaxPercentage = wPercentage;
+            scale = wPercentage;
         }
 
-        int newImageWidth = (int)(orgW * MaxPercentage);
-        int newImageHeight = (int)(orgH * MaxPercentage);
+        int newImageWidth = (int)(orgW * scale);
+        int newImageHeight = (int)(orgH * scale);
 
 
         var drawingImage = new System.Drawing.Bitmap(newImageWidth, newImageHeight);
