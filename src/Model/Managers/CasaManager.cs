@@ -73,8 +73,7 @@ namespace SolraRix.Model.Managers {
         }
 
         public CasaDTO[] GetData(CasaDTO dto) {
-            CasaDTO[] index1 =  GetData(dto.id);
-            return index1;
+            return GetData(dto.id);
         }
 
         public CasaDTO[] GetData(long id) {
@@ -82,14 +81,11 @@ namespace SolraRix.Model.Managers {
             CasaDTO casaDTO1 = new CasaDTO();
             if (id != casaDTO1.id)
                 query = query + StringResources.GetString(-114110762) + (object)id;
-            string str = StringResources.GetString(-114099913);
-            string queryString = query + str;
-            DataRowCollection rows =  Master_Manager.DataBase.LoadData(queryString).Rows;
+            DataRowCollection rows =  Master_Manager.DataBase.LoadData(query + StringResources.GetString(-114099913)).Rows;
             CasaDTO[] casaDTOArray = new CasaDTO[rows.Count];
             int num = 0;
             foreach (DataRow dataRow in rows) {
-                DataRow a = dataRow;
-                casaDTOArray[num] = ReadCasaDto(a);
+                casaDTOArray[num] = ReadCasaDto(dataRow);
                 ++num;
             }
             return casaDTOArray;
@@ -99,13 +95,11 @@ namespace SolraRix.Model.Managers {
             DataRowCollection rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114110745) + (object)id + StringResources.GetString(-114099913)).Rows;
             if (rows.Count == 0)
                 throw new Exception(StringResources.GetString(-114110945) + (object)id + StringResources.GetString(-114110938));
-            int num = (long)rows[0].ItemArray[0] == 1L ? 1 : 0;
-            return num != 0;
+            return (long)rows[0].ItemArray[0] == 1L;
         }
 
         internal static string FormatDate(DateTime a) {
-            string str = a == DateTime.MinValue ? StringResources.GetString(-114098818) : string.Format(StringResources.GetString(-114110900), (object)a.Year, a.Month < 10 ? (object)(StringResources.GetString(-114107410) + (object)a.Month) : (object)a.Month.ToString(), a.Day < 10 ? (object)(StringResources.GetString(-114107410) + (object)a.Day) : (object)a.Day.ToString());
-            return str;
+            return a == DateTime.MinValue ? StringResources.GetString(-114098818) : string.Format(StringResources.GetString(-114110900), a.Year, a.Month < 10 ? StringResources.GetString(-114107410) + a.Month : a.Month.ToString(), a.Day < 10 ? StringResources.GetString(-114107410) + a.Day : a.Day.ToString());
         }
 
         internal void loadData(CasaDTO[] dto) {
