@@ -98,8 +98,8 @@ namespace SolraRix.Model.Managers {
             return (long)rows[0].ItemArray[0] == 1L;
         }
 
-        internal static string FormatDate(DateTime a) {
-            return a == DateTime.MinValue ? StringResources.GetString(-114098818) : string.Format(StringResources.GetString(-114110900), a.Year, a.Month < 10 ? StringResources.GetString(-114107410) + a.Month : a.Month.ToString(), a.Day < 10 ? StringResources.GetString(-114107410) + a.Day : a.Day.ToString());
+        internal static string FormatDate(DateTime fecha) {
+            return fecha == DateTime.MinValue ? StringResources.GetString(-114098818) : string.Format(StringResources.GetString(-114110900), fecha.Year, fecha.Month < 10 ? StringResources.GetString(-114107410) + fecha.Month : fecha.Month.ToString(), fecha.Day < 10 ? StringResources.GetString(-114107410) + fecha.Day : fecha.Day.ToString());
         }
 
         internal void loadData(CasaDTO[] dto) {
