@@ -29,44 +29,36 @@ namespace SolraRix.Model.Managers {
         }
 
         public string get_last_view_mode() {
-            string str =  get_(StringResources.GetString(-114117886));
-            return str;
+            return get_(StringResources.GetString(-114117886));
         }
         public void set_last_view_mode(string val) {
             set_(StringResources.GetString(-114117886), val);
         }
 
         public string get_last_operation() {
-            string str = this.get_(StringResources.GetString(-114117865));
-            return str;
+            return this.get_(StringResources.GetString(-114117865));
         }
         public void set_last_operation(string val) {
             set_(StringResources.GetString(-114117865), val);
         }
 
         public string get_facebook() {
-            string str = this.get_(StringResources.GetString(-114117828));
-            return str;
+            return this.get_(StringResources.GetString(-114117828));
         }
         public string get_tweeter() {
-            string str = this.get_(StringResources.GetString(-114117813));
-            return str;
+            return this.get_(StringResources.GetString(-114117813));
         }
         public string get_dorlevan() {
-            string str = this.get_(StringResources.GetString(-114117799));
-            return str;
+            return this.get_(StringResources.GetString(-114117799));
         }
         public string get_youtube() {
-            string str = this.get_(StringResources.GetString(-114117781));
-            return str;
+            return this.get_(StringResources.GetString(-114117781));
         }
         public string get_contact_mail() {
-            string str = this.get_(StringResources.GetString(-114117767));
-            return str;
+            return this.get_(StringResources.GetString(-114117767));
         }
         public string get_contact_phone() {
-            string str = this.get_(StringResources.GetString(-114118004));
-            return str;
+            return this.get_(StringResources.GetString(-114118004));
         }
 
         public int get_max_properties_to_show() {
