@@ -123,41 +123,35 @@ namespace SolraRix.Model.Managers
 		{
 			var filter = new BusquedaVentaDTO();
 			filter.mostrar_vendidas = mostrar_vendidos;
-			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.SearchVentas(filter, true, db);
-			return r;
+			return Master_Manager.BusquedaVentaManager.SearchVentas(filter, true, db);
 		}
 		public BusquedaVentaResultDTO[] Get_Data_Venta(bool mostrar_vendidos)
 		{
 			var filter = new BusquedaVentaDTO();
 			filter.mostrar_vendidas = mostrar_vendidos;
-			BusquedaVentaResultDTO[] r = Master_Manager.BusquedaVentaManager.SearchVentas(filter, true);
-			return r;
+			return Master_Manager.BusquedaVentaManager.SearchVentas(filter, true);
 		}
 
 		public BusquedaRentaResultDTO[] Get_Data_Renta(DataBase db)
 		{
-			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true, db);
-			return r;
+			return Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true, db);
 		}
 		public BusquedaRentaResultDTO[] Get_Data_Renta()
 		{
-			BusquedaRentaResultDTO[] r = Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true);
-			return r;
+			return Master_Manager.BusquedaRentaManager.SearchRentas(new BusquedaRentaDTO(), true);
 		}
 
 		public BusquedaPermutaResultDTO[] Get_Data_Permuta(bool mostrar_permutadas, DataBase db)
 		{
 			var filter = new BusquedaPermutaDTO();
 			filter.mostrar_permutadas = mostrar_permutadas;
-			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true, db);
-			return r;
+			return Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true, db);
 		}
 		public BusquedaPermutaResultDTO[] Get_Data_Permuta(bool mostrar_permutadas)
 		{
 			var filter = new BusquedaPermutaDTO();
 			filter.mostrar_permutadas = mostrar_permutadas;
-			BusquedaPermutaResultDTO[] r = Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true);
-			return r;
+			return Master_Manager.BusquedaPermutaManager.SearchPermutas(filter, true);
 		}
 		#endregion
         
