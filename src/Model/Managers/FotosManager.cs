@@ -18,8 +18,7 @@ namespace SolraRix.Model.Managers
 
 		public FotoDTO[] GetData(CasaDTO casa, bool load_as_ImagesBrush, bool load_as_Raw)
 		{
-			var r = GetData(casa, load_as_ImagesBrush, load_as_Raw, Master_Manager.DataBase);
-			return r;
+			return GetData(casa, load_as_ImagesBrush, load_as_Raw, Master_Manager.DataBase);
 		}
 
 		public FotoDTO[] GetData(CasaDTO casa, bool load_as_ImagesBrush, bool load_as_Raw, DataBase db)
