@@ -135,12 +135,11 @@ namespace SolraRix.Model.Managers
 					if (fotos == string.Empty)
 						continue;
 					long id_cas = (long)row.ItemArray[1];
-					long id_foto = (long)row.ItemArray[2];
 					string portada = row.ItemArray[3] is string ? (string)row.ItemArray[3] : string.Empty;
 
 					if (portada == string.Empty)
 					{
-						Master_Manager.DataBase.set_Query("DELETE FROM foto WHERE id_casa = " + id_foto.ToString() + " AND LENGTH(foto) = 0");
+						Master_Manager.DataBase.set_Query("DELETE FROM foto WHERE id_casa = " + id_cas.ToString() + " AND LENGTH(foto) = 0");
 						continue;
 					}
 					var l = new List<string>(fotos.Split(','));
