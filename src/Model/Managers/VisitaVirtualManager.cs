@@ -100,9 +100,9 @@ namespace SolraRix.Model.Managers
             }
         }
 
-        internal bool ExistsWithNameForCasa(string s, long p)
+        internal bool ExistsWithNameForCasa(string nombre, long id_casa)
         {
-            return Master_Manager.DataBase.LoadData("select 1 from OasisVisitasVirtuales where id_casa = " + p + " and [nombre] = '" + Escape(s) + "';").Rows.Count != 0;
+            return Master_Manager.DataBase.LoadData("select 1 from OasisVisitasVirtuales where id_casa = " + id_casa + " and [nombre] = '" + Escape(nombre) + "';").Rows.Count != 0;
         }
 
         private static string Escape(string value)
