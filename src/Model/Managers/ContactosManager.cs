@@ -154,12 +154,9 @@ namespace SolraRix.Model.Managers
         public long Get_GestoresCount()
         {
 
-            DataRowCollection filas = null;
-            filas = Master_Manager.DataBase.LoadData("SELECT COUNT(*) FROM " + tabla_contacto + ";").Rows;
+            DataRowCollection filas = Master_Manager.DataBase.LoadData("SELECT COUNT(*) FROM " + tabla_contacto + ";").Rows;
             
-            long returnedData = (long)filas[0].ItemArray[0];
-
-            return returnedData;
+            return (long)filas[0].ItemArray[0];
         }
 
         internal void UpdateContacto(ContactoDTO contacto)
