@@ -5,19 +5,19 @@ namespace SolraRix.Model.Managers
 {
     public class FotosPortadaSpecialManager : Manager
     {
-        private DataBase ma = null;
+        private DataBase db = null;
 
         public byte[] Image = null;
 
         public FotosPortadaSpecialManager()
         {
-            ma = new DataBase(Master_Manager.DataBase);
+            db = new DataBase(Master_Manager.DataBase);
         }
 
         public void GetData(Int64 idcasa)
         {
             /* busca a ver si la casa tiene imagen de portada propia */
-            var rows = ma.LoadData("SELECT a.foto FROM foto a, casa b WHERE a.id_casa = b.id AND a.id_casa = " + idcasa + " AND portada = 1;").Rows;
+            var rows = db.LoadData("SELECT a.foto FROM foto a, casa b WHERE a.id_casa = b.id AND a.id_casa = " + idcasa + " AND portada = 1;").Rows;
             if (rows.Count > 0)
             {
                 Image = (Byte[])rows[0].ItemArray[0];
@@ -25,14 +25,14 @@ namespace SolraRix.Model.Managers
             }
             /*  si no tiene imagen, busca a ver si tiene otra casa parecida en la misma localidad */
 
-            rows = ma.LoadData(StringResources.GetString(-114122045) + idcasa + ";").Rows;
+            rows = db.LoadData(StringResources.GetString(-114122045) + idcasa + ";").Rows;
 
             if (rows.Count > 0)
             {
                 Int64 idloc = (Int64)rows[0].ItemArray[0];
-                ma.set_Query(StringResources.GetString(-114122508) + idloc + ";");
+                db.set_Query(StringResources.GetString(-114122508) + idloc + ";");
 
-                rows = ma.LoadData(StringResources.GetString(-114122705) + idloc + ";").Rows;
+                rows = db.LoadData(StringResources.GetString(-114122705) + idloc + ";").Rows;
                 if (rows.Count > 0)
                 {
                     Image = (Byte[])rows[0].ItemArray[0];
@@ -42,7 +42,7 @@ namespace SolraRix.Model.Managers
 
             /*  si no tiene imagen de ninguna casa de la localidad, sera null */
 
-            ma.set_Query("UPDATE casa SET fotos=0 WHERE id =" + idcasa + ";");
+            db.set_Query("UPDATE casa SET fotos=0 WHERE id =" + idcasa + ";");
             Image = null;
             return;
         }
