@@ -176,7 +176,7 @@ namespace SolraRix.Tests
             Assert.Contains("Acción vencida ID: 7", mensajes);
 
             // una acción de una casa que no está no se calla: Updater la anota en el log
-            Assert.Throws<KeyNotFoundException>(() => Master_Manager.GetSearchHelper().loadData(new[] {
+            Assert.Throws<KeyNotFoundException>(() => Master_Manager.GetActionSyncManager().loadData(new[] {
                 new AccionDTO { id = 8, id_tipo_accion = 1, id_casas = new long[] { 99 }, fecha_vencimiento = DateTime.Today.AddDays(30) } }));
         }
 
@@ -220,12 +220,12 @@ namespace SolraRix.Tests
         {
             BasesDeDatos.AbrirNuevas();
             Master_Manager.DataBase.set_Query("INSERT INTO inspections (file_index, file_index_start, file_index_end, ADM_CPO_AGENT) VALUES (1, 0, 0, NULL), (2, 0, 0, 'ANA')");
-            Master_Manager.GetAuxiliaryHelper().Refresh();
+            Master_Manager.GetDatabaseCleanup().Refresh();
             Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections"));
 
             Master_Manager.DataBase.set_Query("INSERT INTO inspections_commerce (file_index, fecha_cierre, estado_actual) VALUES (2, '"
                 + Utils.ConvertDateTimeToDateBD(DateTime.Today.AddDays(-30)) + "', 1), (3, '" + Utils.ConvertDateTimeToDateBD(DateTime.Today) + "', 1)");
-            Master_Manager.GetDataSeeder().ApplyRetentionWindow();
+            Master_Manager.GetRetentionManager().ApplyRetentionWindow();
             Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections_commerce WHERE Synced = 1"));
             Assert.Equal(new long[] { 2 }, Ids("SELECT file_index FROM inspections WHERE Synced = 1"));
         }

@@ -26,7 +26,7 @@ namespace SolraRix.Tests
                 Casa(1, 1, 10, 100, 3, 2, 120, 1), Casa(2, 1, 10, 100, 2, 1, 80, 2), Casa(3, 1, 11, 110, 4, 3, 200, 1),
                 Casa(4, 2, 20, 200, 2, 2, 90, 2), Casa(5, 1, 10, 101, 1, 1, 50, 2), Casa(6, 1, 10, 100, 3, 2, 100, 1) });
 
-            Master_Manager.GetSearchHelper().loadData(new[] {
+            Master_Manager.GetActionSyncManager().loadData(new[] {
                 Accion(11, 1, 50000, 1), Accion(12, 1, 30000, 2), Accion(13, 1, 90000, 3), Accion(16, 1, 70000, 6, true),
                 Accion(22, 3, 500, 2, periodo: 30, servicios: new long[] { 1 }), Accion(24, 3, 40, 4, periodo: 1, servicios: new long[] { 2 }),
                 Accion(25, 3, 300, 5, periodo: 30, servicios: new long[] { 1, 2 }),

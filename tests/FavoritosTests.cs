@@ -18,7 +18,7 @@ namespace SolraRix.Tests
         {
             var casas = new[] { 1L, 2L, 3L }.Select(id => new CasaDTO() { id = id, nombre = "Casa " + id, superficie = 80, id_extras = new long[0], id_acciones_asociadas = new long[0] }).ToArray();
             Master_Manager.CasaManager.loadData(casas);
-            Master_Manager.GetSearchHelper().loadData(new[] {
+            Master_Manager.GetActionSyncManager().loadData(new[] {
                 new AccionDTO() { id = 10, id_tipo_accion = 1, id_casas = new[] { 1L }, precio = 50000, descripcion = "venta", fecha_vencimiento = DateTime.Today.AddDays(30) },
                 new AccionDTO() { id = 20, id_tipo_accion = 3, id_casas = new[] { 2L }, precio = 30, periodo = 1, descripcion = "renta", fecha_vencimiento = DateTime.Today.AddDays(30) },
                 new AccionDTO() { id = 30, id_tipo_accion = 2, id_casas = new[] { 3L }, condicion = "cambio", descripcion = "permuta", fecha_vencimiento = DateTime.Today.AddDays(30) } });

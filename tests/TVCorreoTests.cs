@@ -22,7 +22,7 @@ namespace SolraRix.Tests
             Master_Manager.ProvinciaManager.loadData(new[] { new ProvinciaDTO { id = 1, nombre = "La Habana" } });
             Master_Manager.MunicipioManager.loadData(new[] { new MunicipioDTO { id = 2, nombre = "Playa", LegacyMunicipalityKey = 1 } });
             Master_Manager.CasaManager.loadData(new[] { Casa(10), Casa(11) });
-            Master_Manager.GetSearchHelper().loadData(new[]
+            Master_Manager.GetActionSyncManager().loadData(new[]
             {
                 new AccionDTO { id = 100, id_tipo_accion = 1, id_casas = new long[] { 10 }, precio = 25000, descripcion = "Se vende", accion_cumplida = cumplidas, fecha_vencimiento = vence },
                 new AccionDTO { id = 101, id_tipo_accion = 2, id_casas = new long[] { 11 }, condicion = "Por dos apartamentos", descripcion = "Se permuta", accion_cumplida = cumplidas, fecha_vencimiento = vence },

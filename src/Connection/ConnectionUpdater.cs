@@ -470,19 +470,19 @@ namespace SolraRix.Connection
 
             Master_Manager.ContactosManager.DeleteData();
             Master_Manager.CasaManager.DeleteData();
-            Master_Manager.GetSearchHelper().DeleteData();
-            Master_Manager.GetDataSeeder().Reset();
+            Master_Manager.GetActionSyncManager().DeleteData();
+            Master_Manager.GetRetentionManager().Reset();
             actualizarContactos(contactos);
             actualizarCasas(casas);
             actualizarAcciones(acciones);
             invokeFunction("Actualizando DataBase", false, false);
-            Master_Manager.GetAuxiliaryHelper().Refresh();
-            Master_Manager.GetDataSeeder().SetData();
+            Master_Manager.GetDatabaseCleanup().Refresh();
+            Master_Manager.GetRetentionManager().SetData();
             invokeFunction("Base de datos local actualizada", false, false);
 
             Master_Manager.ActualizacionManager.SetLastActualizationDate(maxFecha);
             //espera a que todo el gestor de bd este completo
-            Master_Manager.GetDataSeeder().Flush();
+            Master_Manager.GetRetentionManager().Flush();
             int count = NUMERO_INTENTOS;
             bool internetConnection = false;
             if (!CheckBDFiles())
@@ -555,14 +555,14 @@ namespace SolraRix.Connection
 
                     Master_Manager.ContactosManager.DeleteData();
                     Master_Manager.CasaManager.DeleteData();
-                    Master_Manager.GetSearchHelper().DeleteData();
-                    Master_Manager.GetDataSeeder().Reset();
+                    Master_Manager.GetActionSyncManager().DeleteData();
+                    Master_Manager.GetRetentionManager().Reset();
                     actualizarContactos(contactos);
                     actualizarCasas(casas);
                     actualizarAcciones(acciones);
                     invokeFunction("Actualizando DataBase", false, false);
-                    Master_Manager.GetAuxiliaryHelper().Refresh();
-                    Master_Manager.GetDataSeeder().SetData();
+                    Master_Manager.GetDatabaseCleanup().Refresh();
+                    Master_Manager.GetRetentionManager().SetData();
                     invokeFunction("Base de datos local actualizada", false, false);
 
                     Master_Manager.DataBase.set_Query(StringResources.GetString(-114101182));
@@ -914,7 +914,7 @@ namespace SolraRix.Connection
         {
             List<AccionDTO> acciones = new List<AccionDTO>();
             string fecha = string.Empty;
-            Master_Manager.GetSearchHelper().LastId = 0L;
+            Master_Manager.GetActionSyncManager().LastId = 0L;
 
             foreach (JsonObject item in accionesUpd)
             {
@@ -1076,7 +1076,7 @@ namespace SolraRix.Connection
             {
                 try
                 {
-                    Master_Manager.GetSearchHelper().loadData(acciones.ToArray());
+                    Master_Manager.GetActionSyncManager().loadData(acciones.ToArray());
                 }
                 catch (Exception ex)
                 {

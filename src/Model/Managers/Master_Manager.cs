@@ -1088,7 +1088,7 @@ new string[] {  "0",
 		
 		
 		static ActionSyncManager _actionSyncManager = new ActionSyncManager();
-		internal static ActionSyncManager GetSearchHelper()
+		internal static ActionSyncManager GetActionSyncManager()
 		{
 			return _actionSyncManager;
 		}
@@ -1215,13 +1215,13 @@ new string[] {  "0",
 		}
 
         static RetentionManager _retentionManager = new RetentionManager();
-        internal static RetentionManager GetDataSeeder()
+        internal static RetentionManager GetRetentionManager()
 		{
 			return _retentionManager;
 		}
 		
 		static DatabaseCleanup _databaseCleanup = new DatabaseCleanup();
-        internal static DatabaseCleanup GetAuxiliaryHelper()
+        internal static DatabaseCleanup GetDatabaseCleanup()
 		{
 			return _databaseCleanup;
 		}
