@@ -34,8 +34,8 @@ namespace SolraRix.Tests
         }
 
         static ProvinciaDTO Prov(long id, string nombre) { return new ProvinciaDTO { id = id, nombre = nombre }; }
-        static MunicipioDTO Mun(long id, string nombre, long prov) { return new MunicipioDTO { id = id, nombre = nombre, LegacyMunicipalityKey = prov }; }
-        static LocalidadDTO Loc(long id, string nombre, long mun) { return new LocalidadDTO { id = id, nombre = nombre, LegacyLocalityKey = mun }; }
+        static MunicipioDTO Mun(long id, string nombre, long prov) { return new MunicipioDTO { id = id, nombre = nombre, id_provincia = prov }; }
+        static LocalidadDTO Loc(long id, string nombre, long mun) { return new LocalidadDTO { id = id, nombre = nombre, id_municipio = mun }; }
 
         static CasaDTO Casa(long id, long prov, long mun, long loc, double dormitorios, int bannos, double superficie, long tipo)
         {

@@ -20,7 +20,7 @@ namespace SolraRix.Tests
         {
             DateTime vence = DateTime.Today.AddDays(30);
             Master_Manager.ProvinciaManager.loadData(new[] { new ProvinciaDTO { id = 1, nombre = "La Habana" } });
-            Master_Manager.MunicipioManager.loadData(new[] { new MunicipioDTO { id = 2, nombre = "Playa", LegacyMunicipalityKey = 1 } });
+            Master_Manager.MunicipioManager.loadData(new[] { new MunicipioDTO { id = 2, nombre = "Playa", id_provincia = 1 } });
             Master_Manager.CasaManager.loadData(new[] { Casa(10), Casa(11) });
             Master_Manager.GetActionSyncManager().loadData(new[]
             {

@@ -1286,7 +1286,7 @@ namespace SolraRix.Connection
 
                     municipios[i].id = long.Parse(municipiosUpd[i]["id"].ToString());
                     municipios[i].nombre = (string)municipiosUpd[i]["nombre"];
-                    municipios[i].LegacyMunicipalityKey = long.Parse(municipiosUpd[i]["id_provincia"].ToString());
+                    municipios[i].id_provincia = long.Parse(municipiosUpd[i]["id_provincia"].ToString());
 
                     idsMunicipio.Add(municipios[i].id);
                 }
@@ -1321,7 +1321,7 @@ namespace SolraRix.Connection
 
                     localidades[i].id = long.Parse(localidadesUpd[i]["id"].ToString());
                     localidades[i].nombre = (string)localidadesUpd[i]["nombre"];
-                    localidades[i].LegacyLocalityKey = long.Parse(localidadesUpd[i]["id_municipio"].ToString());
+                    localidades[i].id_municipio = long.Parse(localidadesUpd[i]["id_municipio"].ToString());
 
                     idsLocalidad.Add(localidades[i].id);
                 }
@@ -1557,7 +1557,7 @@ namespace SolraRix.Connection
                     municipios[i] = new MunicipioDTO();
                     municipios[i].id = long.Parse(municipiosUpd[i]["id"].ToString());
                     municipios[i].nombre = (string)municipiosUpd[i]["nombre"];
-                    municipios[i].LegacyMunicipalityKey = long.Parse(municipiosUpd[i]["id_provincia"].ToString());
+                    municipios[i].id_provincia = long.Parse(municipiosUpd[i]["id_provincia"].ToString());
                 }
                 Master_Manager.MunicipioManager.loadData(municipios);
 
@@ -1571,7 +1571,7 @@ namespace SolraRix.Connection
                     localidades[i].nombre = (string)localidadesUpd[i]["nombre"];
                     if (localidades[i].nombre == StringResources.GetString(-114109565))
                         localidades[i].nombre = StringResources.GetString(-114109547);
-                    localidades[i].LegacyLocalityKey = long.Parse(localidadesUpd[i]["id_municipio"].ToString());
+                    localidades[i].id_municipio = long.Parse(localidadesUpd[i]["id_municipio"].ToString());
                 }
                 Master_Manager.LocalidadManager.loadData(localidades);
 

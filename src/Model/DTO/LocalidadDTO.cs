@@ -2,7 +2,7 @@ namespace SolraRix.Model.DTO
 {
     public class LocalidadDTO:LocalizableDTO
     {
-        internal long LegacyLocalityKey = 0;
+        internal long id_municipio = 0;
         public LocalidadDTO() : base() { }
     }
 

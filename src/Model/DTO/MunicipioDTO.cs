@@ -2,7 +2,7 @@ namespace SolraRix.Model.DTO
 {
     public class MunicipioDTO:LocalizableDTO
     {
-        internal long LegacyMunicipalityKey = 0;
+        internal long id_provincia = 0;
 
         public MunicipioDTO() : base() { }
     }

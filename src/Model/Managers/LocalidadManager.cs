@@ -20,7 +20,7 @@ namespace SolraRix.Model.Managers
                 res[i] = new LocalidadDTO();
                 res[i].id = (Int64)row.ItemArray[0];
                 res[i].nombre = (string)row.ItemArray[1];
-                res[i].LegacyLocalityKey = (Int64)row.ItemArray[2];
+                res[i].id_municipio = (Int64)row.ItemArray[2];
                 res[i].Localizable = new LocalizableDTO();
                 res[i].Localizable.id = (Int64)row.ItemArray[2];
                 res[i].Localizable.nombre = (string)row.ItemArray[3];
@@ -59,7 +59,7 @@ namespace SolraRix.Model.Managers
                 res[i] = new LocalidadDTO();
                 res[i].id = (Int64)row.ItemArray[0];
                 res[i].nombre = (string)row.ItemArray[1];
-                res[i].LegacyLocalityKey = (Int64)row.ItemArray[2];
+                res[i].id_municipio = (Int64)row.ItemArray[2];
                 res[i].Localizable = new LocalizableDTO();
                 res[i].Localizable.id = (Int64)row.ItemArray[2];
                 res[i].Localizable.nombre = (string)row.ItemArray[3];
@@ -83,7 +83,7 @@ namespace SolraRix.Model.Managers
             
             res.id = (Int64)rows[0].ItemArray[0];
             res.nombre = (string)rows[0].ItemArray[1];
-            res.LegacyLocalityKey = (Int64)rows[0].ItemArray[2];
+            res.id_municipio = (Int64)rows[0].ItemArray[2];
             res.Localizable = new LocalizableDTO();
             res.Localizable.id = (Int64)rows[0].ItemArray[2];
             res.Localizable.nombre = (string)rows[0].ItemArray[3];
@@ -119,7 +119,7 @@ namespace SolraRix.Model.Managers
                 res[i] = new LocalidadDTO();
                 res[i].id = (Int64)row.ItemArray[0];
                 res[i].nombre = (string)row.ItemArray[1];
-                res[i].LegacyLocalityKey = (Int64)row.ItemArray[2];
+                res[i].id_municipio = (Int64)row.ItemArray[2];
                 res[i].Localizable = new LocalizableDTO();
                 res[i].Localizable.id = (Int64)row.ItemArray[2];
                 res[i].Localizable.nombre = (string)row.ItemArray[3];
@@ -159,7 +159,7 @@ namespace SolraRix.Model.Managers
                 res[i] = new LocalidadDTO();
                 res[i].id = (Int64)row.ItemArray[0];
                 res[i].nombre = (string)row.ItemArray[1];
-                res[i].LegacyLocalityKey = (Int64)row.ItemArray[2];
+                res[i].id_municipio = (Int64)row.ItemArray[2];
                 res[i].Localizable = new LocalizableDTO();
                 res[i].Localizable.id = (Int64)row.ItemArray[2];
                 res[i].Localizable.nombre = (string)row.ItemArray[3];
@@ -199,7 +199,7 @@ namespace SolraRix.Model.Managers
                 res[i] = new LocalidadDTO();
                 res[i].id = (Int64)row.ItemArray[0];
                 res[i].nombre = (string)row.ItemArray[1];
-                res[i].LegacyLocalityKey = (Int64)row.ItemArray[2];
+                res[i].id_municipio = (Int64)row.ItemArray[2];
                 res[i].Localizable = new LocalizableDTO();
                 res[i].Localizable.id = (Int64)row.ItemArray[2];
                 res[i].Localizable.nombre = (string)row.ItemArray[3];
@@ -218,10 +218,10 @@ namespace SolraRix.Model.Managers
         {
             if (l.Length == 0) return;
 
-            string cad = "INSERT OR IGNORE INTO localidad (id, nombre, lf) VALUES (" + l[0].id + ",'" + (l[0].nombre ?? string.Empty).Replace("'", "''") + "'," + l[0].LegacyLocalityKey + ")";
+            string cad = "INSERT OR IGNORE INTO localidad (id, nombre, lf) VALUES (" + l[0].id + ",'" + (l[0].nombre ?? string.Empty).Replace("'", "''") + "'," + l[0].id_municipio + ")";
             for (int i = 1; i < l.Length; i++)
             {
-                cad += ", (" + l[i].id + ",'" + (l[i].nombre ?? string.Empty).Replace("'", "''") + "'," + l[i].LegacyLocalityKey + ")";
+                cad += ", (" + l[i].id + ",'" + (l[i].nombre ?? string.Empty).Replace("'", "''") + "'," + l[i].id_municipio + ")";
             }
             cad += ";";
 

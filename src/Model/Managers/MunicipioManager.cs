@@ -30,7 +30,7 @@ namespace SolraRix.Model.Managers
                 municipios[i] = new MunicipioDTO();
                 municipios[i].id = (long)dr.ItemArray[0];
                 municipios[i].nombre = (string)dr.ItemArray[1];
-                municipios[i].LegacyMunicipalityKey = (long)dr.ItemArray[2];
+                municipios[i].id_provincia = (long)dr.ItemArray[2];
                 
                 //El DTO localizable
                 municipios[i].Localizable = new LocalizableDTO();
@@ -83,7 +83,7 @@ namespace SolraRix.Model.Managers
                 municipios[j] = new MunicipioDTO();
                 municipios[j].id = (long)dr.ItemArray[0];
                 municipios[j].nombre = (string)dr.ItemArray[1];
-                municipios[j].LegacyMunicipalityKey = (long)dr.ItemArray[2];
+                municipios[j].id_provincia = (long)dr.ItemArray[2];
 
                 //El DTO localizable
                 municipios[j].Localizable = new LocalizableDTO();
@@ -118,7 +118,7 @@ namespace SolraRix.Model.Managers
             {
                 municipio.id = (long)drs[0].ItemArray[0];
                 municipio.nombre = (string)drs[0].ItemArray[1];
-                municipio.LegacyMunicipalityKey = (long)drs[0].ItemArray[2];
+                municipio.id_provincia = (long)drs[0].ItemArray[2];
 
                 //El DTO localizable
                 municipio.Localizable = new LocalizableDTO();
@@ -175,7 +175,7 @@ namespace SolraRix.Model.Managers
                 municipios[j] = new MunicipioDTO();
                 municipios[j].id = (long)dr.ItemArray[0];
                 municipios[j].nombre = (string)dr.ItemArray[1];
-                municipios[j].LegacyMunicipalityKey = (long)dr.ItemArray[2];
+                municipios[j].id_provincia = (long)dr.ItemArray[2];
 
                 //El DTO localizable
                 municipios[j].Localizable = new LocalizableDTO();
@@ -235,7 +235,7 @@ namespace SolraRix.Model.Managers
                 municipios[j] = new MunicipioDTO();
                 municipios[j].id = (long)dr.ItemArray[0];
                 municipios[j].nombre = (string)dr.ItemArray[1];
-                municipios[j].LegacyMunicipalityKey = (long)dr.ItemArray[2];
+                municipios[j].id_provincia = (long)dr.ItemArray[2];
 
                 //El DTO localizable
                 municipios[j].Localizable = new LocalizableDTO();
@@ -294,7 +294,7 @@ namespace SolraRix.Model.Managers
                 municipios[j] = new MunicipioDTO();
                 municipios[j].id = (long)dr.ItemArray[0];
                 municipios[j].nombre = (string)dr.ItemArray[1];
-                municipios[j].LegacyMunicipalityKey = (long)dr.ItemArray[2];
+                municipios[j].id_provincia = (long)dr.ItemArray[2];
 
                 //El DTO localizable
                 municipios[j].Localizable = new LocalizableDTO();
@@ -319,11 +319,11 @@ namespace SolraRix.Model.Managers
                 return;
             
             query = "INSERT INTO Municipio (id,nombre,id_localizacion) VALUES(" +
-                municipios[0].id + ",'" + EscapeText(municipios[0].nombre) + "'," + municipios[0].LegacyMunicipalityKey +
+                municipios[0].id + ",'" + EscapeText(municipios[0].nombre) + "'," + municipios[0].id_provincia +
                 ")";
             for (int i = 1; i < municipios.Length; i++)
             {
-                query += ",(" + municipios[i].id + ",'" + EscapeText(municipios[i].nombre) + "'," + municipios[i].LegacyMunicipalityKey +
+                query += ",(" + municipios[i].id + ",'" + EscapeText(municipios[i].nombre) + "'," + municipios[i].id_provincia +
                 ")";
             }
             query += ";";
