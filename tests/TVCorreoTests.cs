@@ -54,9 +54,9 @@ namespace SolraRix.Tests
             BusquedaPermutaResultDTO[] permutas = Master_Manager.BusquedaPermutaManager.SearchPermutas(new BusquedaPermutaDTO(), false);
 
             Assert.Equal(new[] { "Ref: 10", "Cuartos: 3 - Banos: 2", "Superficie: 120 m2", "La Habana", "Playa", "Precio: 25000", "Se vende" },
-                         DorleVanTV.DorleVanTV.GetStringsInBasquedaResult(Assert.Single(ventas), args));
+                         DorleVanTV.DorleVanTV.GetStringsInBusquedaResult(Assert.Single(ventas), args));
             Assert.Equal(new[] { "Ref: 11", "Cuartos: 3 - Banos: 2", "Superficie: 120 m2", "La Habana", "Playa", "Condicion: Por dos apartamentos", "Se permuta" },
-                         DorleVanTV.DorleVanTV.GetStringsInBasquedaResult(Assert.Single(permutas), args));
+                         DorleVanTV.DorleVanTV.GetStringsInBusquedaResult(Assert.Single(permutas), args));
         }
 
         [Fact]

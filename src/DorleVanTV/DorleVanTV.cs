@@ -130,7 +130,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBusquedaResult(result, m_TVargs));
 
                             ImageRoute = venta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -163,7 +163,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBasquedaResult(result, m_TVargs));
+                            ImageData = WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, GetStringsInBusquedaResult(result, m_TVargs));
 
                             ImageRoute = permuta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -201,7 +201,7 @@ namespace SolraRix.DorleVanTV
             this.SetIsWorking(false);
         }
 
-        internal static string[] GetStringsInBasquedaResult(BusquedaResultDTO BusqRes, TV_arg arguments)
+        internal static string[] GetStringsInBusquedaResult(BusquedaResultDTO BusqRes, TV_arg arguments)
         {
             List<string> Return = new List<string>();
             BusquedaVentaResultDTO venta = BusqRes as BusquedaVentaResultDTO;

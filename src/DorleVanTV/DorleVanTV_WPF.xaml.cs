@@ -210,7 +210,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs))));
+                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBusquedaResult(result, m_TVargs))));
 
                             ImageRoute = venta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
@@ -249,7 +249,7 @@ namespace SolraRix.DorleVanTV
 
                         try
                         {
-                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBasquedaResult(result, m_TVargs))));
+                            ImageData = (RenderTargetBitmap)this.Dispatcher.Invoke(new Func<RenderTargetBitmap>(() => WriteOnRawImage(result.Image_Portada_TopResolution_Raw, this.m_TVargs.TargetScreenWidth, this.m_TVargs.TargetScreenHeight, DorleVanTV.GetStringsInBusquedaResult(result, m_TVargs))));
 
                             ImageRoute = permuta_files + result.Provincia + Path.DirectorySeparatorChar + result.Municipio;
 
