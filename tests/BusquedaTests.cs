@@ -102,7 +102,7 @@ namespace SolraRix.Tests
         public void Mostrar_nuevos_da_solo_las_ventas_nuevas_y_las_lee_como_nuevas()
         {
             CargarDatos();
-            Master_Manager.BusquedaVentaManager.BuildVentaQueryText(new VentaDTO { id_casa = 5, precio = 1000, nuevo = true });
+            Master_Manager.BusquedaVentaManager.InsertVenta(new VentaDTO { id_casa = 5, precio = 1000, nuevo = true });
             BusquedaVentaResultDTO[] res = Master_Manager.BusquedaVentaManager.SearchVentas(new BusquedaVentaDTO { mostrar_nuevos = true }, false);
             Assert.Equal(new long[] { 5 }, Ordenados(res));
             Assert.True(res[0].venta.nuevo);

@@ -175,7 +175,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que inserta una permuta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="permuta">datos de la permuta a almacenar</param>
-        internal void BuildPermutaQueryText(PermutaDTO permuta)
+        internal void InsertPermuta(PermutaDTO permuta)
         {
             Master_Manager.DataBase.set_Query("INSERT INTO permuta (id_casa,condicion,descripcion,permutada,nuevo) VALUES(" + permuta.id_casa.ToString() + ",'" + EscapeSql(permuta.condicion) + "','" + EscapeSql(permuta.descripcion) + "'," + ((permuta.permutada)?"1":"0") + "," + ((permuta.nuevo)?"1":"0") + ")");
         }
@@ -184,7 +184,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que actualiza una permuta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="permuta">datos de la permuta a actualizar</param>
-        internal void BuildPermutaQueryValues(PermutaDTO permuta)
+        internal void UpdatePermuta(PermutaDTO permuta)
         {
             Master_Manager.DataBase.set_Query("UPDATE permuta SET condicion='"+EscapeSql(permuta.condicion)+"',descripcion='"+EscapeSql(permuta.descripcion)+"',permutada="+((permuta.permutada)?"1":"0")+",nuevo="+((permuta.nuevo)?"1":"0")+" WHERE id_casa="+permuta.id_casa);    
         }

@@ -215,7 +215,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que inserta una renta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="renta">datos de la renta a almacenar</param>
-        internal void BuildRentaQueryText(RentaDTO renta)
+        internal void InsertRenta(RentaDTO renta)
         {
             string servicios = string.Empty;
 
@@ -252,7 +252,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que actualiza una renta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="renta">datos de la renta a actualizar</param>
-        internal void BuildRentaQueryValues(RentaDTO renta)
+        internal void UpdateRenta(RentaDTO renta)
         {
             string servicios = string.Empty;
 

@@ -174,7 +174,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que inserta una venta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="venta">datos de la venta a almacenar</param>
-        internal void BuildVentaQueryText(VentaDTO venta)
+        internal void InsertVenta(VentaDTO venta)
         {
             Master_Manager.DataBase.set_Query("INSERT INTO venta (id_casa,precio,descripcion,vendida,nuevo) VALUES(" + venta.id_casa.ToString() + "," + venta.precio.ToString() + ",'" + EscapeSql(venta.descripcion) + "'," + ((venta.vendida)?"1":"0") + "," + ((venta.nuevo)?"1":"0") + ")");
         }
@@ -183,7 +183,7 @@ namespace SolraRix.Model.Managers
         /// Mètodo que actualiza una venta especificada por parámetros almacenandola en la Base de Datos
         /// </summary>
         /// <param name="venta">datos de la venta a actualizar</param>
-        internal void BuildVentaQueryValues(VentaDTO venta)
+        internal void UpdateVenta(VentaDTO venta)
         {
             Master_Manager.DataBase.set_Query("UPDATE venta SET precio="+venta.precio+",descripcion='"+EscapeSql(venta.descripcion)+"',vendida="+((venta.vendida)?"1":"0")+",nuevo="+((venta.nuevo)?"1":"0")+" WHERE id_casa="+venta.id_casa);    
         }
