@@ -17,7 +17,7 @@ internal sealed class DownloadJob
     //La URL AF de la Habana
     public static string BaseUrl = string.Empty;
 
-    public static string AccessToken = string.Empty;
+    public static string ImagesUrl = string.Empty;
 
     public static string[] ImagePaths = null;
 

@@ -10,9 +10,9 @@ internal sealed class VisitPayload
     #region Propiedades
 
     public VisitaVirtualDTO Visit = null;
-    public long VisitId = 0;
+    public long CasaId = 0;
     public List<FotoDTO> Photos = new List<FotoDTO>();
-    public string Name = string.Empty;
+    public string Queries = string.Empty;
 
     public PublicidadDTO Advertisement = null;
 

@@ -15,7 +15,7 @@ internal sealed class VisitUploadState
     public List<string> Messages = new List<string>();
     public VisitaVirtualDTO Visit = null;
     public List<FotoDTO> Photos = new List<FotoDTO>();
-    public long Total = 0;
+    public long CasaId = 0;
 
-    public string Label = String.Empty;
+    public string Queries = String.Empty;
 }

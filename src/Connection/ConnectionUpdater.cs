@@ -2073,7 +2073,7 @@ namespace SolraRix.Connection
             tareasRealizadas = 0;
             invokeFunction(StringResources.GetString(-114104671));
 
-            DownloadJob.AccessToken = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101935))
+            DownloadJob.ImagesUrl = Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101935))
                 + Master_Manager.ConfiguracionManager.get_(StringResources.GetString(-114101862));
 
             string[] rutasImagenes = new string[4];
@@ -2114,7 +2114,7 @@ namespace SolraRix.Connection
                 if (tempProcesado.Photos.Count != 0)
                 {
                     long idCasa = tempProcesado.Photos[0].id_casa;
-                    invokeFunction(StringResources.GetString(-114104615) + tempProcesado.VisitId);
+                    invokeFunction(StringResources.GetString(-114104615) + tempProcesado.CasaId);
                     foreach (FotoDTO foto in tempProcesado.Photos)
                     {
                         while (true)
@@ -2136,20 +2136,20 @@ namespace SolraRix.Connection
                     }
                     invokeFunction(StringResources.GetString(-114104615) + idCasa + StringResources.GetString(-114104732));
 
-                    if (tempProcesado.Name != string.Empty)
+                    if (tempProcesado.Queries != string.Empty)
                     {
                         invokeFunction(StringResources.GetString(-114104706) + idCasa);
                         while (true)
                         {
                             try
                             {
-                                Master_Manager.DataBase.set_Query(tempProcesado.Name);
+                                Master_Manager.DataBase.set_Query(tempProcesado.Queries);
                                 break;
                             }
                             catch (Exception ex)
                             {
                                 invokeFunction(StringResources.GetString(-114104916) + idCasa);
-                                Utils.Logs.Add_Log(StringResources.GetString(-114104880) + tempProcesado.Name + StringResources.GetString(-114100091) + ex.Message);
+                                Utils.Logs.Add_Log(StringResources.GetString(-114104880) + tempProcesado.Queries + StringResources.GetString(-114100091) + ex.Message);
                                 if (Master_Manager.CasaManager.HasImages(idCasa))
                                     break;
                             }
@@ -2157,16 +2157,16 @@ namespace SolraRix.Connection
                         invokeFunction(StringResources.GetString(-114104706) + idCasa + StringResources.GetString(-114104732));
                     }
                 }
-                else if (tempProcesado.Name != string.Empty)
+                else if (tempProcesado.Queries != string.Empty)
                 {
                     try
                     {
-                        Master_Manager.DataBase.set_Query(tempProcesado.Name);
+                        Master_Manager.DataBase.set_Query(tempProcesado.Queries);
                     }
                     catch (Exception)
                     {
                     }
-                    invokeFunction(StringResources.GetString(-114104844) + tempProcesado.VisitId);
+                    invokeFunction(StringResources.GetString(-114104844) + tempProcesado.CasaId);
                 }
             }
 
@@ -2198,22 +2198,22 @@ namespace SolraRix.Connection
                 try
                 {
                     VisitPayload proc = new VisitPayload();
-                    proc.VisitId = res.Total;
+                    proc.CasaId = res.CasaId;
                     proc.Photos = res.Photos;
-                    proc.Name = res.Label;
+                    proc.Queries = res.Queries;
                     lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
                 {
                 }
             }
-            else if (res.Label != string.Empty)
+            else if (res.Queries != string.Empty)
             {
                 try
                 {
                     VisitPayload proc = new VisitPayload();
-                    proc.VisitId = res.Total;
-                    proc.Name = res.Label;
+                    proc.CasaId = res.CasaId;
+                    proc.Queries = res.Queries;
                     lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
@@ -2269,7 +2269,7 @@ namespace SolraRix.Connection
                 return;
 
             long idCasa = (long)dwExt.Row.ItemArray[0];
-            fullresult.Total = idCasa;
+            fullresult.CasaId = idCasa;
             string[] nombresSql = ((string)dwExt.Row.ItemArray[1]).Split(new char[] { ',' });
             List<string> fotosPorFalta = new List<string>(nombresSql);
             bool portada = false;
@@ -2287,7 +2287,7 @@ namespace SolraRix.Connection
 
                 while (indexResultImages != DownloadJob.ImagePaths.Length)
                 {
-                    uriToInvoke = DownloadJob.AccessToken + idCasa + "/" + DownloadJob.ImagePaths[indexResultImages] + partesNombre[0];
+                    uriToInvoke = DownloadJob.ImagesUrl + idCasa + "/" + DownloadJob.ImagePaths[indexResultImages] + partesNombre[0];
                     try
                     {
                         if (StopMultimediaDownload)
@@ -2344,7 +2344,7 @@ namespace SolraRix.Connection
 
                 if (errores500 == DownloadJob.ImagePaths.Length)
                 {
-                    fullresult.Label = fullresult.Label + "INSERT INTO falta_por_descargar VALUES(" + idCasa + StringResources.GetString(-114105987)
+                    fullresult.Queries = fullresult.Queries + "INSERT INTO falta_por_descargar VALUES(" + idCasa + StringResources.GetString(-114105987)
                         + partesNombre[0].Replace("'", "''") + StringResources.GetString(-114105276)
                         + Utils.ConvertDateTimeToDateBD(DateTime.Today) + "'" + StringResources.GetString(-114106148);
                 }
@@ -2380,7 +2380,7 @@ namespace SolraRix.Connection
                 }
                 try
                 {
-                    fullresult.Label = fullresult.Label + StringResources.GetString(-114103421) + restantes.Replace("'", "''")
+                    fullresult.Queries = fullresult.Queries + StringResources.GetString(-114103421) + restantes.Replace("'", "''")
                         + StringResources.GetString(-114103376) + idCasa + ";";
                 }
                 catch (Exception ex)
@@ -2589,7 +2589,7 @@ namespace SolraRix.Connection
                 {
                     VisitPayload proc = new VisitPayload();
                     proc.Visit = res.Visit;
-                    proc.Name = res.Label;
+                    proc.Queries = res.Queries;
                     lock (resultadosDescarga) resultadosDescarga.Enqueue(proc);
                 }
                 catch (Exception)
