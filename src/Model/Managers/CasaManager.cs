@@ -140,7 +140,7 @@ namespace SolraRix.Model.Managers {
         }
 
         internal void PrepareCasas(CasaDTO[] a) {
-            IdBatchUpdater.BuildBatchedUpdateQueries(a, StringResources.GetString(-114111446));
+            IdBatchDeleter.DeleteByIdInBatches(a, StringResources.GetString(-114111446));
         }
 
         internal void DeleteData() {

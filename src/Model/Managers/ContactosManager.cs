@@ -264,7 +264,7 @@ namespace SolraRix.Model.Managers
 
         internal void ValidateContactosBatch(ContactoDTO[] contacto)
         {
-            IdBatchUpdater.BuildBatchedUpdateQueries(contacto, tabla_contacto);
+            IdBatchDeleter.DeleteByIdInBatches(contacto, tabla_contacto);
         }
 
         internal static void SaveContactoAvatar(ContactoDTO contacto, DataBase dataBase)

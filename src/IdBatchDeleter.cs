@@ -1,10 +1,10 @@
-internal sealed class IdBatchUpdater
+internal sealed class IdBatchDeleter
 {
-   public IdBatchUpdater()
+   public IdBatchDeleter()
    {
    }
 
-   internal static void BuildBatchedUpdateQueries(SolraRix.Model.DTO.DTO[] objects, string tableName)
+   internal static void DeleteByIdInBatches(SolraRix.Model.DTO.DTO[] objects, string tableName)
    {
       if (tableName == null || tableName == string.Empty)
       {
