@@ -62,9 +62,8 @@ namespace SolraRix.Model.Managers {
         }
 
         public int get_max_properties_to_show() {
-            string a =  get_(StringResources.GetString(-114118000));
-            int num = a == string.Empty ? 0 : int.Parse(a);
-            return num;
+            string valor =  get_(StringResources.GetString(-114118000));
+            return valor == string.Empty ? 0 : int.Parse(valor);
         }
 
         public void set_max_properties_to_show(int val) {
