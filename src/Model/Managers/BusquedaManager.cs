@@ -18,7 +18,7 @@ namespace SolraRix.Model.Managers
         /// <param name="param">Los criterios de lusqueda</param>
         protected string Construct_cmd_casa(BusquedaDTO param)
         {
-            BusquedaDTO anull = new BusquedaDTO();
+            BusquedaDTO porDefecto = new BusquedaDTO();
             String cmd_str = string.Empty;
 
             if (!param.mostrar_gestores)
@@ -26,7 +26,7 @@ namespace SolraRix.Model.Managers
 
             #region Provincia
 
-            if (param.id_provincia != anull.id_provincia)
+            if (param.id_provincia != porDefecto.id_provincia)
                 if (param.id_provincia.Length > 0)
                 {
                     if (cmd_str.Length > 0) cmd_str += " AND ";
@@ -45,7 +45,7 @@ namespace SolraRix.Model.Managers
 
             #region Municipio
 
-            if (param.id_municipio != anull.id_municipio)
+            if (param.id_municipio != porDefecto.id_municipio)
                 if (param.id_municipio.Length > 0)
                 {
                     if (cmd_str.Length > 0) cmd_str += " AND ";
@@ -63,7 +63,7 @@ namespace SolraRix.Model.Managers
 
             #region Localidad
 
-            if (param.id_localidad != anull.id_localidad)
+            if (param.id_localidad != porDefecto.id_localidad)
                 if (param.id_localidad.Length > 0)
                 {
                     if (cmd_str.Length > 0) cmd_str += " AND ";
@@ -85,7 +85,7 @@ namespace SolraRix.Model.Managers
 
             #region Habitaciones_Min
 
-            if (param.habitaciones_min != anull.habitaciones_min)
+            if (param.habitaciones_min != porDefecto.habitaciones_min)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -96,7 +96,7 @@ namespace SolraRix.Model.Managers
 
             #region Habitaciones_Max
 
-            if (param.habitaciones_max != anull.habitaciones_max)
+            if (param.habitaciones_max != porDefecto.habitaciones_max)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -109,7 +109,7 @@ namespace SolraRix.Model.Managers
 
             #region Baños
 
-            if (param.bannos_min != anull.bannos_min)
+            if (param.bannos_min != porDefecto.bannos_min)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -117,7 +117,7 @@ namespace SolraRix.Model.Managers
             }
 
 
-            if (param.bannos_max != anull.bannos_max)
+            if (param.bannos_max != porDefecto.bannos_max)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -152,7 +152,7 @@ namespace SolraRix.Model.Managers
             #endregion
 
             #region  Extras
-            if (param.id_extras != anull.id_extras)
+            if (param.id_extras != porDefecto.id_extras)
             {
                 if (param.id_extras.Length > 0)
                 {
@@ -170,7 +170,7 @@ namespace SolraRix.Model.Managers
             #endregion
 
             #region Tipo de Cocina
-            if (param.id_tipoCocina != anull.id_tipoCocina)
+            if (param.id_tipoCocina != porDefecto.id_tipoCocina)
             {
                 if (param.id_tipoCocina.Length > 0)
                 {
@@ -188,7 +188,7 @@ namespace SolraRix.Model.Managers
             #endregion
 
             #region Estado de la Casa
-            if (param.id_estadoCasa != anull.id_estadoCasa)
+            if (param.id_estadoCasa != porDefecto.id_estadoCasa)
             {
                 if (param.id_estadoCasa.Length > 0)
                 {
@@ -207,7 +207,7 @@ namespace SolraRix.Model.Managers
             #endregion
 
             #region Tipo de la Casa
-            if (param.id_tipoCasa != anull.id_tipoCasa)
+            if (param.id_tipoCasa != porDefecto.id_tipoCasa)
             {
                 if (param.id_tipoCasa.Length > 0)
                 {
@@ -228,7 +228,7 @@ namespace SolraRix.Model.Managers
 
             #region Superficie_min
 
-            if (param.superficie_min != anull.superficie_min)
+            if (param.superficie_min != porDefecto.superficie_min)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -239,7 +239,7 @@ namespace SolraRix.Model.Managers
 
             #region Superficie_max
 
-            if (param.superficie_max != anull.superficie_max)
+            if (param.superficie_max != porDefecto.superficie_max)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -251,7 +251,7 @@ namespace SolraRix.Model.Managers
             #endregion
 
             #region Tipo de Construcción
-            if (param.id_tipoConstruccion != anull.id_tipoConstruccion)
+            if (param.id_tipoConstruccion != porDefecto.id_tipoConstruccion)
             {
                 if (param.id_tipoConstruccion.Length > 0)
                 {
@@ -272,14 +272,14 @@ namespace SolraRix.Model.Managers
 
             #region Piso
 
-            if (param.piso_min != anull.piso_min)
+            if (param.piso_min != porDefecto.piso_min)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
                 cmd_str += "Casa.piso>=" + param.piso_min.ToString();
             }
 
-            if (param.piso_max != anull.piso_max)
+            if (param.piso_max != porDefecto.piso_max)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
@@ -290,14 +290,14 @@ namespace SolraRix.Model.Managers
 
             #region Planta
 
-            if (param.plantas_min != anull.plantas_min)
+            if (param.plantas_min != porDefecto.plantas_min)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 
                 cmd_str += "Casa.plantas>=" + param.plantas_min.ToString();
             }
 
-            if (param.plantas_max != anull.plantas_max)
+            if (param.plantas_max != porDefecto.plantas_max)
             {
                 if (cmd_str.Length > 0) cmd_str += " AND ";
 

@@ -36,7 +36,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO[] GetData(Int64[] id_municipios)
         {
-            string trick = string.Empty;
+            string cond_id_municipios = string.Empty;
 
             if (id_municipios == null || id_municipios.Length == 0) return GetData();
 
@@ -44,12 +44,12 @@ namespace SolraRix.Model.Managers
             {
                 if (id_municipios[j] != 0)
                 {
-                    trick += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
+                    cond_id_municipios += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
                 }
                 else { throw new ArgumentException("municipio == 0"); }
             }
             
-            var rows = Master_Manager.DataBase.LoadData("SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre FROM localidad, municipio, provincia l WHERE localidad.lf = municipio.id AND municipio.id_localizacion =l.id AND (0 = 1" + trick + ") ORDER BY localidad.nombre ;").Rows;
+            var rows = Master_Manager.DataBase.LoadData("SELECT localidad.id, localidad.nombre, localidad.lf, municipio.nombre, l.id, l.nombre FROM localidad, municipio, provincia l WHERE localidad.lf = municipio.id AND municipio.id_localizacion =l.id AND (0 = 1" + cond_id_municipios + ") ORDER BY localidad.nombre ;").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
@@ -96,7 +96,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO[] GetData_Ventas(Int64[] id_municipios)
         {
-            string trick = string.Empty;
+            string cond_id_municipios = string.Empty;
 
             if (id_municipios == null || id_municipios.Length == 0) return GetData();
 
@@ -104,12 +104,12 @@ namespace SolraRix.Model.Managers
             {
                 if (id_municipios[j] != 0)
                 {
-                    trick += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
+                    cond_id_municipios += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
                 }
                 else { throw new ArgumentException("municipio == 0"); }
             }
             
-            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114121468) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + trick + ") ORDER BY localidad.nombre ;").Rows;
+            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114121468) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + cond_id_municipios + ") ORDER BY localidad.nombre ;").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
@@ -136,7 +136,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO[] GetData_Rentas(Int64[] id_municipios)
         {
-            string trick = string.Empty;
+            string cond_id_municipios = string.Empty;
 
             if (id_municipios == null || id_municipios.Length == 0) return GetData();
 
@@ -144,12 +144,12 @@ namespace SolraRix.Model.Managers
             {
                 if (id_municipios[j] != 0)
                 {
-                    trick += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
+                    cond_id_municipios += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
                 }
                 else { throw new ArgumentException(StringResources.GetString(-114121659)); }
             }
 
-            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114121613) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + trick + ") ORDER BY localidad.nombre ;").Rows;
+            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114121613) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + cond_id_municipios + ") ORDER BY localidad.nombre ;").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
@@ -176,7 +176,7 @@ namespace SolraRix.Model.Managers
 
         public LocalidadDTO[] GetData_Permutas(Int64[] id_municipios)
         {
-            string trick = string.Empty;
+            string cond_id_municipios = string.Empty;
 
             if (id_municipios == null || id_municipios.Length == 0) return GetData();
 
@@ -184,12 +184,12 @@ namespace SolraRix.Model.Managers
             {
                 if (id_municipios[j] != 0)
                 {
-                    trick += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
+                    cond_id_municipios += " OR localidad.lf = " + id_municipios[j].ToString() + (j == id_municipios.Length - 1 ? string.Empty : " ");
                 }
                 else { throw new ArgumentException(StringResources.GetString(-114121659)); }
             }
 
-            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114119881) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + trick + ") ORDER BY localidad.nombre ;").Rows;
+            var rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114119881) + Utils.ConvertDateTimeToDateBD(DateTime.Today) + StringResources.GetString(-114121512) + cond_id_municipios + ") ORDER BY localidad.nombre ;").Rows;
 
             LocalidadDTO[] res = new LocalidadDTO[rows.Count];
 
