@@ -80,7 +80,7 @@ namespace SolraRix.Model.Managers {
             string query = StringResources.GetString(-114112430);
             CasaDTO casaDTO1 = new CasaDTO();
             if (id != casaDTO1.id)
-                query = query + StringResources.GetString(-114110762) + (object)id;
+                query = query + StringResources.GetString(-114110762) + id;
             DataRowCollection rows =  Master_Manager.DataBase.LoadData(query + StringResources.GetString(-114099913)).Rows;
             CasaDTO[] casaDTOArray = new CasaDTO[rows.Count];
             int num = 0;
@@ -92,9 +92,9 @@ namespace SolraRix.Model.Managers {
         }
 
         public bool HasImages(long id) {
-            DataRowCollection rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114110745) + (object)id + StringResources.GetString(-114099913)).Rows;
+            DataRowCollection rows = Master_Manager.DataBase.LoadData(StringResources.GetString(-114110745) + id + StringResources.GetString(-114099913)).Rows;
             if (rows.Count == 0)
-                throw new Exception(StringResources.GetString(-114110945) + (object)id + StringResources.GetString(-114110938));
+                throw new Exception(StringResources.GetString(-114110945) + id + StringResources.GetString(-114110938));
             return (long)rows[0].ItemArray[0] == 1L;
         }
 

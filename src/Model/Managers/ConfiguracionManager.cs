@@ -67,7 +67,7 @@ namespace SolraRix.Model.Managers {
         }
 
         public void set_max_properties_to_show(int val) {
-            set_(StringResources.GetString(-114118000), (object)val);
+            set_(StringResources.GetString(-114118000), val);
         }
 
         public string get_window_state() {
