@@ -43,7 +43,7 @@ namespace SolraRix.Tests
         }
 
         [Fact]
-        public void GetStringsInBasquedaResult_da_las_lineas_que_pide_el_TV()
+        public void GetStringsInBusquedaResult_da_las_lineas_que_pide_el_TV()
         {
             BasesDeDatos.AbrirNuevas();
             CargarCasas(false);
