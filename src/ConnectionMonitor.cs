@@ -77,7 +77,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
             System.Threading.Thread.Sleep(10000);
          }
          pingedBefore = true;
-         if (!this._IsChecking)
+         if (!this._IsChecking || backgroundWorker.CancellationPending)
          {
             break;
          }
@@ -114,7 +114,7 @@ internal sealed class ConnectionMonitor : System.Windows.Threading.DispatcherObj
          {
             this._IsSlow = false;
          }
-         if (!this._IsChecking)
+         if (!this._IsChecking || backgroundWorker.CancellationPending)
          {
             break;
          }

@@ -305,5 +305,25 @@ namespace SolraRix.Tests
             prueba.Update();
             Assert.False(prueba.Updating);
         }
+
+        [Fact]
+        public void El_monitor_parado_y_vuelto_a_arrancar_avisa_desde_un_solo_hilo()
+        {
+            Motor.SinContextoDeXunit();
+            ConnectionMonitor monitor = new ConnectionMonitor();
+            int avisos = 0;
+            monitor.AddStatusChanged((s, e) => System.Threading.Interlocked.Increment(ref avisos));
+            monitor.Start();
+            for (int i = 0; i < 200 && avisos < 1; i++) System.Threading.Thread.Sleep(50);
+            monitor.Stop();
+            monitor.Start();
+            for (int i = 0; i < 200 && avisos < 2; i++) System.Threading.Thread.Sleep(50);
+
+            // a los 10 s solo el hilo nuevo vuelve a comprobar la conexion
+            for (int i = 0; i < 300 && avisos < 3; i++) System.Threading.Thread.Sleep(50);
+            System.Threading.Thread.Sleep(1000);
+            monitor.Stop();
+            Assert.Equal(3, avisos);
+        }
     }
 }
