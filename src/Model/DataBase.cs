@@ -155,6 +155,9 @@ namespace SolraRix.Model
             {
                 try
                 {
+                    //sin el manejador, el Close no vuelve a abrir la conexion
+                    m_dbConnection.StateChange -= m_dbConnection_StateChange;
+                    has_eventhandler = false;
                     m_dbConnection.Close();
                     m_dbConnection.Dispose();
                 }
