@@ -112,7 +112,7 @@ namespace SolraRix.Model.Managers
 
                 insertString(_dataBaseConfig, "INSERT into configuraciones values", data);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         private static void _completarDataBaseFav()
