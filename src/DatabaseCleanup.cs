@@ -281,6 +281,7 @@ internal sealed class DatabaseCleanup : SolraRix.Model.Managers.Manager
       }
       catch
       {
+         throw;
       }
    }
 }
