@@ -79,8 +79,6 @@ namespace ElriTo.Connection
             if (_pendingInicialize == false)
                 throw new Exception("Can not inicilize while the aplication is openned");
 
-            _pendingInicialize = false;
-
             //Resource
             _UpdRepPath = SolraRix.Model.Managers.Master_Manager.ConfiguracionManager.get_("UPD.Path");
 
@@ -88,6 +86,8 @@ namespace ElriTo.Connection
             _serverConnection = new ConnectionMonitor();
             _serverConnection.AddStatusChanged(new EventHandler(_newConnection));
             _serverConnection.Start();
+
+            _pendingInicialize = false;
 
             _inicialize(true);
 
@@ -137,8 +137,9 @@ namespace ElriTo.Connection
 
                 _updDownloader.RunWorkerAsync();
             }
-            catch (Exception) 
+            catch (Exception ex) 
             {
+                _pushInfo("Error en la actualizacion en segundo plano: " + ex.Message);
             }
         }
 
