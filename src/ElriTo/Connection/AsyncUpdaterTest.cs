@@ -100,7 +100,11 @@ namespace ElriTo.Connection
             if (c.LastSucceeded())
             {
                 if (!Updating && AutomaticUpdate)
-                    Update();
+                {
+                    //el evento llega en el hilo del monitor: un fallo de Update no debe tumbarlo
+                    try { Update(); }
+                    catch (Exception ex) { SolraRix.Utils.Logs.Add_Log(ex.Message); }
+                }
             }
         }
 
