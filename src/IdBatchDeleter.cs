@@ -15,11 +15,11 @@ internal sealed class IdBatchDeleter
          SolraRix.Concatenater concatenater = new SolraRix.Concatenater();
          string deletePrefix = "DELETE FROM " + tableName + " WHERE id in (";
          int batchNumber = 1;
-         int index = 1;
+         int index = 0;
          int batchSize = 500;
          do
          {
-            concatenater.Add(deletePrefix + objects[(batchNumber - 1) * batchSize].id);
+            concatenater.Add(deletePrefix + objects[index++].id);
             int batchEnd = System.Math.Min(batchSize * batchNumber, objects.Length);
             while (index < batchEnd)
             {
