@@ -39,7 +39,8 @@ namespace SolraRix.Model.DTO
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            //igual que Equals: la casa y el nombre
+            return id_casa.GetHashCode() ^ (nombre == null ? 0 : nombre.GetHashCode());
         }
 
         public override bool Equals(object obj)
