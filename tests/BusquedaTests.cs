@@ -71,6 +71,11 @@ namespace SolraRix.Tests
             busqueda.Set_Precio_min(40000);
             Assert.Equal(new long[] { 1 }, Ordenados(busqueda.Busca()));
 
+            // marcado, el item sigue siendo el de la lista (Equals y GetHashCode)
+            Item_Seleccionable marcada = Elegir(busqueda.Get_Provincia(), 1)[0];
+            marcada.selected = !marcada.selected;
+            Assert.Contains(marcada, new System.Collections.Generic.HashSet<Item_Seleccionable>(busqueda.Get_Provincia()));
+
             busqueda.Mostrar_Vendidas = true;
             BusquedaVentaResultDTO[] res = busqueda.Busca();
             Assert.Equal(new long[] { 1, 6 }, Ordenados(res));

@@ -63,7 +63,8 @@ namespace SolraRix.Controller
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            //solo el nombre, que no cambia al marcar el item ni al contar
+            return nombre == null ? 0 : nombre.GetHashCode();
         }
 
         public static bool operator ==(Item_Seleccionable x, Item_Seleccionable y)
