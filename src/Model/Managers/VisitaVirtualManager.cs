@@ -95,7 +95,7 @@ namespace SolraRix.Model.Managers
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
         }
