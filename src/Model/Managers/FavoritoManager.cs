@@ -382,7 +382,7 @@ namespace SolraRix.Model.Managers
 				if (f != null && f.Length != 0)
 					Insert(f);
 			}
-			catch (Exception) { }
+			catch (Exception) { throw; }
         }
 
 		#endregion
