@@ -85,6 +85,23 @@ namespace SolraRix.Tests
             Assert.True(Directory.Exists(Path.Combine(carpeta, "DorleVan")));
         }
 
+        [Fact]
+        public void Create_no_da_por_completo_el_pase_si_no_puede_crear_la_carpeta_DorleVan()
+        {
+            Motor.SinContextoDeXunit();
+            BasesDeDatos.AbrirNuevas();
+            CargarCasas(true);
+            string carpeta = BasesDeDatos.CarpetaNueva();
+            File.WriteAllText(Path.Combine(carpeta, "DorleVan"), "un fichero con el nombre de la carpeta");
+
+            DorleVanTV.DorleVanTV tv = new DorleVanTV.DorleVanTV();
+            tv.Create(Argumentos(carpeta));
+
+            for (int i = 0; i < 200 && tv.IsWorking; i++) Thread.Sleep(50);
+            Assert.False(tv.IsWorking);
+            Assert.False(tv.Complete);
+        }
+
         // El envio por correo (DownUpLoadDTO, con campo WPF) no corre aqui: se prueban los ajustes que lee, como los lee.
         [Fact]
         public void Los_ajustes_del_correo_se_leen_como_los_usa_el_envio()

@@ -94,6 +94,7 @@ namespace SolraRix.DorleVanTV
             string permuta_files = directory_path + "permuta" + Path.DirectorySeparatorChar;
             bool deleted = true;
             bool created = true;
+            int guardadas = 0, fallidas = 0;
             if(Directory.Exists(directory_path))
             {
                 try
@@ -116,7 +117,7 @@ namespace SolraRix.DorleVanTV
                 }
             }
 
-            if (created)
+            if (deleted && created)
             {
 
                 foreach (BusquedaVentaResultDTO result in Venta_Elements)
@@ -142,10 +143,12 @@ namespace SolraRix.DorleVanTV
                             ImageRoute = ImageRoute + Path.DirectorySeparatorChar + result.casa.id + ".jpg";
 
                             ImageData.Save(ImageRoute, ImageFormat.Jpeg);
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
 
                         worker.ReportProgress(++this.ProcessedElements);
@@ -175,10 +178,12 @@ namespace SolraRix.DorleVanTV
                             ImageRoute = ImageRoute + Path.DirectorySeparatorChar + result.casa.id + ".jpg";
 
                             ImageData.Save(ImageRoute, ImageFormat.Jpeg);
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
 
                         worker.ReportProgress(++this.ProcessedElements);
@@ -186,7 +191,8 @@ namespace SolraRix.DorleVanTV
                 }
             }
 
-            this.SetSuccess(true);
+            // no se completa si la carpeta no se pudo rehacer o si fallaron todas las imagenes
+            this.SetSuccess(deleted && created && (guardadas > 0 || fallidas == 0));
             worker.ReportProgress(this.ProcessedElements);
         }
 
