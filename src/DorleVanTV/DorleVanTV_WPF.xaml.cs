@@ -164,6 +164,7 @@ namespace SolraRix.DorleVanTV
             string permuta_files = directory_path + "permuta" + Path.DirectorySeparatorChar;
             bool deleted = true;
             bool created = true;
+            int guardadas = 0, fallidas = 0;
             if (Directory.Exists(directory_path))
             {
                 try
@@ -187,7 +188,7 @@ namespace SolraRix.DorleVanTV
                 }
             }
 
-            if (created)
+            if (deleted && created)
             {
 
                 List<string> strings = new List<string>();
@@ -228,10 +229,12 @@ namespace SolraRix.DorleVanTV
                             {
                                 encoder.Save(stream);
                             }
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
 
                         worker.ReportProgress(++this.ProcessedElements);
@@ -267,10 +270,12 @@ namespace SolraRix.DorleVanTV
                             {
                                 encoder.Save(stream);
                             }
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
 
                         worker.ReportProgress(++this.ProcessedElements);
@@ -278,7 +283,8 @@ namespace SolraRix.DorleVanTV
                 }
             }
 
-            this.SetSuccess(true);
+            // no se completa si la carpeta no se pudo rehacer o si fallaron todas las imagenes
+            this.SetSuccess(deleted && created && (guardadas > 0 || fallidas == 0));
             worker.ReportProgress(this.ProcessedElements);
         }
 
