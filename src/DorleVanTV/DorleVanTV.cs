@@ -150,6 +150,7 @@ namespace SolraRix.DorleVanTV
                             //No pasa nada si una imagen se gravizca
                             fallidas++;
                         }
+                        if (ImageData != null) ImageData.Dispose();
 
                         worker.ReportProgress(++this.ProcessedElements);
                     }
@@ -185,6 +186,7 @@ namespace SolraRix.DorleVanTV
                             //No pasa nada si una imagen se gravizca
                             fallidas++;
                         }
+                        if (ImageData != null) ImageData.Dispose();
 
                         worker.ReportProgress(++this.ProcessedElements);
                     }
