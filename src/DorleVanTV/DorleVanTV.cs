@@ -278,12 +278,14 @@ namespace SolraRix.DorleVanTV
             if (RawImage != null && RawImage.Length > 0)
             {
                 System.Drawing.Image ImageData = null;
+                MemoryStream RawStream = new MemoryStream(RawImage);
                 try
                 {
-                    ImageData = System.Drawing.Image.FromStream(new MemoryStream(RawImage));
+                    ImageData = System.Drawing.Image.FromStream(RawStream);
                 }
                 catch
                 {
+                    RawStream.Dispose();
                     return null;
                 }
 
@@ -319,11 +321,13 @@ namespace SolraRix.DorleVanTV
 
                 Bitmap ResizedImage = new Bitmap(ImageWidth, ImageHeight);
                 Graphics ImageHandler = Graphics.FromImage(ResizedImage);
+                try
+                {
                 ImageHandler.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 ImageHandler.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 
-                ImageHandler.FillRectangle(new SolidBrush(Color.Orange), 0, 0, ImageWidth, ImageHeight);
+                ImageHandler.FillRectangle(Brushes.Orange, 0, 0, ImageWidth, ImageHeight);
                 ImageHandler.DrawImage(ImageData, (ImageWidth - DestinationWidth) / 2, (ImageHeight - DestinationHeight) / 2, DestinationWidth, DestinationHeight);
 
 
@@ -336,7 +340,18 @@ namespace SolraRix.DorleVanTV
                 }
 
                 ImageHandler.Flush();
+                }
+                catch
+                {
+                ResizedImage.Dispose();
+                throw;
+                }
+                finally
+                {
                 ImageHandler.Dispose();
+                ImageData.Dispose();
+                RawStream.Dispose();
+                }
 
 
 
@@ -352,8 +367,10 @@ namespace SolraRix.DorleVanTV
 
             //(0, 0) is the top left corner of the image
             //draws an gray sub-image that forms some kind of shadow
-            GraphicalObject.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, 1), Color.FromArgb(100, 128, 128, 128), Color.FromArgb(200, 128, 128, 128)), XPosition, YPosition, StringSize.Width, StringSize.Height);
-            GraphicalObject.DrawString(TextToWrite, PrintFont, new SolidBrush(System.Drawing.Color.Red), XPosition, YPosition, StringFormat.GenericDefault);
+            System.Drawing.Drawing2D.LinearGradientBrush ShadowBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, 1), Color.FromArgb(100, 128, 128, 128), Color.FromArgb(200, 128, 128, 128));
+            GraphicalObject.FillRectangle(ShadowBrush, XPosition, YPosition, StringSize.Width, StringSize.Height);
+            ShadowBrush.Dispose();
+            GraphicalObject.DrawString(TextToWrite, PrintFont, System.Drawing.Brushes.Red, XPosition, YPosition, StringFormat.GenericDefault);
         }
     }
 }
