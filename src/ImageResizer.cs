@@ -90,6 +90,7 @@ internal sealed class ImageResizer
         // Draw the Pic we want to save
         graphicsHandle.DrawImage(theImage, 0, 0, newImageWidth, newImageHeight);
         graphicsHandle.Dispose();
+        theImage.Dispose();
 
         // Create Memory Stream to get the Image as an Array
         try
