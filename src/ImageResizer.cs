@@ -105,6 +105,11 @@ internal sealed class ImageResizer
         {
             return fullSizeImageData;
         }
+
+        finally
+        {
+            drawingImage.Dispose();
+        }
     }
 
     #endregion
