@@ -94,6 +94,7 @@ namespace SolraRix.DorleVanTV
             string permuta_files = directory_path + "permuta" + Path.DirectorySeparatorChar;
             bool deleted = true;
             bool created = true;
+            int guardadas = 0, fallidas = 0;
             if(Directory.Exists(directory_path))
             {
                 try
@@ -116,7 +117,7 @@ namespace SolraRix.DorleVanTV
                 }
             }
 
-            if (created)
+            if (deleted && created)
             {
 
                 foreach (BusquedaVentaResultDTO result in Venta_Elements)
@@ -142,11 +143,14 @@ namespace SolraRix.DorleVanTV
                             ImageRoute = ImageRoute + Path.DirectorySeparatorChar + result.casa.id + ".jpg";
 
                             ImageData.Save(ImageRoute, ImageFormat.Jpeg);
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
+                        if (ImageData != null) ImageData.Dispose();
 
                         worker.ReportProgress(++this.ProcessedElements);
                     }
@@ -175,18 +179,22 @@ namespace SolraRix.DorleVanTV
                             ImageRoute = ImageRoute + Path.DirectorySeparatorChar + result.casa.id + ".jpg";
 
                             ImageData.Save(ImageRoute, ImageFormat.Jpeg);
+                            guardadas++;
                         }
                         catch (Exception exc)
                         {
                             //No pasa nada si una imagen se gravizca
+                            fallidas++;
                         }
+                        if (ImageData != null) ImageData.Dispose();
 
                         worker.ReportProgress(++this.ProcessedElements);
                     }
                 }
             }
 
-            this.SetSuccess(true);
+            // no se completa si la carpeta no se pudo rehacer o si fallaron todas las imagenes
+            this.SetSuccess(deleted && created && (guardadas > 0 || fallidas == 0));
             worker.ReportProgress(this.ProcessedElements);
         }
 
@@ -270,12 +278,14 @@ namespace SolraRix.DorleVanTV
             if (RawImage != null && RawImage.Length > 0)
             {
                 System.Drawing.Image ImageData = null;
+                MemoryStream RawStream = new MemoryStream(RawImage);
                 try
                 {
-                    ImageData = System.Drawing.Image.FromStream(new MemoryStream(RawImage));
+                    ImageData = System.Drawing.Image.FromStream(RawStream);
                 }
                 catch
                 {
+                    RawStream.Dispose();
                     return null;
                 }
 
@@ -311,11 +321,13 @@ namespace SolraRix.DorleVanTV
 
                 Bitmap ResizedImage = new Bitmap(ImageWidth, ImageHeight);
                 Graphics ImageHandler = Graphics.FromImage(ResizedImage);
+                try
+                {
                 ImageHandler.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 ImageHandler.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 
-                ImageHandler.FillRectangle(new SolidBrush(Color.Orange), 0, 0, ImageWidth, ImageHeight);
+                ImageHandler.FillRectangle(Brushes.Orange, 0, 0, ImageWidth, ImageHeight);
                 ImageHandler.DrawImage(ImageData, (ImageWidth - DestinationWidth) / 2, (ImageHeight - DestinationHeight) / 2, DestinationWidth, DestinationHeight);
 
 
@@ -328,7 +340,18 @@ namespace SolraRix.DorleVanTV
                 }
 
                 ImageHandler.Flush();
+                }
+                catch
+                {
+                ResizedImage.Dispose();
+                throw;
+                }
+                finally
+                {
                 ImageHandler.Dispose();
+                ImageData.Dispose();
+                RawStream.Dispose();
+                }
 
 
 
@@ -344,8 +367,10 @@ namespace SolraRix.DorleVanTV
 
             //(0, 0) is the top left corner of the image
             //draws an gray sub-image that forms some kind of shadow
-            GraphicalObject.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, 1), Color.FromArgb(100, 128, 128, 128), Color.FromArgb(200, 128, 128, 128)), XPosition, YPosition, StringSize.Width, StringSize.Height);
-            GraphicalObject.DrawString(TextToWrite, PrintFont, new SolidBrush(System.Drawing.Color.Red), XPosition, YPosition, StringFormat.GenericDefault);
+            System.Drawing.Drawing2D.LinearGradientBrush ShadowBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, 1), Color.FromArgb(100, 128, 128, 128), Color.FromArgb(200, 128, 128, 128));
+            GraphicalObject.FillRectangle(ShadowBrush, XPosition, YPosition, StringSize.Width, StringSize.Height);
+            ShadowBrush.Dispose();
+            GraphicalObject.DrawString(TextToWrite, PrintFont, System.Drawing.Brushes.Red, XPosition, YPosition, StringFormat.GenericDefault);
         }
     }
 }
