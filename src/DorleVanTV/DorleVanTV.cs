@@ -323,34 +323,34 @@ namespace SolraRix.DorleVanTV
                 Graphics ImageHandler = Graphics.FromImage(ResizedImage);
                 try
                 {
-                ImageHandler.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                ImageHandler.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                    ImageHandler.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                    ImageHandler.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 
-                ImageHandler.FillRectangle(Brushes.Orange, 0, 0, ImageWidth, ImageHeight);
-                ImageHandler.DrawImage(ImageData, (ImageWidth - DestinationWidth) / 2, (ImageHeight - DestinationHeight) / 2, DestinationWidth, DestinationHeight);
+                    ImageHandler.FillRectangle(Brushes.Orange, 0, 0, ImageWidth, ImageHeight);
+                    ImageHandler.DrawImage(ImageData, (ImageWidth - DestinationWidth) / 2, (ImageHeight - DestinationHeight) / 2, DestinationWidth, DestinationHeight);
 
 
-                ImageHandler.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
+                    ImageHandler.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
-                int upper_position_offset = (int)(PrintFont.Height * 1.3);
-                for (int i = 0; i < Strings.Length; i++)
-                {
-                    DrawStringOnImage(Strings[i], ImageHandler, Text_OffSet, upper_position_offset * i + upper_height_offset);
-                }
+                    int upper_position_offset = (int)(PrintFont.Height * 1.3);
+                    for (int i = 0; i < Strings.Length; i++)
+                    {
+                        DrawStringOnImage(Strings[i], ImageHandler, Text_OffSet, upper_position_offset * i + upper_height_offset);
+                    }
 
-                ImageHandler.Flush();
+                    ImageHandler.Flush();
                 }
                 catch
                 {
-                ResizedImage.Dispose();
-                throw;
+                    ResizedImage.Dispose();
+                    throw;
                 }
                 finally
                 {
-                ImageHandler.Dispose();
-                ImageData.Dispose();
-                RawStream.Dispose();
+                    ImageHandler.Dispose();
+                    ImageData.Dispose();
+                    RawStream.Dispose();
                 }
 
 
